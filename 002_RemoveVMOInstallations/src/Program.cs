@@ -38,6 +38,7 @@ namespace RemoveVMOInstallations
                 string upgradeCodeAlias = UpgradeCodes[i, 1];
 
                 int index = 0;
+                int found = 0;
 
                 // Forty characters hold a braced product code of 38 characters plus the
                 // terminating null.
@@ -50,7 +51,7 @@ namespace RemoveVMOInstallations
 
                 while (lastResult != ERROR_NO_MORE_ITEMS)
                 {
-                    Console.WriteLine("Found ProductCode [{0}] = {1}", index+1, productCode.ToString());
+                    Console.WriteLine("Found ProductCode [{0}] = {1}", found+1, productCode.ToString());
 
                     int exitCode = -1;
                     Guid parsedProductCode;
@@ -90,23 +91,25 @@ namespace RemoveVMOInstallations
                         Console.WriteLine("VMO with ProductCode {0} uninstallation failed with an error {1}", productCode.ToString(), exitCode);
                     }
 
-                    ++index;
-                    // The index advances even after an uninstall, so removing product 0 can shift
-                    // later entries down and the next call may skip one; any return other than
-                    // ERROR_NO_MORE_ITEMS, including errors, keeps the loop going.
+                    ++found;
+                    // A removed product leaves the list and the next one slides to its index, so
+                    // the index only advances past a product that stays installed; any return
+                    // other than ERROR_NO_MORE_ITEMS, including errors, keeps the loop going.
+                    if (exitCode != 0)
+                        ++index;
                     lastResult = MsiEnumRelatedProducts(upgradeCode, 0, index, productCode);
                     Console.WriteLine("WMsiEnumRelatedProducts({0}, {1}) returned {2}", upgradeCodeAlias, index, lastResult);
                 }
 
-                if (index == 0)
+                if (found == 0)
                 {
                     Console.WriteLine("There is no VMO installed for {0}", upgradeCodeAlias);
                 }
                 else
                 {
-                    // After the loop, index equals the number of products enumerated, whether or
+                    // After the loop, found equals the number of products enumerated, whether or
                     // not their uninstall succeeded.
-                    Console.WriteLine("There are {0} VMO installed for {1}", index, upgradeCodeAlias);
+                    Console.WriteLine("There are {0} VMO installed for {1}", found, upgradeCodeAlias);
                 }
             }
             Console.WriteLine("All Done");
