@@ -25,6 +25,22 @@ namespace OutlookStandIn
         /// <summary>Attachments of a message, in order; each has its own store (PR_ATTACH_DATA_BIN, PR_ATTACH_LONG_FILENAME, ...).</summary>
         public List<PropertyStore> Attachments { get; } = new List<PropertyStore>();
 
+        /// <summary>For an attachment store whose PR_ATTACH_METHOD is 5 (ATTACH_EMBEDDED_MSG): the embedded message's own store.</summary>
+        public PropertyStore EmbeddedMessage { get; set; }
+
+        /// <summary>A deep copy (values, attachments, embedded message); the copy makes its own MapiObject.</summary>
+        public PropertyStore Clone()
+        {
+            PropertyStore copy = new PropertyStore();
+            foreach (KeyValuePair<string, object> p in Properties)
+                copy.Properties[p.Key] = p.Value is byte[] ? ((byte[])p.Value).Clone() : p.Value;
+            foreach (PropertyStore a in Attachments)
+                copy.Attachments.Add(a.Clone());
+            if (EmbeddedMessage != null)
+                copy.EmbeddedMessage = EmbeddedMessage.Clone();
+            return copy;
+        }
+
         public object Get(string dasl)
         {
             object value;

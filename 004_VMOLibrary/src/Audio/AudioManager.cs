@@ -8,7 +8,6 @@ using VMOLibrary.Servers;
 using VMOLibrary.Audio;
 using VMOLibrary.Logger;
 using System.Windows.Forms;
-using VMOLibrary.ErrorHandler;
 
 namespace VMOLibrary.Audio
 {

@@ -1,3 +1,4 @@
+using Outlook = Microsoft.Office.Interop.Outlook;
 using VMOLibrary.Asynch;
 using VMOLibrary.Servers;
 

@@ -94,17 +94,17 @@ namespace VMOLibrary.Logger
             fileTarget.ArchiveFileName = m_LogDir + @"archives/log.{#}.txt";
 
             // Specifies the clean up policy for archive files.
-            fileTarget.ArchiveEvery = FileTarget.ArchiveEveryMode.Day;
+            fileTarget.ArchiveEvery = FileArchivePeriod.Day;
             // With rolling numbering the {#} in the archive name is 0 for the newest archive and
             // shifts older ones up.
-            fileTarget.ArchiveNumbering = FileTarget.ArchiveNumberingMode.Rolling;
+            fileTarget.ArchiveNumbering = ArchiveNumberingMode.Rolling;
             // With daily archiving, seven files keep about one week of history before the oldest
             // is deleted.
             fileTarget.MaxArchiveFiles = 7;
             // The process keeps log.txt open between writes instead of reopening it for each
             // message.
             fileTarget.KeepFileOpen = true;
-            fileTarget.Encoding = "UTF-8";
+            fileTarget.Encoding = System.Text.Encoding.UTF8;
 
             // Read and initialize the logLevel from the registry.
             GetLogLevelFromRegistry();

@@ -463,7 +463,7 @@ namespace VMOLibrary.MAPIHelper
                         int result = NativeMethods._GetMAPINamedProperty(pIMessage, aPropName, propValueString, 1024, out sizeRequired);
 
                         // MAPI_E_BUFFER_TOO_SMALL if string is larger than 1024 characters
-                        if (result == (int)MAPI.MapiStatusCode.MAPI_E_SUCCESS && sizeRequired > propValueString.Capacity)
+                        if (result == (int)MAPI.MapiStatusCode.MAPI_E_BUFFER_TOO_SMALL && sizeRequired > propValueString.Capacity)
                         {
                             propValueString.EnsureCapacity(sizeRequired + 10); //Add 10 to be sure.
                             result = NativeMethods._GetMAPINamedProperty(pIMessage, aPropName, propValueString, propValueString.Capacity, out sizeRequired);
@@ -524,7 +524,7 @@ namespace VMOLibrary.MAPIHelper
                     // This uses the same grow-and-retry scheme as
                     // GetMAPINamedPropusingExtendedMAPI: 1024 characters first, then sizeRequired
                     // + 10 if that is more.
-                    if (result == (int)MAPI.MapiStatusCode.MAPI_E_SUCCESS && sizeRequired > propValueString.Capacity)
+                    if (result == (int)MAPI.MapiStatusCode.MAPI_E_BUFFER_TOO_SMALL && sizeRequired > propValueString.Capacity)
                     {
                         propValueString.EnsureCapacity(sizeRequired + 10); //Add 10 to be sure.
                         result = NativeMethods._GetUCxNDataNamedPropertyForSSO(profileName, PropName, propValueString, propValueString.Capacity, out sizeRequired);
@@ -700,9 +700,9 @@ namespace VMOLibrary.MAPIHelper
                                     else
                                     {
                                         // Obtain the property value from the ulValue member
-                                        int strptr = Marshal.ReadInt32(new IntPtr(propTag.ToInt32() + 8));
-                                        // Convert the returned hex string to a .NET string.
-                                        propValue = Marshal.PtrToStringAuto(new IntPtr(strptr));
+                                        IntPtr strptr = Marshal.ReadIntPtr(propTag, 8);
+                                        // GetProps was asked for MAPI_UNICODE, so the string is UTF-16.
+                                        propValue = Marshal.PtrToStringUni(strptr);
                                     }
                                 }
                             }
@@ -789,7 +789,7 @@ namespace VMOLibrary.MAPIHelper
                         {
                             // The single tag sits at byte 4 of the SPropTagArray, right after the
                             // 4-byte count.
-                            uint propTag = (uint)Marshal.ReadInt32(new IntPtr(propArray.ToInt32() + 4));
+                            uint propTag = (uint)Marshal.ReadInt32(propArray, 4);
 
                             //The assigning of propType are available in msdn under "About Property Types"
                             //link - http://msdn.microsoft.com/en-us/library/ee694641.aspx
@@ -898,7 +898,7 @@ namespace VMOLibrary.MAPIHelper
                         int cValue = Marshal.ReadInt32(propArray);
                         if (cValue == 1)
                         {
-                            uint propTag = (uint)Marshal.ReadInt32(new IntPtr(propArray.ToInt32() + 4));
+                            uint propTag = (uint)Marshal.ReadInt32(propArray, 4);
 
                             // PT_LONG is a 32-bit type, so MAPI reads only the low 32 bits of the
                             // 64-bit aPropValue.

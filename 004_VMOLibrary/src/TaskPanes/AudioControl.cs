@@ -1165,7 +1165,7 @@ namespace VMOLibrary.TaskPanes
                         TriggerStateHasChanged();
 
                         // if there is an exception, handle the error
-                        if (args.audioError != AudioManager.AudioError.NOERROR)
+                        if (args.audioError != AudioManager.AudioError.S_OK)
                         {
                             HandleAudioError(args.audioError);
                         }
@@ -1315,7 +1315,7 @@ namespace VMOLibrary.TaskPanes
 
                 default:
                     // NOERROR falls through to the default case and shows nothing.
-                    if (audioError != AudioManager.AudioError.NOERROR)
+                    if (audioError != AudioManager.AudioError.S_OK)
                     {
                         LanguageUtils.Show(String.Format(LanguageUtils.GetSafeLocalizedString("RecordingOrPlaybackFailedUnknownErrorOccurred"), audioError));
                     }

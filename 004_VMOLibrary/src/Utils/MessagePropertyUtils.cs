@@ -1,4 +1,5 @@
 using System;
+using Outlook = Microsoft.Office.Interop.Outlook;
 using VMOLibrary.MAPIHelper;
 using VMOLibrary.Logger;
 using VMOLibrary.Constants;

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Ionic.Zip;
+using VMOLibrary.Asynch;
+using VMOLibrary.Logger;
+using Xunit;
+
+namespace VMO.Tests
+{
+    /// <summary>The library's foundation: asynchronous work, logging.</summary>
+    public class FoundationTests
+    {
+        public FoundationTests()
+        {
+            TestEnvironment.Ensure();
+        }
+
+        [Fact]
+        public void AsynchWorkRunsOffTheUIThreadAndReportsOnIt()
+        {
+            int uiThread = 0, workThread = 0, errorThread = 0, doneThread = 0;
+            Exception reported = null;
+            var failure = new InvalidOperationException("work failed");
+            var ui = new Thread(() =>
+            {
+                AsynchBase.Initialize();
+                uiThread = Thread.CurrentThread.ManagedThreadId;
+                AsynchBase.CreateAndStart(
+                    asynch => { workThread = Thread.CurrentThread.ManagedThreadId; throw failure; },
+                    (asynch, e) => { doneThread = Thread.CurrentThread.ManagedThreadId; reported = e; Application.ExitThread(); },
+                    (asynch, e) => { errorThread = Thread.CurrentThread.ManagedThreadId; });
+                Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(20000));
+
+            Assert.NotEqual(uiThread, workThread);
+            Assert.Equal(uiThread, errorThread);
+            Assert.Equal(uiThread, doneThread);
+            Assert.Same(failure, reported);
+        }
+
+        [Fact]
+        public void NLoggerLogsAtTheRegistryLevelAndZipsTheLogs()
+        {
+            NLoggerEndPoint logger = NLogger.GetLoggerModule("FoundationTests");
+            logger.Info("written at info {0}", 42);
+            logger.Debug("not written at debug");
+            NLog.LogManager.Flush();
+
+            string log = File.ReadAllText(Path.Combine(TestEnvironment.LogDirectory, "log.txt"));
+            Assert.Contains("written at info 42", log);
+            Assert.DoesNotContain("not written at debug", log);
+
+            string zipPath = NLogger.archiveLogFiles();
+            using (ZipFile zip = ZipFile.Read(zipPath))
+            {
+                Assert.Contains(zip.Entries, entry => entry.FileName.EndsWith("log.txt"));
+            }
+        }
+    }
+}
