@@ -9,7 +9,7 @@ using Xunit;
 
 namespace VMO.Tests
 {
-    /// <summary>The library's foundation: asynchronous work, logging.</summary>
+    /// <summary>The library's foundation: asynchronous work, localized text, logging.</summary>
     public class FoundationTests
     {
         public FoundationTests()
@@ -41,6 +41,14 @@ namespace VMO.Tests
             Assert.Equal(uiThread, errorThread);
             Assert.Equal(uiThread, doneThread);
             Assert.Same(failure, reported);
+        }
+
+        [Fact]
+        public void LocalizedStringsComeFromTheEnglishResource()
+        {
+            Assert.Equal("The voicemail account settings could not be read from the registry.",
+                VMOLibrary.Utils.LanguageUtils.GetSafeLocalizedString("FailedToReadRegistry"));
+            Assert.Equal("**NoSuchKey**", VMOLibrary.Utils.LanguageUtils.GetSafeLocalizedString("NoSuchKey"));
         }
 
         [Fact]
