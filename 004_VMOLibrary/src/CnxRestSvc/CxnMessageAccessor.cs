@@ -227,7 +227,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // to the original host.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -385,7 +385,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // persist.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -552,7 +552,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // the same folder on the alternate host.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -680,7 +680,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // the same message path.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1029,7 +1029,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1146,7 +1146,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1297,7 +1297,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // re-posting the resync to the alternate host.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1673,7 +1673,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1790,7 +1790,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -1912,7 +1912,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -2007,7 +2007,7 @@ namespace VMOLibrary.CnxRestSvc
                                             // the mailbox on the alternate host.
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -2104,7 +2104,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -2210,7 +2210,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -2319,7 +2319,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
@@ -2472,7 +2472,7 @@ namespace VMOLibrary.CnxRestSvc
                                         {
                                             m_Server.HostName = hostnameNew;
                                             // Update the state of the server to connected if not already.
-                                            if (m_Server.m_State == ServerState.NotLogin)
+                                            if (m_Server.m_State == ServerState.NotConnected)
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.

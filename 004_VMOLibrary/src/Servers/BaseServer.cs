@@ -1104,7 +1104,7 @@ namespace VMOLibrary.Servers
             {
                 string ProfileName = Servers.Instance.ProfileName;
                 string regkey = "SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + ProfileName + "\\" + "Servers" + @"\" + m_AccountName;
-                regKey = Registry.CurrentUser.OpenSubKey(regkey);
+                regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regkey);
 
                 if (regKey != null)
                 {

@@ -17,12 +17,10 @@ using Ionic.Zip;
 using VMOLibrary.Utils;
 using VMOLibrary.Exceptions;
 using VMOLibrary.Audio;
-using VMOLibrary.RecordingController;
 using VMOLibrary.TaskPanes;
 using VMOLibrary.CnxRestSvc;
 using VMOLibrary.TRaP;
 using VMOLibrary.Asynch;
-using VMOLibrary.HelperForms;
 using System.Runtime.InteropServices;
 using VMOLibrary.MAPIHelper;
 using NLog;
@@ -579,7 +577,7 @@ namespace VMOLibrary.Servers
                     {
                         // Index 0 is tried first and it rises by one each pass, so attachments are
                         // visited in order until the native call returns -2.
-                        hrReturn = NativeMethods._ExtractIMessageAttachment(ip, iMsgRecipientIndex, out msgptr, out attptr);
+                        hrReturn = MAPIHelper.NativeMethods._ExtractIMessageAttachment(ip, iMsgRecipientIndex, out msgptr, out attptr);
                     }
                     catch (Exception e)
                     {
@@ -625,7 +623,7 @@ namespace VMOLibrary.Servers
                             {
                                 try
                                 {
-                                    codeResult = NativeMethods._GetAttachmentInformation(attptr, out numBytes, longDesc, longDesc.Capacity - 1, out cbLongDesc, shortDesc, shortDesc.Capacity - 1, out cbShortDesc);
+                                    codeResult = MAPIHelper.NativeMethods._GetAttachmentInformation(attptr, out numBytes, longDesc, longDesc.Capacity - 1, out cbLongDesc, shortDesc, shortDesc.Capacity - 1, out cbShortDesc);
                                 }
                                 catch (Exception e)
                                 {
@@ -689,7 +687,7 @@ namespace VMOLibrary.Servers
                                     int copyResult = 0;
                                     fixed (byte* fp = wavData)
                                     {
-                                        copyResult = NativeMethods._GetAttachmentData(attptr, fp);
+                                        copyResult = MAPIHelper.NativeMethods._GetAttachmentData(attptr, fp);
                                     }
                                     if (copyResult == 0)
                                     {
@@ -755,7 +753,7 @@ namespace VMOLibrary.Servers
         /// <param name="e"></param>
         internal void SecureAudioDownloadEventHandler(object sender, TRaP.AsyncEventArgs e)
         {
-            if (e.Event == TRaP.TrapBase.Event.TRAP_EVENT_SAFE_ERROR)
+            if (e.Event == TRaP.TrapEvent.Error)
             {
                 this.m_SecureAudioDownloadTRAPError = e.ErrorCode;
             }
@@ -1418,7 +1416,7 @@ namespace VMOLibrary.Servers
                     }
 
                     // See if it is forwardable
-                    if (type != MessagePropertyUtils.OriginType.None)
+                    if (type != MessagePropertyUtils.OriginType.Unknown)
                     {
                         forward = Capability.ForceOn;
                     }

@@ -61,7 +61,7 @@ namespace VMOLibrary.Servers
         {
             // The codec is fixed regardless of server or user setting, and it is written to the
             // account's registry key on every call.
-            m_RecordingCodec = AudioCodec.Gsm0610;
+            m_RecordingCodec = (int)Audio.WaveFmt.GSM610;
             m_RegistryKey.SetValue("RecordingCodec", m_RecordingCodec);
         }
 

@@ -3,7 +3,6 @@ using VMOLibrary.TRaP;
 using Microsoft.Office.Interop.Outlook;
 using VMOLibrary.Audio;
 using System.Runtime.InteropServices;
-using OutlookAccount = VMOLibrary.OutlookLayer.OutlookAccount;
 using NLog;
 using VMOLibrary.Logger;
 using OutlookApplication = Microsoft.Office.Interop.Outlook._Application;
@@ -11,7 +10,6 @@ using OutlookItems = Microsoft.Office.Interop.Outlook.Items;
 using OutlookNamespace = Microsoft.Office.Interop.Outlook.NameSpace;
 using OutlookMailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using OutlookApplicationClass = Microsoft.Office.Interop.Outlook.ApplicationClass;
-using customnamespace = VMOLibrary.OutlookLayer;
 namespace VMOLibrary.Servers
 {
     /// <summary>
@@ -26,6 +24,12 @@ namespace VMOLibrary.Servers
         string folderOutboxEntryID;
         bool bSeticon = false;
         private static NLog.Logger logger = NLogger.GetLogger("CxnIntegrated");
+
+        public CxnIntegrated(object accountobj, VMOLibrary.Utils.AccountDataWrapper account, Microsoft.Win32.RegistryKey regkey, bool bTestOnly)
+            : base(accountobj, account, regkey, bTestOnly)
+        {
+        }
+
         public override TrapBase GetTrap()
         {
             return new CxnCUTRAP(this);

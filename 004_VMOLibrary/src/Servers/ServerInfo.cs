@@ -47,7 +47,7 @@ namespace VMOLibrary.Servers
         {
             bool result = false;
 
-            if (this.AudioMode == AudioMode.Normal)
+            if (this.AudioMode == AudioMode.FullMixAndMatch)
             {
                 result = true;
             }

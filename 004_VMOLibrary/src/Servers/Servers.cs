@@ -429,7 +429,7 @@ namespace VMOLibrary.Servers
                         }
                     }
                 }
-                else if (serverinfo.AudioMode == AudioMode.Unrestricted || serverinfo.AudioMode == AudioMode.Restricted)
+                else if (serverinfo.AudioMode == AudioMode.FullMixAndMatch || serverinfo.AudioMode == AudioMode.Restricted)
                 {
                     if (role == AudioDeviceRole.Playback)
                     {

@@ -1,10 +1,8 @@
 using System.Windows.Forms;
 
-using VMOLibrary.Framework.MAPI;
 using VMOLibrary.Utils;
 using AddinExpress.MAPI;
 using VMOLibrary.Constants;
-using VMA.Licensing;
 using VMOLibrary.Logger;
 
 namespace VMOLibrary.Servers

@@ -18,9 +18,6 @@ using VMOLibrary.Audio;
 using System.Collections;
 using System.Reflection;
 using VMOLibrary.Utils;
-using VMOLibrary.Registration;
-
-using Tools;
 using System.Xml.Serialization;
 
 namespace VMOLibrary.Servers
@@ -45,8 +42,8 @@ namespace VMOLibrary.Servers
         private const string VMO_MESSAGE_CLASS = "IPM.Note.Voice.Unity";
 
         protected static int SearchFolderTargetVersion = 1;
-        protected List<string> m_AlternateAudioFileNames;
-        protected List<string> m_AlternateAudioTypeNames;
+        protected List<string> m_AlternateAudioFileNames = new List<string>();
+        protected List<string> m_AlternateAudioTypeNames = new List<string>();
         protected SearchFolder m_SearchFolder;
         protected string m_SearchFolderID;
 
@@ -58,6 +55,16 @@ namespace VMOLibrary.Servers
 
         protected Items item = null;
 
+        /// <summary>
+        /// Reads the account's settings through the base class and registers Unity's voice
+        /// message attachment name, so GetAudio plays it; the kinds set their security flags.
+        /// </summary>
+        protected UnityServers(object accountobj, AccountDataWrapper account, RegistryKey regkey, bool bTestOnly)
+            : base(accountobj, account, regkey, bTestOnly)
+        {
+            m_VoiceMessageFileName = UNITY_VOICE_MESSAGE_ATTACHMENT_NAME;
+            AddAlternateAudioFileName(UNITY_VOICE_MESSAGE_ATTACHMENT_NAME);
+        }
 
         /// <summary>
         /// Clears a non-zero side-effect property on every mail item in the search folder and saves
@@ -618,7 +625,7 @@ namespace VMOLibrary.Servers
             try
             {
                 // create new subkey.  (will wipe out old one if it exists)
-                m_RegistryKey = Registry.CurrentUser.CreateSubKey(profileKeyPath);
+                m_RegistryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(profileKeyPath);
 
                 if (m_RegistryKey != null)
                 {

@@ -2,7 +2,6 @@ using System.Threading;
 using System.IO;
 using System.Web;
 using VMOLibrary.Servers;
-using VMOLibrary.Messages;
 using NLog;
 
 namespace VMOLibrary.TRaP

@@ -450,7 +450,7 @@ namespace VMOLibrary.TRaP
 					else
 					{
 						m_Server.HostName = hostValue;
-						if (m_Server.m_State == ServerState.ConfigTested)
+						if (m_Server.m_State == ServerState.NotConnected)
 						{
 							m_Server.m_State = ServerState.Connected;
 						}

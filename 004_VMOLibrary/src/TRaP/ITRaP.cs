@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.XPath;
-using VMOLibrary.VmoGlobals;
 using VMOLibrary.Servers;
 using NLog;
 

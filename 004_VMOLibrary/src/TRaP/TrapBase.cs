@@ -5,7 +5,6 @@ using System.Timers;
 using System.Collections.Generic;
 using System.Net.Sockets;
 
-using VMOLibrary.Services;
 using VMOLibrary.Servers;
 
 namespace VMOLibrary.TRaP

@@ -11,26 +11,16 @@ using System.IO;
 
 using VMOLibrary;
 using VMOLibrary.Logger;
-using VMOLibrary.Timer;
 using VMOLibrary.Utils;
 using VMOLibrary.Wizard;
-using VMOLibrary.Wizard.AccessChecks;
 using VMOLibrary.MAPIHelper;
-using VMOLibrary.IDSIDAPI;
-using VMOLibrary.Prompts;
-using VMOLibrary.RegistryConfig;
 using VMOLibrary.Servers;
-using VMOLibrary.Servers.Cx;
-using VMOLibrary.Filters;
 using VMOLibrary.TaskPanes;
-using VMOLibrary.Forms;
 using VMOLibrary.Constants;
 using VMOLibrary.Asynch;
 using VMOLibrary.CnxRestSvc;
-using VMOLibrary.PinPrompter;
 using Gui.Wizard;
 using System.Diagnostics;
-using VMOLibrary.Serializable;
 
 namespace VMOLibrary.Wizard
 {
@@ -178,10 +168,12 @@ namespace VMOLibrary.Wizard
             XDocument doc = null;
             bool bFoundProfile = false;
 
-            comboEmailAccount.Items.AddRange(AccountUtil.GetNonVoiceServerAccounts().ToArray());
+            // Only accounts of a type some server type serves (not POP) are offered.
+            comboEmailAccount.Items.AddRange(AccountUtil.GetNonVoiceServerAccounts().Where(
+                a => Servers.Servers.Instance.ServerInfoMap.Any(x => x.OutlookAccountType == a.AccountType)).ToArray());
             // SelectedItem raises comboEmailAccount_SelectedIndexChanged, which fills the server
             // type list and, for an IMAP account, the server name and username. Items[0] requires
-            // at least one non-voice account.
+            // at least one such account.
             comboEmailAccount.SelectedItem = comboEmailAccount.Items[0];
             AccountInfo currentAccount = comboEmailAccount.SelectedItem as AccountInfo;
 
@@ -303,11 +295,11 @@ namespace VMOLibrary.Wizard
                         if (user != null)
                         {
                             // A missing username attribute falls back to the Windows user name. A
-                            // missing phone attribute writes an empty string over any callback
-                            // number taken from the profile.
+                            // missing phone attribute keeps any callback number taken from the
+                            // profile.
                             this.textUserName.Text = SafeAttribute(user, "username", Environment.UserName);
                             this.textUserPassword.Text = SafeAttribute(user, "password", "");
-                            this.textUserPhone.Text = SafeAttribute(user, "phone", "");
+                            this.textUserPhone.Text = SafeAttribute(user, "phone", this.textUserPhone.Text);
                         }
                     }
                 }
@@ -438,7 +430,12 @@ namespace VMOLibrary.Wizard
                  textUserName, textUserPassword, textUserPhone
             }))
             {
-                TestAndSave(false);
+                if (!TestAndSave(false))
+                {
+                    // The page stays for the user to mend the settings; auto config ends here.
+                    DoingAutoConfig = false;
+                    e.Page = this.pageUser;
+                }
             }
         }
 
@@ -448,33 +445,39 @@ namespace VMOLibrary.Wizard
         }
 
         /// <summary>
-        /// The phone number must pass the pattern check before any field is copied or the test
-        /// started. Otherwise only a message is shown. The test runs in the background. With
-        /// bTestOnly a modal wait window blocks until the user closes it.
+        /// The phone number must pass the pattern check before the server is made, any field is
+        /// copied or the test started. Otherwise only a message is shown and m_server stays null.
+        /// With bTestOnly the test runs in the background and a modal wait window blocks until the
+        /// user closes it; otherwise it runs on this thread and serverError holds its result.
         /// </summary>
         void TestSettings(bool bTestOnly)
         {
-            m_server = Servers.Servers.Instance.CreateServer(
-                targetAccount.AccountObject, targetAccount.AccountData, targetServerType.Type, bTestOnly);
+            m_server = null;
+            serverError = VMOLibrary.Servers.ServerError.Other;
 
             // validate extension
             if (MAPIHelper.MAPIHelper.PhoneNumberPatternMatching(textUserPhone.Text))
             {
+                m_server = Servers.Servers.Instance.CreateServer(
+                    targetAccount.AccountObject, targetAccount.AccountData, targetServerType.Type, bTestOnly);
                 m_server.HostName = textServerName.Text;
                 m_server.UserName = textUserName.Text;
                 m_server.Password = textUserPassword.Text;
                 m_server.PhoneNumber = textUserPhone.Text;
 
+                if (!bTestOnly)
+                {
+                    ValidateExecute(null);
+                    return;
+                }
+
                 AsynchBase.CreateAndStart(new AsynchOnWork(ValidateExecute),
                              new AsynchOnDone(ValidateDone), null);
 
-                if (bTestOnly)
-                {
-                    pleaseWait = new VMOLibrary.TaskPanes.ProcessingWindow();
-                    pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
-                    pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
-                    pleaseWait.ShowDialog(this);
-                }
+                pleaseWait = new VMOLibrary.TaskPanes.ProcessingWindow();
+                pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
+                pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
+                pleaseWait.ShowDialog(this);
             }
             else
             {
@@ -485,30 +488,44 @@ namespace VMOLibrary.Wizard
         }
 
         /// <summary>
-        /// The save and the default-server change follow the call directly. They do not wait for
-        /// the background test.
+        /// The save and the default-server change happen only once the test has passed. A failed
+        /// test shows its error and removes the server made for it. Returns false if nothing was
+        /// saved.
         /// </summary>
-        void TestAndSave(bool bTestOnly)
+        bool TestAndSave(bool bTestOnly)
         {
             TestSettings(bTestOnly);
-            if (!bTestOnly)
+            if (bTestOnly || m_server == null)
             {
-                m_server.Save();
-
-                Servers.Servers.Instance.SetDefaultServer(m_server, Servers.Servers.SetDefaultServerType.InitializationWizard);
-                Servers.Servers.Instance.TriggerServersHaveChanged();
+                return false;
             }
+            if (serverError != VMOLibrary.Servers.ServerError.None)
+            {
+                LanguageUtils.Show(ServerErrorUtils.GetLocalizedServerErrorString(serverError));
+                Servers.Servers.Instance.RemoveServer(m_server);
+                return false;
+            }
+
+            m_server.Save();
+
+            Servers.Servers.Instance.SetDefaultServer(m_server, Servers.Servers.SetDefaultServerType.InitializationWizard);
+            Servers.Servers.Instance.TriggerServersHaveChanged();
+            return true;
         }
 
         /// <summary>
-        /// Runs on the background worker. serverError is read by ValidateDone after this returns.
+        /// Runs on the background worker for a test only, then ValidateDone reads serverError;
+        /// before a save it runs on the calling thread.
         /// </summary>
         void ValidateExecute(AsynchBase asynch)
         {
             serverError = m_server.TestAccountSettings();
 
-            // To retrive all the account information on the Exchange server
-            m_server.GetSettingsFromMailServer();
+            // To retrive all the account information on the Exchange server, once it answers
+            if (serverError == VMOLibrary.Servers.ServerError.None)
+            {
+                m_server.GetSettingsFromMailServer();
+            }
         }
 
         /// <summary>
