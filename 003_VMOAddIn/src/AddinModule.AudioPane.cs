@@ -187,7 +187,7 @@ namespace VMOAddIn
                             // On Outlook 2003 or older with Word as the editor, the Inspectors
                             // cannot be compared and are treated as identical, so the pane still
                             // shows.
-                            if (OutlookInfo.LessThanOrEqual(OutlookVersion.Outlook2003) && existingInspector.IsWordMail() == true)
+                            if (OutlookInfo.LessThanOrEqual(OutlookVersion.OK2003) && existingInspector.IsWordMail() == true)
                             {
                                 logger.Info("Using Outlook 2003 with MS Word as the editor. Can not compare Inspector objects.");
                                 retVal = true;
@@ -231,13 +231,13 @@ namespace VMOAddIn
                     // objects are left held after the comparison.
                     if (mailItem != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
+                        ComUtil.ReleaseComObject(mailItem);
                         mailItem = null;
                     }
 
                     if (existingInspector != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(existingInspector);
+                        ComUtil.ReleaseComObject(existingInspector);
                         existingInspector = null;
                     }
                 }
@@ -278,7 +278,7 @@ namespace VMOAddIn
                         Hide();
                         
                         // The compose ribbon groups are only touched on Outlook 2007 or later.
-                        if ((main != null) && OutlookInfo.GreaterThanOrEqual(OutlookVersion.Outlook2007))
+                        if ((main != null) && OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
                         {
                             main.adxRibbonComposeVoiceMessageGroup.Visible = false;
                             main.adxRibbonComposeDevices.Visible = false;
@@ -298,7 +298,7 @@ namespace VMOAddIn
                             activeInspectorWrapper = null;
                             Hide();
 
-                            if ((main != null) && OutlookInfo.GreaterThanOrEqual(OutlookVersion.Outlook2007))
+                            if ((main != null) && OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
                             {
                                 main.adxRibbonComposeVoiceMessageGroup.Visible = false;
                                 main.adxRibbonComposeDevices.Visible = false;
@@ -337,7 +337,7 @@ namespace VMOAddIn
                     // InitializeAudioPane must not keep it past this call.
                     if (msg != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
             }
@@ -365,7 +365,7 @@ namespace VMOAddIn
                     if (visualLogic.Visible(server, msg))
                     {
                         showAudioControl = true;
-                        server.m_voicemsgsourcetype = VoiceMsgSourceType.VoiceMessage;
+                        server.m_voicemsgsourcetype = VoiceMsgSourceType.UCXn;
                     }
                     else
                     {
@@ -378,23 +378,23 @@ namespace VMOAddIn
                             if (visualLogic.IsUnityMsg(msg))
                             {
                                 showAudioControl = true;
-                                server.m_voicemsgsourcetype = VoiceMsgSourceType.ArbitraryUnityMessage;
+                                server.m_voicemsgsourcetype = VoiceMsgSourceType.Unity;
                             }
                             else if (visualLogic.IsArbitraryFile(msg))
                             {
                                 showAudioControl = true;
-                                server.m_voicemsgsourcetype = VoiceMsgSourceType.ArbitraryWavFile;
+                                server.m_voicemsgsourcetype = VoiceMsgSourceType.Arbitrary;
                             }
                             else
                             {
                                 showAudioControl = false;
-                                server.m_voicemsgsourcetype = VoiceMsgSourceType.MessageNotChosen;
+                                server.m_voicemsgsourcetype = VoiceMsgSourceType.Default;
                             }
                         }
                         else
                         {
                             showAudioControl = false;
-                            server.m_voicemsgsourcetype = VoiceMsgSourceType.MessageNotChosen;
+                            server.m_voicemsgsourcetype = VoiceMsgSourceType.Default;
                         }
                     }
                 }
@@ -432,17 +432,17 @@ namespace VMOAddIn
 
                 switch (msgsourcetype)
                 {
-                    case VoiceMsgSourceType.VoiceMessage:
+                    case VoiceMsgSourceType.UCXn:
                         {
                             mtype = string.Empty;
                             break;
                         }
-                    case VoiceMsgSourceType.ArbitraryUnityMessage:
+                    case VoiceMsgSourceType.Unity:
                         {
                             mtype = "Unity : ";
                             break;
                         }
-                    case VoiceMsgSourceType.ArbitraryWavFile:
+                    case VoiceMsgSourceType.Arbitrary:
                         {
                             mtype = "Wav File ";
                             break;
@@ -456,7 +456,7 @@ namespace VMOAddIn
 
                 // Wav file titles are the bare prefix; secure and private labels are never applied
                 // to them.
-                if (msgsourcetype == VoiceMsgSourceType.ArbitraryWavFile)
+                if (msgsourcetype == VoiceMsgSourceType.Arbitrary)
                 {
                     this.Text = mtype;
                     return;

@@ -189,7 +189,7 @@ namespace VMOAddIn
 
                             // On Outlook 2003 or older with Word as the editor, the Inspectors are
                             // treated as identical because they cannot be compared.
-                            if (OutlookInfo.LessThanOrEqual(OutlookVersion.Outlook2003) && existingInspector.IsWordMail() == true)
+                            if (OutlookInfo.LessThanOrEqual(OutlookVersion.OK2003) && existingInspector.IsWordMail() == true)
                             {
                                 logger.Info("Using Outlook 2003 with MS Word as the editor. Can not compare Inspector objects.");
                                 retVal = true;
@@ -229,13 +229,13 @@ namespace VMOAddIn
                     // threw.
                     if (mailItem != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
+                        ComUtil.ReleaseComObject(mailItem);
                         mailItem = null;
                     }
 
                     if (existingInspector != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(existingInspector);
+                        ComUtil.ReleaseComObject(existingInspector);
                         existingInspector = null;
                     }
                 }
@@ -315,7 +315,7 @@ namespace VMOAddIn
                     // InitializeTranscriptionPane has used it synchronously.
                     if (msg != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
             }
@@ -334,7 +334,7 @@ namespace VMOAddIn
             {
                 using (CxnMessageAccessor cMessageAccessor = new CxnMessageAccessor(actual_asynch.Server))
                 {
-                    ServerError error = ServerError.ServerError_failure;
+                    ServerError error = ServerError.None;
                     // The list is copied from the accessor result before the accessor is disposed;
                     // the error code is not checked.
                     transcriptions = new List<string>(cMessageAccessor.GetTextAttachmentList(messageID, ref error));

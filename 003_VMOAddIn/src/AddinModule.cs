@@ -863,7 +863,7 @@ namespace VMOAddIn
 
                 // From Outlook 2007 onward the classic explorer menu bar is hidden and not used
                 // for the ribbon, because the ribbon tabs take its place.
-                if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.Office2007))
+                if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
                 {
                     adxOlExplorerVMOMainMenu.Visible = false;
                     adxOlExplorerVMOMainMenu.UseForRibbon = false;
@@ -892,7 +892,7 @@ namespace VMOAddIn
                         // are we here because the user wanted to create a new voice message?
                         if (m_NextMessageIsANewVoiceMessage)
                         {
-                            if (OutlookInfo.Version == OutlookVersion.Office2003)
+                            if (OutlookInfo.Version == OutlookVersion.OK2003)
                                 wrapper.SetSendingAccountForOutlook2003 = true;
 
                             wrapper.Enable_VoiceMessage(true);
@@ -908,7 +908,7 @@ namespace VMOAddIn
                     // CurrentItem is a COM reference owned here. It is released even when wrapping
                     // throws, so the item is not left pinned by the add-in.
                     if (curItem != null)
-                        Marshal.ReleaseComObject(curItem);
+                        ComUtil.ReleaseComObject(curItem);
                 }
             }
         }
@@ -1063,7 +1063,7 @@ namespace VMOAddIn
 
             // CreateSubKey opens the key if it exists and creates it otherwise, so callers always
             // get a writable key and never null on a first run.
-            return Registry.CurrentUser.CreateSubKey(regWizard, RegistryKeyPermissionCheck.ReadWriteSubTree);
+            return Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regWizard, RegistryKeyPermissionCheck.ReadWriteSubTree);
         }
 
         private static void WizardRun()
@@ -1160,7 +1160,7 @@ namespace VMOAddIn
             for (int i = 0; i < adxComposeRecordDevices.Items.Count; i++)
             {
                 ADXRibbonItem item = adxComposeRecordDevices.Items[i] as ADXRibbonItem;
-                VMOAudioDevice device = AudioDeviceManager.DeviceByDisplayName(item.Caption, AudioDeviceRole.Record);
+                VMOAudioDevice device = AudioDeviceManager.DeviceByDisplayName(item.Caption, AudioDeviceRole.Compose);
                 if (server.AudioDeviceRecord == device.Name)
                 {
                     adxComposeRecordDevices.SelectedItemIndex = i;
@@ -1194,7 +1194,7 @@ namespace VMOAddIn
                 if ((pane.InspectorObj == null) && (pane.ExplorerObj != null))
                 {
                     VMOAudioDevice playDevice = AudioDeviceManager.CurrentlyValidDeviceByName(server.AudioDevicePlayback, AudioDeviceRole.Playback);
-                    VMOAudioDevice recordDevice = AudioDeviceManager.CurrentlyValidDeviceByName(server.AudioDeviceRecord, AudioDeviceRole.Record);
+                    VMOAudioDevice recordDevice = AudioDeviceManager.CurrentlyValidDeviceByName(server.AudioDeviceRecord, AudioDeviceRole.Compose);
                     ac.PlaybackDevice = playDevice;
                     ac.RecordDevice = recordDevice;
                 }
@@ -1231,6 +1231,43 @@ namespace VMOAddIn
         #endregion
 
         #region Event handlers
+        /// <summary>
+        /// Outlook has loaded the add-in: read the settings, build and connect the profile's voice
+        /// servers, wrap the first window, and offer the wizard when nothing is set up yet.
+        /// </summary>
+        private void AddinModule_AddinInitialize(object sender, EventArgs e)
+        {
+            using (logger.LogMethod())
+            {
+                logger.Info("VMO is Starting");
+                Outlook.Application app = (Outlook.Application)OutlookApp;
+                OutlookInfo.Initialize(app);
+                AccountUtil.Initialize(app);
+                // Outlook raises this on its UI thread, where the asynchronous reports must arrive.
+                VMOLibrary.Asynch.AsynchBase.Initialize();
+                WebAPIHelper.Initialize();
+                Servers.CreateInstance(app, AccountUtil.ProfileName);
+                LocalizeUIComponents();
+
+                // Unsent secure messages that the server sent through its API land here when
+                // their window deletes them.
+                Outlook.Items deletedItems = app.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderDeletedItems).Items;
+                deletedItems.ItemAdd += items_ItemAdd;
+                m_DeletedItems.Add(deletedItems);
+
+                Outlook.Explorer explorer = app.ActiveExplorer();
+                if (explorer != null)
+                {
+                    AddExplorer(explorer);
+                }
+
+                if (WizardShouldRun())
+                {
+                    WizardRun();
+                }
+            }
+        }
+
         private void AddinModule_AddinFinalize(object sender, EventArgs e)
         {
             using (logger.LogMethod())
@@ -1284,7 +1321,7 @@ namespace VMOAddIn
             string recordDeviceDesc = ((ADXRibbonItem)adxComposeRecordDevices.Items
                 [adxComposeRecordDevices.SelectedItemIndex]).Caption;
 
-            string recordDevice = AudioDeviceManager.DeviceByDisplayName(recordDeviceDesc, AudioDeviceRole.Record).Name;
+            string recordDevice = AudioDeviceManager.DeviceByDisplayName(recordDeviceDesc, AudioDeviceRole.Compose).Name;
 
             string playbackDeviceDesc = ((ADXRibbonItem)adxComposePlaybackDevices.Items
                 [selectedIndex]).Caption;
@@ -1301,7 +1338,7 @@ namespace VMOAddIn
                 // Even when the pair is allowed, audio recorded locally in upload mode cannot be
                 // played back through the phone. The ribbon is reverted to the last accepted
                 // index.
-                if (locallyRecorded && mode == AudioMode.UploadRecordings && playbackDevice == "Telephone")
+                if (locallyRecorded && mode == AudioMode.FullMixAndMatch && playbackDevice == "Telephone")
                 {
                     // If they've recorded with local audio and are trying to upload it, they can't go to Phone for playback
                     LanguageUtils.ShowLocalized("PlaybackDeviceCannotBeSetToPhoneToPlaybackLocalAudio");
@@ -1335,7 +1372,7 @@ namespace VMOAddIn
             string recordDeviceDesc = ((ADXRibbonItem)adxComposeRecordDevices.Items
                 [selectedIndex]).Caption;
 
-            string recordDevice = AudioDeviceManager.DeviceByDisplayName(recordDeviceDesc, AudioDeviceRole.Record).Name;
+            string recordDevice = AudioDeviceManager.DeviceByDisplayName(recordDeviceDesc, AudioDeviceRole.Compose).Name;
 
             string playbackDevice = ((ADXRibbonItem)adxComposePlaybackDevices.Items
                 [adxComposePlaybackDevices.SelectedItemIndex]).Caption;
@@ -1346,7 +1383,7 @@ namespace VMOAddIn
 
             if (server.CheckRecordPlaybackCombination(recordDevice == "Telephone", playbackDeviceDesc == "Telephone"))
             {
-                SetAudioDeviceFromRibbonSelection(adxComposeRecordDevices, selectedIndex, AudioDeviceRole.Record);
+                SetAudioDeviceFromRibbonSelection(adxComposeRecordDevices, selectedIndex, AudioDeviceRole.Compose);
                 m_selectedComposeRecordDeviceIndex = selectedIndex;
             }
             else
@@ -1406,7 +1443,7 @@ namespace VMOAddIn
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(mailItem);
+                            ComUtil.ReleaseComObject(mailItem);
                         }
                     }
                     wrapper.Enable_VoiceMessage(adxButtonVoiceMail.Pressed);
@@ -1501,7 +1538,7 @@ namespace VMOAddIn
             Outlook.Application Application = OutlookApp.Application;
             BaseServer server = null;
 
-            if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.Office2007))
+            if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
             {
                 Outlook.Explorer explorer = Application.ActiveExplorer();
                 Outlook.MAPIFolder f = explorer.CurrentFolder;
@@ -1532,7 +1569,7 @@ namespace VMOAddIn
                             }
                             finally
                             {
-                                Marshal.ReleaseComObject(deliveryStore);
+                                ComUtil.ReleaseComObject(deliveryStore);
                             }
                         }
 
@@ -1562,7 +1599,7 @@ namespace VMOAddIn
                     this.m_NextMessageIsANewVoiceMessage = true;
 
                     item.Display(false);
-                    Marshal.ReleaseComObject(item);
+                    ComUtil.ReleaseComObject(item);
                 }
           }
         }
@@ -1748,7 +1785,7 @@ namespace VMOAddIn
                         finally
                         {
                             if (mail != null)
-                                Marshal.ReleaseComObject(mail);
+                                ComUtil.ReleaseComObject(mail);
                         }
                     }
                 }
@@ -1783,7 +1820,7 @@ namespace VMOAddIn
         }
         public static string GetVoiceMailHotKey()
         {
-            RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
+            RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             // Returns a trimmed hot-key string. It is empty when nothing is configured, and that
             // empty value is then applied as the shortcut text.
             String value = (String)key.GetValue("VoiceMailHotKey", "");
@@ -1823,7 +1860,7 @@ namespace VMOAddIn
         {
             String output = String.Empty;
                 int outlookversion = 0;
-            RegistryKey key = Registry.CurrentUser;
+            RegistryKey key = Microsoft.Win32.Registry.CurrentUser;
             try
             {
                 //Open the user key folder path in Microsoft class folder under root and check for the version information
@@ -1835,7 +1872,7 @@ namespace VMOAddIn
             {
             }
 
-            key = Registry.LocalMachine;
+            key = Microsoft.Win32.Registry.LocalMachine;
             if (String.IsNullOrEmpty(output))
             {
                 try

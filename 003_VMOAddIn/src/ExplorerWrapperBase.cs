@@ -2,7 +2,6 @@ using System;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using VMOLibrary.Logger;
 using VMOLibrary.Asynch;
-using VMOLibrary.Builder;
 using VMOLibrary.Exceptions;
 using VMOLibrary.ItemTracker;
 using VMOLibrary.Servers;
@@ -90,7 +89,7 @@ namespace VMOAddIn
                             {
                                 if (tmpExplorer != null)
                                 {
-                                    Marshal.ReleaseComObject(tmpExplorer);
+                                    ComUtil.ReleaseComObject(tmpExplorer);
                                 }
                             }
                         }
@@ -98,7 +97,7 @@ namespace VMOAddIn
                     finally
                     {
                         // The collection is released even if a handle lookup throws.
-                        Marshal.ReleaseComObject(explorers);
+                        ComUtil.ReleaseComObject(explorers);
                     }
 
                     if (null == m_Explorer)
@@ -111,6 +110,7 @@ namespace VMOAddIn
 					// Regardless of whether this explorer is currently holding a voicemail message, register these
 					// event handlers to cover the case that this explorer eventually is displaying a VM message.
 					Servers.Instance.ServerHasChanged += new EventHandler<System.EventArgs>(HandleServerHasChanged);
+					((Outlook.ExplorerEvents_10_Event)m_Explorer).Activate += ExplorerWrapperBase_Activate;
 
 					// Compose controls are set up once at creation and again on every server
 					// change.
@@ -234,7 +234,7 @@ namespace VMOAddIn
                     {
                         // Only the Selection is released here. The returned MailItem belongs to
                         // the caller, who must release it.
-                        Marshal.ReleaseComObject(selection);
+                        ComUtil.ReleaseComObject(selection);
                     }
                 }
             }
@@ -286,7 +286,7 @@ namespace VMOAddIn
                         if (currentFolder.Name.Equals("Outbox") ||
                             currentFolder.Name.Equals("VoiceOutbox"))
                         {
-                            Marshal.ReleaseComObject(currentFolder);
+                            ComUtil.ReleaseComObject(currentFolder);
                             return;
                         }
                     }
@@ -396,7 +396,7 @@ namespace VMOAddIn
                 {
                     if (null != SelectedMsg)
                     {
-                        Marshal.ReleaseComObject(SelectedMsg);
+                        ComUtil.ReleaseComObject(SelectedMsg);
                     }
                 }
             }

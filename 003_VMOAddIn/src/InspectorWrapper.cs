@@ -98,7 +98,7 @@ namespace VMOAddIn
         TranscriptionPane m_TranscritptionPane = null;
         AudioControl m_AudioControl = null;
         private ProcessingWindow pleaseWait;
-        private MessageAction m_MsgAction;
+        private MessageAction m_MsgAction = MessageAction.DoNothing;
         private ServerError m_ServerError;
         /// <summary>
         /// Built by PrepareSecureMessageSend and used by the worker thread.
@@ -109,7 +109,53 @@ namespace VMOAddIn
              
 
         private VisualLogic visualLogic;
-              
+
+        /// <summary>
+        /// Wraps the window of a mail item: follows the window's activation and the item's events,
+        /// and shows the voice message UI once the window's panes exist.
+        /// </summary>
+        public InspectorWrapper(AddinModule module, Outlook.Inspector inspector, ADXOlFormsCollectionItem formsItem)
+        {
+            using (logger.LogMethod())
+            {
+                m_Module = module;
+                m_Window = inspector;
+                formsCollectionItem = formsItem;
+
+                Outlook.MailItem msg = this.Message;
+                try
+                {
+                    // A received or saved voice message opens as one; the display timer then sets
+                    // its server and UI.
+                    m_IsVoiceMessage = (msg != null) && Servers.Instance.IsAVoiceMail(msg);
+
+                    m_ItemEventWrapper = new ItemEventWrapper(this, module);
+                    m_ItemEventWrapper.ConnectTo(msg, true);
+                }
+                finally
+                {
+                    if (msg != null)
+                    {
+                        ComUtil.ReleaseComObject(msg);
+                    }
+                }
+
+                // Polls every 250 ms, for at most 10 s, until the panes of this window exist.
+                m_TimerTicksLeft = 40;
+                m_StartDisplayTimer = new Timer(250);
+                m_StartDisplayTimer.AutoReset = false;
+                m_StartDisplayTimer.Elapsed += DisplayTimerElapsed;
+
+                m_OL2003withWordInspectorClose = new Timer(100);
+                m_OL2003withWordInspectorClose.AutoReset = false;
+                m_OL2003withWordInspectorClose.Elapsed += OL2003withWordInspectorClose_Elapsed;
+
+                ((Outlook.InspectorEvents_10_Event)inspector).Activate += InspectorWrapper_Activate;
+                ((Outlook.InspectorEvents_10_Event)inspector).Deactivate += InspectorWrapper_Deactivate;
+                Servers.Instance.ServerHasChanged += HandleServerHasChanged;
+            }
+        }
+
         void InspectorWrapper_Deactivate()
         {
             logger.Info("The currently active inspector is changing.");
@@ -221,7 +267,7 @@ namespace VMOAddIn
                     m_Module.InitializeAudioRibbonFromAudioManager(this, m_Module.adxComposeRecordDevices, m_AudioControl.RecordDevice);
 
                     //For Outlook 2003 : choose the server as the sending email account
-                    if (m_SetSendingAccountForOutlook2003 && (Constants.OutlookInfo.Version == Constants.OutlookVersion.OL2003))
+                    if (m_SetSendingAccountForOutlook2003 && (VMOLibrary.Constants.OutlookInfo.Version == VMOLibrary.Constants.OutlookVersion.OK2003))
                     {
                         SetOutlook2003SendingAccount(this.m_Server);
                         m_SetSendingAccountForOutlook2003 = true;
@@ -262,7 +308,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
 
@@ -364,14 +410,14 @@ namespace VMOAddIn
                                         // Forced secure is stored on the message and also
                                         // pre-selected in the UI. Unsupported clears it. Allowed
                                         // leaves the user's current choice.
-                                        if (m_Capabilities.Secure == Capability.Forced)
+                                        if (m_Capabilities.Secure == Capability.ForceOn)
                                         {
                                             MessagePropertyUtils.SetForceSecure(msg, true);
                                             //pre-check the message as a secure message
                                             this.MarkSecure_VoiceMessage(true);
 
                                         }
-                                        else if (m_Capabilities.Secure == Capability.Unsupported)
+                                        else if (m_Capabilities.Secure == Capability.ForceOff)
                                         {
                                             //pre-uncheck the message as a secure message
                                             this.MarkSecure_VoiceMessage(false);
@@ -506,7 +552,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
 
@@ -564,7 +610,7 @@ namespace VMOAddIn
                                     {
                                         if (innerControl != null)
                                         {
-                                            Marshal.ReleaseComObject(innerControl);
+                                            ComUtil.ReleaseComObject(innerControl);
                                         }
 
                                     }
@@ -577,7 +623,7 @@ namespace VMOAddIn
                             {
                                 if (subControls != null)
                                 {
-                                    Marshal.ReleaseComObject(subControls);
+                                    ComUtil.ReleaseComObject(subControls);
                                 }
                             }
 
@@ -590,14 +636,14 @@ namespace VMOAddIn
                     {
                         if (findControl != null)
                         {
-                            Marshal.ReleaseComObject(findControl);
+                            ComUtil.ReleaseComObject(findControl);
                         }
                     }
 
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(cmdbars);
+                    ComUtil.ReleaseComObject(cmdbars);
                 }
 
 
@@ -659,7 +705,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
 
@@ -698,7 +744,7 @@ namespace VMOAddIn
                                 // When the server requires every message to be secure and secure
                                 // is optional, the secure flag follows the private flag. A change
                                 // to private therefore updates secure as well.
-                                if ((this.m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.All ) && 
+                                if ((this.m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.ALWAYS ) && 
                                     (m_IsVoiceMessageSecure != (msg.Sensitivity == Outlook.OlSensitivity.olPrivate)) && 
                                     (m_Capabilities.Secure == Capability.Allowed ))
                                 {
@@ -719,7 +765,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
 
@@ -758,7 +804,7 @@ namespace VMOAddIn
             {
                 // Ribbon versions use ribbons. Older Outlook versions use the command-bar branch
                 // below.
-                if (Constants.OutlookInfo.GreaterThanOrEqual(Constants.OutlookVersion.OL2007))
+                if (VMOLibrary.Constants.OutlookInfo.GreaterThanOrEqual(VMOLibrary.Constants.OutlookVersion.OK2007))
                 {
                     if (this.m_Server != null)
                     {
@@ -806,7 +852,7 @@ namespace VMOAddIn
 
                         //Always override the Mark secure button visibility with server RequireSecureMessage property
                         // Voice messages sent to a secure-only server must always be secure. 
-                        if ((m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.All) &&
+                        if ((m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.ALWAYS) &&
                             (m_Capabilities.Secure == Capability.Allowed) &&
                             (m_Capabilities.Private==Capability.Allowed))
                         {
@@ -866,7 +912,7 @@ namespace VMOAddIn
 
                         //Always override the Mark secure button visibility with server RequireSecureMessage property
                         // Voice messages sent to a secure-only server must always be secure. 
-                        if ((m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.All) &&
+                        if ((m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.ALWAYS) &&
                             (m_Capabilities.Secure == Capability.Allowed) &&
                             (m_Capabilities.Private == Capability.Allowed))
                         {
@@ -893,7 +939,7 @@ namespace VMOAddIn
             {
                 if (msg != null)
                 {
-                    Marshal.ReleaseComObject(msg);
+                    ComUtil.ReleaseComObject(msg);
                 }
             }
 
@@ -923,7 +969,7 @@ namespace VMOAddIn
                     Outlook.MailItem email = currentItem as Outlook.MailItem;
                     if (email != null) return email;
 
-                    Marshal.ReleaseComObject(currentItem);
+                    ComUtil.ReleaseComObject(currentItem);
                     return null;
                 }
                 else
@@ -1024,7 +1070,7 @@ namespace VMOAddIn
                         this.m_AudioPane.InitializeAudioPane(this, m_Server, msg, false);
                         if (msg != null)
                         {
-                            Marshal.ReleaseComObject(msg);
+                            ComUtil.ReleaseComObject(msg);
                         }
                     }
                 }
@@ -1137,7 +1183,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
 
@@ -1217,22 +1263,22 @@ namespace VMOAddIn
                         
                         //check/uncheck secure button per server voice message secure capabilities
                         MessageCapability capabilities = m_Server.GetMessageCapabilities(msg);
-                        if (capabilities.Private == Capability.Forced)
+                        if (capabilities.Private == Capability.ForceOn)
                         {
                             msg.Sensitivity = Outlook.OlSensitivity.olPrivate;
                         }
-                        else if (capabilities.Private == Capability.Unsupported)
+                        else if (capabilities.Private == Capability.ForceOff)
                         {
                             msg.Sensitivity = Outlook.OlSensitivity.olNormal;
                         }
                         
 
-                        if ((capabilities.Secure == Capability.Forced) && (m_IsVoiceMessageSecure == false ))
+                        if ((capabilities.Secure == Capability.ForceOn) && (m_IsVoiceMessageSecure == false ))
                         {
                             //Silently force the secure property
                              this.MarkSecure_VoiceMessage(true);
                         }
-                        else if ((capabilities.Secure == Capability.Unsupported) && (m_IsVoiceMessageSecure == true))
+                        else if ((capabilities.Secure == Capability.ForceOff) && (m_IsVoiceMessageSecure == true))
                         {
                             //Silently force the non-secure property
                              this.MarkSecure_VoiceMessage(false);
@@ -1256,7 +1302,7 @@ namespace VMOAddIn
                         // - always mark both voice message and e-mail body text as private message
                         //Claim : Voice messages sent to a secure-only server must always be secure. 
 
-                        if (m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.All)
+                        if (m_Server.RequireSecureMessage == CxnRestSvcConstants.RequireSecureMessage.ALWAYS)
                         {
 
                             // When the server requires all messages to be secure, a message that
@@ -1291,7 +1337,7 @@ namespace VMOAddIn
                         // A reply to a private message may go only to the original sender. That
                         // means exactly one recipient whose address equals the sender's, compared
                         // case-sensitively.
-                        if (m_Server.isReplyPrivateMsg(msg, out originalSenderAddress))
+                        if (m_Server.isReplyPrivateMsg(msg, ref originalSenderAddress))
                         {
                             if (msg.Recipients.Count != 1)
                             {
@@ -1323,18 +1369,18 @@ namespace VMOAddIn
                                         }
                                         finally
                                         {
-                                            Marshal.ReleaseComObject(aeRecipient);
+                                            ComUtil.ReleaseComObject(aeRecipient);
                                         }
                                     }
                                 }
                                 finally
                                 {
-                                    Marshal.ReleaseComObject(recipient);
+                                    ComUtil.ReleaseComObject(recipient);
                                 }
                             }
 
                         }
-                        else if (m_Server.isReplyAllPrivateMsg(msg, out allowedRecipients))
+                        else if (m_Server.isReplyAllPrivateMsg(msg, ref allowedRecipients))
                         {
                             Outlook.Recipients recipients = msg.Recipients;
                             try
@@ -1359,13 +1405,13 @@ namespace VMOAddIn
                                     }
                                     finally
                                     {
-                                        Marshal.ReleaseComObject(recipient);
+                                        ComUtil.ReleaseComObject(recipient);
                                     }
                                 }
                             }
                             finally
                             {
-                                Marshal.ReleaseComObject(recipients);
+                                ComUtil.ReleaseComObject(recipients);
                             }
 
                         }
@@ -1388,7 +1434,7 @@ namespace VMOAddIn
 
                             if (!m_Server.isSecureMessage(msg))
                             {
-                                m_Server.MessageSend(msg, m_AudioControl.AudioManager, out serverError, out whatToDo);
+                                m_Server.MessageSend(msg, m_AudioControl.AudioManager, ref serverError, ref whatToDo);
                             }
                             else //Send Secure Message
                             {
@@ -1428,7 +1474,7 @@ namespace VMOAddIn
                                             // the server. It is volatile so the worker sees the
                                             // change.
                                             b_CancelRequested = true;
-                                            m_MsgAction = MessageAction.CancelMessage;
+                                            m_MsgAction = MessageAction.DontSend;
                                         }
                                     }
                                 }
@@ -1439,12 +1485,12 @@ namespace VMOAddIn
                             // result of the secure send from the worker or from
                             // PrepareSecureMessageSend. Both are checked, and the first matching
                             // branch wins.
-                            if (MessageAction.EditMailInOutlook2003withWord == whatToDo)
+                            if (MessageAction.OL2003withWord == whatToDo)
                             {
                                 m_UsingOL2003withWordAsEditor = true;
                                 cancel = true;
                             }
-                            else if ((whatToDo == MessageAction.DeleteMessage) || (m_MsgAction == MessageAction.DeleteMessage))
+                            else if ((whatToDo == MessageAction.CancelSend) || (m_MsgAction == MessageAction.CancelSend))
                             {
                                 // Thirdly where the message has already been sent ensure that the sent copy that was
                                 // kept in the sent items folder is removed.
@@ -1463,10 +1509,10 @@ namespace VMOAddIn
                                 // Set to null so the finally block skips the release.
                                 msg = null; // make sure we don't use it again as it is being released with the closed window.
                             }
-                            else if ((MessageAction.CancelMessage == whatToDo) || (MessageAction.CancelMessage == m_MsgAction))
+                            else if ((MessageAction.DontSend == whatToDo) || (MessageAction.DontSend == m_MsgAction))
                             {
                                 // Senarios
-                                // 1. When server answers a send failure message (WSMessageStatus == MessageAction.CancelMessage)
+                                // 1. When server answers a send failure message (WSMessageStatus == MessageAction.DontSend)
                                 cancel = true;
                                 // Reset both so the next send attempt from this window starts
                                 // clean. Otherwise a stale CancelMessage would cancel it at once.
@@ -1474,7 +1520,7 @@ namespace VMOAddIn
                                 b_CancelRequested = false;
                                 
                                 //Show mailbox size limit exceeded message bos to notify the end user
-                                if (serverError == ServerError.MailboxExceedSendLimit)
+                                if (serverError == ServerError.MailboxSendQuotaExceeded)
                                 {
                                     LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString("MailboxSendQuotaExceeded"));
                                 }
@@ -1494,7 +1540,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
             }
@@ -1520,7 +1566,7 @@ namespace VMOAddIn
                                                   MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (dr == DialogResult.No)
                     {
-                        m_MsgAction = MessageAction.CancelMessage;
+                        m_MsgAction = MessageAction.DontSend;
                         return false;
                     }
                 }
@@ -1536,7 +1582,7 @@ namespace VMOAddIn
 
                 //Forward secure or unsecure forward both need to set Original message ID
                 // to the forwarded message body
-                if (MessagePropertyUtils.OriginType.ForwardedIM.Equals(MessagePropertyUtils.GetOriginType(m_MailMessage)))
+                if (MessagePropertyUtils.OriginType.Forward.Equals(MessagePropertyUtils.GetOriginType(m_MailMessage)))
                 {
                     // A forwarded secure message needs the original message ID. Without it the
                     // send is cancelled before any server call.
@@ -1547,7 +1593,7 @@ namespace VMOAddIn
                     {
                         methodLogger.Error("can not forward a secure message. Failed to retrieve the message ID of the original message. The server might not be available or too slow. Please retry later.");
                         LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString("FailedToForwardSecureMessage"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        m_MsgAction = MessageAction.CancelMessage;
+                        m_MsgAction = MessageAction.DontSend;
                         return false;
                     }                    
                 }
@@ -1572,7 +1618,7 @@ namespace VMOAddIn
                 // keeps the UI thread's value.
                 if (!b_CancelRequested)
                 {
-                    asynchMailItem.Server.MessageSendSecure(m_SecureMsgFormDataDic, b_ForwardSecure, m_ForwardSecureOrigMsgId, out m_ServerError, out m_MsgAction);
+                    asynchMailItem.Server.MessageSendSecure(m_SecureMsgFormDataDic, b_ForwardSecure, m_ForwardSecureOrigMsgId, ref m_ServerError, ref m_MsgAction);
                 }
             }           
         }
@@ -1580,7 +1626,7 @@ namespace VMOAddIn
         void HandleAsynch_SendSecureDone(AsynchBase asynch, System.Exception e)
         {
             //Cancel message including user already click on Cancel button or server response with error
-            if (m_MsgAction == MessageAction.DeleteMessage || m_MsgAction == MessageAction.CancelMessage)
+            if (m_MsgAction == MessageAction.CancelSend || m_MsgAction == MessageAction.DontSend)
             {
                 this.CancelMessage = true;
             }
@@ -1650,7 +1696,7 @@ namespace VMOAddIn
                 {
                     if (msg != null)
                     {
-                        Marshal.ReleaseComObject(msg);
+                        ComUtil.ReleaseComObject(msg);
                     }
                 }
             }
@@ -1680,7 +1726,7 @@ namespace VMOAddIn
                 {
                     audioControl.PlaybackDevice = device;
                 }
-                else if (role == AudioDeviceRole.Record)
+                else if (role == AudioDeviceRole.Compose)
                 {
                     audioControl.RecordDevice = device;
                 }
@@ -1795,7 +1841,7 @@ namespace VMOAddIn
                     {
                         if (msg != null)
                         {
-                            Marshal.ReleaseComObject(msg);
+                            ComUtil.ReleaseComObject(msg);
                         }
                     }
                 }
@@ -1864,7 +1910,7 @@ namespace VMOAddIn
                     {
                         if (msg != null)
                         {
-                            Marshal.ReleaseComObject(msg);
+                            ComUtil.ReleaseComObject(msg);
                         }
                     }
                 }

@@ -27,7 +27,7 @@ namespace VMOAddIn
         /// Result of the last Test Settings run. Together with the m_failed fields it lets
         /// saveOptions skip re-testing a login already known to fail.
         /// </summary>
-        ServerError serverError = ServerError.VMS_UNKNOWN_ERROR;
+        ServerError serverError = ServerError.Other;
         /// <summary>
         /// Written on the worker thread and read in the Done callback.
         /// </summary>
@@ -73,7 +73,7 @@ namespace VMOAddIn
         /// </summary>
         public void PrePopulateAccount(AccountInfo info)
         {
-            if (info.AccountType == VMOLibrary.Constants.OlAccountType.olImap)
+            if (info.AccountType == VMOLibrary.Constants.OlAccountType.IMAP)
             {
                 ServerNameTxtBox.Text = info.AccountData.IncomingServer;
                 UserNameTxtBox.Text = info.AccountData.IncomingLoginName;
@@ -109,7 +109,7 @@ namespace VMOAddIn
                 // log in with exactly this host, user name and password. This keeps a login that
                 // is already known to fail from being retried. Types with NeedServer false always
                 // run it.
-                if (!server.ServerInfo.NeedServer || serverError != ServerError.VMS_FAILED_TO_LOGIN || m_failedHost != server.HostName || m_failedUserName != server.UserName || m_failedPassword != server.Password)
+                if (!server.ServerInfo.NeedServer || serverError != ServerError.Unauthorized || m_failedHost != server.HostName || m_failedUserName != server.UserName || m_failedPassword != server.Password)
                 {
                     // This runs on a worker while the dialog goes on to close, so any login error
                     // box from the Done callback can appear after the dialog is gone.
@@ -165,13 +165,13 @@ namespace VMOAddIn
             if (asynchBase != null)
             {
                 ServerError testError = asynchBase.Server.TestAccountSettings();
-                if (testError == ServerError.VMS_FAILED_TO_LOGIN)
+                if (testError == ServerError.Unauthorized)
                 {
                     bShowError = true;
                 }
                 else
                 {
-                    if (testError != ServerError.VMS_SOUND_CARD_IN_USE)
+                    if (testError != ServerError.NotApplicable)
                     {
                         asynchBase.Server.GetSettingsFromMailServer();
                     }
@@ -228,7 +228,7 @@ namespace VMOAddIn
 
             if (server.ServerInfo.RecordingDevices.Count > 0)
             {
-                var audioDevice = AudioDeviceManager.DeviceByDisplayName(RecordDeviceComboBox.SelectedItem.ToString(), AudioDeviceRole.Recording);
+                var audioDevice = AudioDeviceManager.DeviceByDisplayName(RecordDeviceComboBox.SelectedItem.ToString(), AudioDeviceRole.Compose);
                 server.AudioDeviceRecord = audioDevice.Name;
             }
             if (server.ServerInfo.PlaybackDevices.Count > 0)
@@ -275,7 +275,7 @@ namespace VMOAddIn
                     // Mark as Default Server if non is selected
                     if (Servers.Instance.Default() == null || wasDefault)
                     {
-                        Servers.Instance.SetDefaultServer(server, Servers.SetDefaultServerType.USER);
+                        Servers.Instance.SetDefaultServer(server, Servers.SetDefaultServerType.ForceDefault);
                     }
 
                     // Save server to registry
@@ -330,22 +330,22 @@ namespace VMOAddIn
 
             // A disabled recording mode ignores changes, so the last accepted recording device is
             // not updated.
-            if (serverInfo.AudioMode == AudioMode.Disable)
+            if (serverInfo.AudioMode == AudioMode.PlayBackOnly)
             {
                 return; //nothing to do if recording device is disabled
             }
 
             string userSetting = (string)((ComboBox)sender).SelectedItem;
 
-            var newRecordingDevice = AudioDeviceManager.DeviceByDisplayName(userSetting, AudioDeviceRole.Recording);
+            var newRecordingDevice = AudioDeviceManager.DeviceByDisplayName(userSetting, AudioDeviceRole.Compose);
             // This only warns; the default device stays selected.
-            if (newRecordingDevice.IsDefaultDevice && !AudioDeviceManager.SystemDefaultAvailable(AudioDeviceRole.Recording))
+            if (newRecordingDevice.IsDefaultDevice && !AudioDeviceManager.SystemDefaultAvailable(AudioDeviceRole.Compose))
             {
                 LanguageUtils.ShowLocalized("NoLocalRecordingDevice");
             }
 
             // VMSQA-1090 Phone device checking.
-            if ((serverInfo.AudioMode == AudioMode.VoiceMailOverride) || (serverInfo.AudioMode == AudioMode.EnablePlayerOverride))
+            if ((serverInfo.AudioMode == AudioMode.Restricted) || (serverInfo.AudioMode == AudioMode.FullMixAndMatch))
             {
                 string audioDevicePlayback = AudioDeviceManager.DeviceByDisplayName(m_selectedPlaybackDevice, AudioDeviceRole.Playback).Name;
                 // The pair is judged by the device Name "Telephone", not the display text. The
@@ -370,7 +370,7 @@ namespace VMOAddIn
 
             // A muted playback mode ignores changes, so the last accepted playback device is not
             // updated.
-            if (serverInfo.AudioMode == AudioMode.Muted)
+            if (serverInfo.AudioMode == AudioMode.RecordOnly)
             {
                 return; //nothing to do if playback device is muted
             }
@@ -384,9 +384,9 @@ namespace VMOAddIn
             }
 
             // VMSQA-1090 Phone device checking.
-            if ((serverInfo.AudioMode == AudioMode.VoiceMailOverride) || (serverInfo.AudioMode == AudioMode.EnablePlayerOverride))
+            if ((serverInfo.AudioMode == AudioMode.Restricted) || (serverInfo.AudioMode == AudioMode.FullMixAndMatch))
             {
-                string audioDeviceRecord = AudioDeviceManager.DeviceByDisplayName(m_selectedRecordingDevice, AudioDeviceRole.Recording).Name;
+                string audioDeviceRecord = AudioDeviceManager.DeviceByDisplayName(m_selectedRecordingDevice, AudioDeviceRole.Compose).Name;
                 // Mirror of the recording check: the recording side comes from
                 // m_selectedRecordingDevice, not the combo.
                 if (!serverInfo.CheckRecordPlaybackCombination(audioDeviceRecord == "Telephone", newPlaybackDevice.Name == "Telephone"))
@@ -511,7 +511,7 @@ namespace VMOAddIn
                 VMOAudioDevice recordingDevice = VMOLibrary.Audio.AudioDeviceManager.RecordingDeviceByName(foundServer.AudioDeviceRecord);
                 if (recordingDevice == null)
                 {
-                    recordingDevice = VMOLibrary.Audio.AudioDeviceManager.DeviceByDisplayName(m_ComputerDefaultString, AudioDeviceRole.Recording);
+                    recordingDevice = VMOLibrary.Audio.AudioDeviceManager.DeviceByDisplayName(m_ComputerDefaultString, AudioDeviceRole.Compose);
                 }
 
                 VMOAudioDevice playbackDevice = VMOLibrary.Audio.AudioDeviceManager.PlaybackDeviceByName(foundServer.AudioDevicePlayback);
@@ -715,7 +715,7 @@ namespace VMOAddIn
                 SetAccountSettingsInServer(server);
                 // Reset before the run, so a wait window closed before the worker finishes leaves
                 // a non-OK result. saveOptions reads this value to decide whether to re-test.
-                serverError = ServerError.VMS_UNKNOWN_ERROR;
+                serverError = ServerError.Other;
 
                 AsynchServerBased.CreateAndStart(server, ValidateExecute, ValidateDone, null);
 
@@ -752,9 +752,9 @@ namespace VMOAddIn
 
         void ValidateDone(AsynchBase asynch, Exception exception)
         {
-            if (serverError != ServerError.VMS_OK)
+            if (serverError != ServerError.None)
             {
-                if (serverError == ServerError.VMS_FAILED_TO_LOGIN)
+                if (serverError == ServerError.Unauthorized)
                 {
                     // Remembering the failed host, user name and password lets saveOptions skip
                     // its background re-test while these stay unchanged.
@@ -799,19 +799,19 @@ namespace VMOAddIn
                 // States other than these four leave the status label blank.
                 switch (server.State)
                 {
-                    case ServerState.CONNECTED:
+                    case ServerState.Connected:
                         state = LanguageUtils.GetSafeLocalizedString("ServerStatus_Connected");
                         break;
 
-                    case ServerState.NOT_CONNECTED:
+                    case ServerState.NotConnected:
                         state = LanguageUtils.GetSafeLocalizedString("ServerStatus_NotConnected");
                         break;
 
-                    case ServerState.NOT_AUTHENTICATED:
+                    case ServerState.NotAuthenticated:
                         state = LanguageUtils.GetSafeLocalizedString("ServerStatus_NotAuthenticated");
                         break;
 
-                    case ServerState.NOT_APPLICABLE:
+                    case ServerState.NotApplicable:
                         state = LanguageUtils.GetSafeLocalizedString("ServerStatus_NotApplicable");
                         break;
                 }

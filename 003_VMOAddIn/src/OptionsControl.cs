@@ -108,7 +108,7 @@ namespace VMOAddIn
 
             listView.BringToFront();
 
-            RegistryKey rKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
+            RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             // Only the display text is restored; _hotkey and _modifiers stay None until a key is
             // pressed. CreateSubKey creates the key if it is missing, so a first run shows an
             // empty box.
@@ -177,7 +177,7 @@ namespace VMOAddIn
 
             if (!defaultServerRecorderCapable)
             {
-                List<VMOLibrary.Servers.BaseServer> recServerList = VMOLibrary.Servers.Servers.Instance.ServerListThatSupportsRecording();
+                IList<VMOLibrary.Servers.BaseServer> recServerList = VMOLibrary.Servers.Servers.Instance.ServerListThatSupportsRecording();
                 if (recServerList.Count == 0)
                 {
                     defaultServerRecorderCapable = true;
@@ -640,6 +640,26 @@ namespace VMOAddIn
         /// <summary>
         /// Saves the debug options set by user
         /// </summary>
+        /// <summary>
+        /// Saves the debug, language and hot key settings, and says when Outlook must restart.
+        /// </summary>
+        public void SaveOptions()
+        {
+            SaveDebugOptions();
+            SaveLanguageOptions();
+            SaveVoiceMailHotKeyOptions();
+
+            // The flag is cleared before the warning, so a later save repeats the warning only if
+            // the control sets the flag again.
+            if (bOutlookRestart)
+            {
+                bOutlookRestart = false;
+                LanguageUtils.ShowLocalized("RequiresRestart",
+                                        MessageBoxButtons.OK,
+                                        MessageBoxIcon.Warning);
+            }
+        }
+
         public void SaveDebugOptions()
         {
             if (EnableDebugger.Checked)
@@ -764,7 +784,7 @@ namespace VMOAddIn
             using (logger.LogMethod())
             {
                 // Reading AccountInfoMap fills it; the edit handler later indexes it by item Name.
-                Dictionary<string, VMOLibrary.Utils.AccountDataWrapper> acctMap = VMOLibrary.Utils.AccountUtil.AccountInfoMap; //have to do this to make sure dictionary is populated
+                Dictionary<string, VMOLibrary.Utils.AccountInfo> acctMap = VMOLibrary.Utils.AccountUtil.AccountInfoMap; //have to do this to make sure dictionary is populated
                 VMOLibrary.Servers.BaseServer defServer = VMOLibrary.Servers.Servers.Instance.Default(); //get the default server
 
                 // save currently selected list item
@@ -805,7 +825,7 @@ namespace VMOAddIn
                         serverLVI.Text = serverLVI.Text = serverLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
                         possibleDefaultServer = s;
                         // The list refresh itself writes the default server, not only the caption.
-                        VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.UI);
+                        VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.ForceDefault);
                     }
 
                     logger.Info("Adding {0} to the list of servers", serverLVI.Text);
@@ -821,7 +841,7 @@ namespace VMOAddIn
                     defLVI.Text = defLVI.Text = defLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
 
                     possibleDefaultServer = defLVI.Tag as VMOLibrary.Servers.BaseServer;
-                    VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.UI);
+                    VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.ForceDefault);
                 }
 
                 //if same account as before, make sure it's still selected in list view
@@ -909,7 +929,7 @@ namespace VMOAddIn
                     VMOLibrary.Servers.BaseServer newDS = VMOLibrary.Servers.Servers.Instance.GetServerByAccount(lvi.Name);
                     if (newDS != null)
                     {
-                        VMOLibrary.Servers.Servers.Instance.SetDefaultServer(newDS, VMOLibrary.Servers.Servers.SetDefaultServerType.UI);
+                        VMOLibrary.Servers.Servers.Instance.SetDefaultServer(newDS, VMOLibrary.Servers.Servers.SetDefaultServerType.ForceDefault);
 
                         this.UpdateListView(true);
                         // The parent is notified both before and after the default changes.
@@ -1427,7 +1447,7 @@ namespace VMOAddIn
             // restart, including clearing the hotkey.
             string strPrevKey = GetHotKeyFromRegistry();
 
-            RegistryKey rKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
+            RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             rKey.SetValue("VoiceMailHotKey", txtHotKey.Text.Trim());
 
             if (strPrevKey != txtHotKey.Text.Trim())
@@ -1441,7 +1461,7 @@ namespace VMOAddIn
             string strPrevKey = string.Empty;
             // CreateSubKey creates the key if it is absent, so GetValue returns the "" default on
             // first use.
-            RegistryKey rKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
+            RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             strPrevKey = (string)rKey.GetValue("VoiceMailHotKey", "");
             return strPrevKey;
         }

@@ -88,19 +88,7 @@ namespace VMOAddIn
 		}
 		private void OptionsPage_Apply(object sender, System.EventArgs e)
 		{
-			optionsControl.SaveDebugOptions();
-			optionsControl.SaveLanguageOptions();
-			optionsControl.SaveVoiceMailHotKeyOptions();
-
-			// The flag is cleared before the warning, so a later Apply repeats the warning only if
-			// the control sets the flag again.
-			if (optionsControl.bOutlookRestart)
-			{
-				optionsControl.bOutlookRestart = false;
-				LanguageUtils.ShowLocalized("RequiresRestart",
-										MessageBoxButtons.OK,
-										MessageBoxIcon.Warning);
-			}
+			optionsControl.SaveOptions();
 		}
 
 		private void OptionsPage_Dirty(object sender, AddinExpress.MSO.ADXDirtyEventArgs e)

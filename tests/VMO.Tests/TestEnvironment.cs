@@ -4,17 +4,19 @@ using System.IO;
 namespace VMO.Tests
 {
     /// <summary>
-    /// Points the user's folders and Mono's registry at a folder of the test run, before the
+    /// Starts the tests' registry afresh and points the user's folders at a folder of the test run, before the
     /// library first reads them, and logs at Info.
     /// </summary>
     internal static class TestEnvironment
     {
-        public static readonly string Home = TestPaths.NewTempDir();
+        /// <summary>The tests' own home (test.runsettings), where Mono keeps HKEY_CURRENT_USER.</summary>
+        public static readonly string Home = Environment.GetEnvironmentVariable("HOME");
 
         static TestEnvironment()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Home, "registry"));
+            if (Directory.Exists(Path.Combine(Home, ".mono")))
+                Directory.Delete(Path.Combine(Home, ".mono"), true);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(TestPaths.NewTempDir(), "config"));
             // NLogger reads its level once, when it is first used.
             Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Calranex Systems\ViewMail for Outlook\Logging").SetValue("LogLevel", "Info");
         }

@@ -643,7 +643,12 @@ namespace VMOLibrary.Audio
                 captureEvent.WaitOne();                
                 captureBuffer.GetCurrentPosition(out play, out write);
                 captureEvent.Reset();
-                                           
+                // Stop's wake-up brings no new half: both were copied already.
+                if (!isRecording)
+                {
+                    break;
+                }
+
                 // If the capture cursor is past the first half, that half is complete and is
                 // copied. Otherwise the second half has just finished.
                 if(play > bufSize/2 - 1) 

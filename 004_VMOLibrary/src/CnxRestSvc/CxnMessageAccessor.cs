@@ -587,7 +587,7 @@ namespace VMOLibrary.CnxRestSvc
                                             }
                                             else
                                             {
-                                                serverError = HandleErrorDetails(response);
+                                                serverError = HandleErrorDetails(responseNew);
                                             }
                                         }
                                         catch (Exception e)
@@ -713,7 +713,7 @@ namespace VMOLibrary.CnxRestSvc
                                             }
                                             else
                                             {
-                                                serverError = HandleErrorDetails(response);
+                                                serverError = HandleErrorDetails(responseNew);
                                             }
                                         }
                                         catch (Exception)
@@ -1010,7 +1010,7 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            var errorCheck = HandleErrorDetails(errorResponse);
+                            var errorCheck = result = HandleErrorDetails(errorResponse);
                             if (!WebAPIHelper.IsConnectionaAvailable(ex, errorCheck))
                             {
                                 HttpWebResponse responseNew = null;
@@ -1048,7 +1048,7 @@ namespace VMOLibrary.CnxRestSvc
 
                                                 if (responseNew.StatusCode.Equals(HttpStatusCode.OK) || responseNew.StatusCode.Equals(HttpStatusCode.Accepted))
                                                 {
-                                                    return result;
+                                                    return ServerError.None;
                                                 }
                                                 else
                                                 {
@@ -1057,7 +1057,7 @@ namespace VMOLibrary.CnxRestSvc
                                             }
                                             else
                                             {
-                                                errorCheck = HandleErrorDetails(hwResponse);
+                                                result = HandleErrorDetails(responseNew);
                                             }
 
                                         }
@@ -1126,7 +1126,7 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            var errorCheck = HandleErrorDetails(errorResponse);
+                            var errorCheck = result = HandleErrorDetails(errorResponse);
                             if (!WebAPIHelper.IsConnectionaAvailable(ex, errorCheck))
                             {
                                 HttpWebResponse responseNew = null;
@@ -1165,7 +1165,7 @@ namespace VMOLibrary.CnxRestSvc
 
                                                 if (responseNew.StatusCode.Equals(HttpStatusCode.OK) || responseNew.StatusCode.Equals(HttpStatusCode.Accepted))
                                                 {
-                                                    return result;
+                                                    return ServerError.None;
                                                 }
                                                 else
                                                 {
@@ -1174,7 +1174,7 @@ namespace VMOLibrary.CnxRestSvc
                                             }
                                             else
                                             {
-                                                errorCheck = HandleErrorDetails(hwResponse);
+                                                result = HandleErrorDetails(responseNew);
                                             }
                                         }
                                         catch (Exception)
@@ -1323,7 +1323,7 @@ namespace VMOLibrary.CnxRestSvc
                                             }
                                             else
                                             {
-                                                errorCheck = HandleErrorDetails(response);
+                                                errorCheck = HandleErrorDetails(responseNew);
                                             }
                                         }
                                         catch (Exception e)

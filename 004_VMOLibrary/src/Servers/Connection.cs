@@ -123,7 +123,7 @@ namespace VMOLibrary.Servers
             }
             finally
             {
-                Marshal.ReleaseComObject(attachments);
+                ComUtil.ReleaseComObject(attachments);
             }
         }
 
@@ -155,7 +155,7 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(afterrecipient);
+                        ComUtil.ReleaseComObject(afterrecipient);
                     }
                 }
             }
@@ -163,7 +163,7 @@ namespace VMOLibrary.Servers
             {
                 if (recipients != null)
                 {
-                    Marshal.ReleaseComObject(recipients);
+                    ComUtil.ReleaseComObject(recipients);
                 }
             }
         }
@@ -237,7 +237,7 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(attachment);
+                        ComUtil.ReleaseComObject(attachment);
                     }
                 }
                 // Moves the voice message and then the embedded item to the end, so the voice
@@ -273,14 +273,14 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(embeddedMsgAttachment);
-                        Marshal.ReleaseComObject(voiceMsgAttachment);
+                        ComUtil.ReleaseComObject(embeddedMsgAttachment);
+                        ComUtil.ReleaseComObject(voiceMsgAttachment);
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(attachments);
+                ComUtil.ReleaseComObject(attachments);
             }
         }
 
@@ -324,7 +324,7 @@ namespace VMOLibrary.Servers
                     {
                         if (attachment != null)
                         {
-                            Marshal.ReleaseComObject(attachment);
+                            ComUtil.ReleaseComObject(attachment);
                         }
                     }
                 }
@@ -369,7 +369,7 @@ namespace VMOLibrary.Servers
                         {
                             if (attachmentToDelete != null)
                             {
-                                Marshal.ReleaseComObject(attachmentToDelete);
+                                ComUtil.ReleaseComObject(attachmentToDelete);
                             }
                         }
                     }
@@ -388,7 +388,7 @@ namespace VMOLibrary.Servers
             }
             finally
             {
-                Marshal.ReleaseComObject(attachments);
+                ComUtil.ReleaseComObject(attachments);
             }
         }
 
@@ -464,12 +464,12 @@ namespace VMOLibrary.Servers
                             Outlook.Recipient recipient = recipients.Item(i);
                             recipientList += recipient.Address;
                             recipientList += ";";
-                            Marshal.ReleaseComObject(recipient);
+                            ComUtil.ReleaseComObject(recipient);
                         }
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(recipients);
+                        ComUtil.ReleaseComObject(recipients);
                     }
                 }
                 MAPIHelper.MAPIHelper.SetMAPINamedProp(newMsg, "X-CalranexUnity-ReplyPrivate-Recipients", recipientList);
@@ -701,7 +701,7 @@ namespace VMOLibrary.Servers
                     {
                         if (emsg != null)
                         {
-                            Marshal.ReleaseComObject(emsg);
+                            ComUtil.ReleaseComObject(emsg);
                         }
                     }
                 }
@@ -832,7 +832,7 @@ namespace VMOLibrary.Servers
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(newAttachments);
+                    ComUtil.ReleaseComObject(newAttachments);
                 }
 
                 string tempPath;
@@ -996,13 +996,13 @@ namespace VMOLibrary.Servers
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(recip);
+                            ComUtil.ReleaseComObject(recip);
                         }
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(recips);
+                    ComUtil.ReleaseComObject(recips);
                 }
 
                 item.Save();
@@ -1031,12 +1031,12 @@ namespace VMOLibrary.Servers
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(recip);
+                            ComUtil.ReleaseComObject(recip);
                         }
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(recips1);
+                        ComUtil.ReleaseComObject(recips1);
                     }
                 }
 
@@ -1055,7 +1055,7 @@ namespace VMOLibrary.Servers
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(userproperties);
+                    ComUtil.ReleaseComObject(userproperties);
                 }
 
                 item.Save();
@@ -1114,6 +1114,16 @@ namespace VMOLibrary.Servers
             return serverError;
         }
 
+        public override ServerError UpdateSTTSecureMesageEnabled()
+        {
+            ServerError serverError = ServerError.None;
+            using (CxnMessageAccessor accessor = new CxnMessageAccessor(this))
+            {
+                m_STTAccess = accessor.IsSpeechToTextEnabled(ref serverError);
+            }
+            return serverError;
+        }
+
         public override bool HasEmailAttachments(Outlook.MailItem msg)
         {
             bool candownload = false;
@@ -1165,7 +1175,7 @@ namespace VMOLibrary.Servers
             finally
             {
                 if (atts != null)
-                    Marshal.ReleaseComObject(atts);
+                    ComUtil.ReleaseComObject(atts);
             }
 
             return candownload;
@@ -1207,7 +1217,7 @@ namespace VMOLibrary.Servers
                                 }
                                 finally
                                 {
-                                    Marshal.ReleaseComObject(att);
+                                    ComUtil.ReleaseComObject(att);
                                 }
                             }
                         }
@@ -1218,7 +1228,7 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(atts);
+                        ComUtil.ReleaseComObject(atts);
                     }
                 }
             }
@@ -1273,7 +1283,7 @@ namespace VMOLibrary.Servers
                     finally
                     {
                         if (ch != null)
-                            Marshal.ReleaseComObject(ch);
+                            ComUtil.ReleaseComObject(ch);
                     }
                 }
                 catch (Exception e)
@@ -1325,13 +1335,13 @@ namespace VMOLibrary.Servers
                                 finally
                                 {
                                     if (attachment != null)
-                                        Marshal.ReleaseComObject(attachment);
+                                        ComUtil.ReleaseComObject(attachment);
                                 }
                             }
                             finally
                             {
                                 if (attachments != null)
-                                    Marshal.ReleaseComObject(msg.Attachments);
+                                    ComUtil.ReleaseComObject(msg.Attachments);
                             }
                         }
                     }
@@ -1680,7 +1690,7 @@ namespace VMOLibrary.Servers
                                 }
                                 finally
                                 {
-                                    Marshal.ReleaseComObject(att);
+                                    ComUtil.ReleaseComObject(att);
                                 }
                             }
                             if (!bAttachmentExists)
@@ -1690,7 +1700,7 @@ namespace VMOLibrary.Servers
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(ch);
+                            ComUtil.ReleaseComObject(ch);
                         }
 
                     }

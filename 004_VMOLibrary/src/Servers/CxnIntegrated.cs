@@ -10,6 +10,7 @@ using OutlookItems = Microsoft.Office.Interop.Outlook.Items;
 using OutlookNamespace = Microsoft.Office.Interop.Outlook.NameSpace;
 using OutlookMailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using OutlookApplicationClass = Microsoft.Office.Interop.Outlook.ApplicationClass;
+using VMOLibrary.Utils;
 namespace VMOLibrary.Servers
 {
     /// <summary>
@@ -203,7 +204,7 @@ namespace VMOLibrary.Servers
                         {
                             // Releases the COM reference now rather than waiting for the garbage
                             // collector, including when an exception is thrown.
-                            Marshal.ReleaseComObject(mail);
+                            ComUtil.ReleaseComObject(mail);
                         }
 
 

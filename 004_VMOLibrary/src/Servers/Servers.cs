@@ -566,13 +566,13 @@ namespace VMOLibrary.Servers
                                 }
 
                                 // release the obj if we got here
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                                ComUtil.ReleaseComObject(obj);
                             }
                         }
                         finally
                         {
                             // clean up the parent when we are done with it
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(parent);
+                            ComUtil.ReleaseComObject(parent);
                         }
                     }
                 }
@@ -600,7 +600,7 @@ namespace VMOLibrary.Servers
                     }
 
                     // release the obj if we got here
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                    ComUtil.ReleaseComObject(obj);
                 }
 
                 return null;

@@ -107,26 +107,26 @@ namespace VMOLibrary.Servers
                                     {
                                         // newItem and obj are the same COM object, so it is
                                         // released in both finally blocks.
-                                        Marshal.ReleaseComObject(newItem);
+                                        ComUtil.ReleaseComObject(newItem);
                                     }
                                 }
                             }
                             finally
                             {
                                 if (obj != null)
-                                    Marshal.ReleaseComObject(obj);
+                                    ComUtil.ReleaseComObject(obj);
                             }
                         }
                     }
                     finally
                     {
                         if (items != null)
-                            Marshal.ReleaseComObject(items);
+                            ComUtil.ReleaseComObject(items);
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(folder);
+                    ComUtil.ReleaseComObject(folder);
                 }
             }
         }
@@ -163,12 +163,12 @@ namespace VMOLibrary.Servers
 
                     }
                     if (item != null)
-                        Marshal.ReleaseComObject(item);
+                        ComUtil.ReleaseComObject(item);
 
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(objCategories);
+                    ComUtil.ReleaseComObject(objCategories);
                 }
             }
 
@@ -428,14 +428,14 @@ namespace VMOLibrary.Servers
                             }
                             finally
                             {
-                                Marshal.ReleaseComObject(attachment);
+                                ComUtil.ReleaseComObject(attachment);
                             }
                         }
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(attachments);
+                    ComUtil.ReleaseComObject(attachments);
                 }
             }
             if (AudioSnippets.Count > 0)

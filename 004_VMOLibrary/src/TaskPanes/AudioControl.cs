@@ -796,7 +796,7 @@ namespace VMOLibrary.TaskPanes
                     // including the exception path.
                     if (mailItem != null)
                     {
-                        Marshal.ReleaseComObject(mailItem);
+                        ComUtil.ReleaseComObject(mailItem);
                     }
                 }
 
@@ -935,7 +935,7 @@ namespace VMOLibrary.TaskPanes
             {
                 if (mailItem != null)
                 {
-                    Marshal.ReleaseComObject(mailItem);
+                    ComUtil.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -1387,7 +1387,7 @@ namespace VMOLibrary.TaskPanes
                                 {
                                     if (msg != null)
                                     {
-                                        Marshal.ReleaseComObject(msg);
+                                        ComUtil.ReleaseComObject(msg);
                                     }
                                 }
                             }
@@ -1587,7 +1587,7 @@ namespace VMOLibrary.TaskPanes
            {
                 if (msg != null)
                 {
-                    Marshal.ReleaseComObject(msg);
+                    ComUtil.ReleaseComObject(msg);
                 }
            }
         }

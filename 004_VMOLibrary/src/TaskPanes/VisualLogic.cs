@@ -3,6 +3,7 @@ namespace VMOLibrary.TaskPanes
     using System;
     using Outlook = Microsoft.Office.Interop.Outlook;
     using VMOLibrary.Servers;
+    using VMOLibrary.Utils;
     using VMOLibrary.Logger;
 
     /// <summary>
@@ -213,7 +214,7 @@ namespace VMOLibrary.TaskPanes
                                 {
                                     // Each attachment is released in finally, so it is released
                                     // even when the method returns true from inside the loop.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+                                    ComUtil.ReleaseComObject(item);
                                 }
                             }
                         }
@@ -222,7 +223,7 @@ namespace VMOLibrary.TaskPanes
                     {
                         // The collection is released after its items, including on the early
                         // returns above.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(attachments);
+                        ComUtil.ReleaseComObject(attachments);
                     }
                 }
             }

@@ -1,0 +1,124 @@
+// The host example: stands in for Outlook loading the add-in. It builds the Outlook stand-in from a
+// mailbox folder, creates VMOAddIn.AddinModule, hands it the application and raises what Outlook and
+// the add-in framework raise at start; then each command stands for a person's action in Outlook.
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using AlexPilotti.OutlookAccountManager;
+using OutlookStandIn;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace OutlookHost
+{
+    /// <summary>Outlook's windows answer IOleWindow with their handle, as the add-in asks.</summary>
+    public class HostExplorer : Outlook.Explorer, VMOAddIn.IOleWindow
+    {
+        public HostExplorer(Outlook.Application app, Outlook.MAPIFolder folder) : base(app, folder) { }
+        public void GetWindow(out IntPtr phwnd) { phwnd = WindowHandle; }
+        public void ContextSensitiveHelp(bool fEnterMode) { }
+    }
+
+    public class HostInspector : Outlook.Inspector, VMOAddIn.IOleWindow
+    {
+        public HostInspector(Outlook.Application app, object item) : base(app, item) { }
+        public void GetWindow(out IntPtr phwnd) { phwnd = WindowHandle; }
+        public void ContextSensitiveHelp(bool fEnterMode) { }
+    }
+
+    public class Host
+    {
+        public readonly Outlook.Application Application;
+        public readonly VMOAddIn.AddinModule Module;
+
+        /// <summary>Loads the mailbox into the Outlook stand-in and starts the add-in in it.</summary>
+        public Host(string mailbox)
+        {
+            Mailbox.CreateExplorer = (app, folder) => new HostExplorer(app, folder);
+            Mailbox.CreateInspector = (app, item) => new HostInspector(app, item);
+            OutlookMapi.MapiStandIn.Install();
+            Application = Mailbox.Load(mailbox);
+            AccountManager.AddProfile(Application);
+            Module = new VMOAddIn.AddinModule();
+            Module.Connect(Application);
+        }
+
+        public Outlook.MAPIFolder Inbox
+        {
+            get { return Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox); }
+        }
+
+        public Outlook.MailItem InboxItem(int index)
+        {
+            return (Outlook.MailItem)Inbox.Items[index];
+        }
+
+        /// <summary>The mail item of the active window: the open item, else the selected one.</summary>
+        public Outlook.MailItem CurrentItem
+        {
+            get
+            {
+                Outlook.Inspector inspector = Application.ActiveInspector();
+                if (inspector != null)
+                    return inspector.CurrentItem as Outlook.MailItem;
+                Outlook.Selection selection = Application.ActiveExplorer().Selection;
+                return selection.Count > 0 ? selection.Item(1) as Outlook.MailItem : null;
+            }
+        }
+
+        /// <summary>Carries out one command; returns what it has to say.</summary>
+        public string Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return "";
+            string arg = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "list":
+                    return string.Join(Environment.NewLine, Enumerable.Range(1, Inbox.Items.Count).Select(i => i + " " + InboxItem(i).Subject));
+                case "select":
+                    Outlook.Explorer explorer = Application.ActiveExplorer();
+                    explorer.ClearSelection();
+                    explorer.AddToSelection(InboxItem(int.Parse(arg)));
+                    return "selected " + InboxItem(int.Parse(arg)).Subject;
+                case "open":
+                    InboxItem(int.Parse(arg)).Display();
+                    return "opened " + InboxItem(int.Parse(arg)).Subject;
+                case "click":
+                    return Module.Click(arg) ? "clicked " + arg : "no control " + arg + " here";
+                case "pick":
+                    string[] pick = arg.Split(new[] { ' ' }, 2);
+                    return Module.SelectItem(pick[0], pick[1]) ? "picked " + pick[1] : "cannot pick " + arg;
+                case "key":
+                    return Module.PressShortcut(arg) ? "pressed " + arg : "no shortcut " + arg;
+                case "to":
+                    CurrentItem.To = arg;
+                    return "to " + arg;
+                case "reply":
+                    CurrentItem.Reply().Display();
+                    return "replying";
+                case "replyall":
+                    CurrentItem.ReplyAll().Display();
+                    return "replying to all";
+                case "forward":
+                    CurrentItem.Forward().Display();
+                    return "forwarding";
+                case "send":
+                    CurrentItem.Send();
+                    return "sent";
+                case "close":
+                    Application.ActiveInspector().Close(Outlook.OlInspectorClose.olSave);
+                    return "closed";
+                case "options":
+                    Module.ShowPropertyPage();
+                    return "options page";
+                case "quit":
+                    Module.Disconnect();
+                    System.Windows.Forms.Application.ExitThread();
+                    return "bye";
+                default:
+                    return "commands: list, select N, open N, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, quit";
+            }
+        }
+    }
+}
