@@ -1,8 +1,10 @@
 // The host example: stands in for Outlook loading the add-in. It builds the Outlook stand-in from a
 // mailbox folder, creates VMOAddIn.AddinModule, hands it the application and raises what Outlook and
-// the add-in framework raise at start; then each command stands for a person's action in Outlook.
+// the add-in framework raise at start; then each command stands for a person's action in Outlook
+// or in the add-in's windows.
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using AlexPilotti.OutlookAccountManager;
 using OutlookStandIn;
@@ -109,6 +111,31 @@ namespace OutlookHost
                 case "close":
                     Application.ActiveInspector().Close(Outlook.OlInspectorClose.olSave);
                     return "closed";
+                case "forms":
+                    return string.Join(Environment.NewLine, OpenForms().Select(f => f.GetType().Name + ": " + f.Text));
+                case "show":
+                    return string.Join(Environment.NewLine, Controls(OpenForms().First()).Where(c => c.Visible && c.Text.Length > 0)
+                        .Select(c => c.Name + ": " + c.Text));
+                case "press":
+                    Control pressed = FindControl(arg);
+                    if (pressed == null)
+                        return "nothing to press named " + arg;
+                    if (pressed is Button)
+                        ((Button)pressed).PerformClick();
+                    else
+                        typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pressed, new object[] { EventArgs.Empty });
+                    return "pressed " + arg;
+                case "set":
+                    string[] set = arg.Split(new[] { ' ' }, 2);
+                    Control field = FindControl(set[0]);
+                    if (field == null)
+                        return "no field " + set[0];
+                    ComboBox combo = field as ComboBox;
+                    if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                        combo.SelectedIndex = combo.FindStringExact(set.Length > 1 ? set[1] : "");
+                    else
+                        field.Text = set.Length > 1 ? set[1] : "";
+                    return set[0] + " = " + field.Text;
                 case "options":
                     Module.ShowPropertyPage();
                     return "options page";
@@ -117,8 +144,32 @@ namespace OutlookHost
                     System.Windows.Forms.Application.ExitThread();
                     return "bye";
                 default:
-                    return "commands: list, select N, open N, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, quit";
+                    return "commands: list, select N, open N, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, " +
+                        "forms, show, press NAME, set NAME VALUE, wait MS, quit";
             }
+        }
+
+        /// <summary>The visible windows of the add-in, the newest first.</summary>
+        private static Form[] OpenForms()
+        {
+            return System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).Reverse().ToArray();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Controls(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>A visible, enabled control of the newest window that has it, by name, text or accessible name.</summary>
+        private static Control FindControl(string name)
+        {
+            return OpenForms().SelectMany(f => Controls(f)).FirstOrDefault(c => c.Visible && c.Enabled &&
+                (c.Name == name || c.Text == name || c.AccessibleName == name));
         }
     }
 }

@@ -29,7 +29,15 @@ namespace OutlookHost
                 while ((line = Console.ReadLine()) != null)
                 {
                     string command = line;
-                    ui.Invoke(new Action(() => Console.WriteLine(Run(host, command))));
+                    if (command.StartsWith("wait "))
+                    {
+                        // A person waits: the windows go on handling their events meanwhile.
+                        Thread.Sleep(int.Parse(command.Substring(5)));
+                        continue;
+                    }
+                    // A command that opens a dialog goes on while the next commands act in it.
+                    IAsyncResult done = ui.BeginInvoke(new Action(() => Console.WriteLine(Run(host, command))));
+                    done.AsyncWaitHandle.WaitOne(2000);
                     if (command.Trim() == "quit")
                         return;
                 }
