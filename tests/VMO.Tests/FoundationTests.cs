@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using System.Windows.Forms;
 using Ionic.Zip;
 using VMOLibrary.Asynch;
 using VMOLibrary.Logger;
@@ -23,19 +22,16 @@ namespace VMO.Tests
             int uiThread = 0, workThread = 0, errorThread = 0, doneThread = 0;
             Exception reported = null;
             var failure = new InvalidOperationException("work failed");
-            var ui = new Thread(() =>
+            UiThread.Run(() =>
             {
                 AsynchBase.Initialize();
                 uiThread = Thread.CurrentThread.ManagedThreadId;
                 AsynchBase.CreateAndStart(
                     asynch => { workThread = Thread.CurrentThread.ManagedThreadId; throw failure; },
-                    (asynch, e) => { doneThread = Thread.CurrentThread.ManagedThreadId; reported = e; Application.ExitThread(); },
+                    (asynch, e) => { doneThread = Thread.CurrentThread.ManagedThreadId; reported = e; },
                     (asynch, e) => { errorThread = Thread.CurrentThread.ManagedThreadId; });
-                Application.Run();
+                Assert.True(UiThread.PumpUntil(() => doneThread != 0));
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(20000));
 
             Assert.NotEqual(uiThread, workThread);
             Assert.Equal(uiThread, errorThread);

@@ -55,6 +55,11 @@ namespace VMOLibrary.Audio
         private Microsoft.DirectX.DirectSound.SecondaryBuffer buffer;
 
 		/// <summary>
+		/// Stream the buffer holds at normal speed; null for a speed-adjusted buffer
+		/// </summary>
+		private System.IO.Stream bufferSource;
+
+		/// <summary>
 		/// Type of encoding data is currently in
 		/// </summary>
 		private WaveFmt formatTag = WaveFmt.PCM; 
@@ -416,8 +421,8 @@ namespace VMOLibrary.Audio
 			// position.
 			stream.Seek(0, SeekOrigin.Begin);
             // While bTrackevent is set, the existing buffer is kept and reused instead of being
-            // rebuilt from the stream.
-            if (buffer != null && !bTrackevent)
+            // rebuilt from the stream, if it holds this stream at normal speed.
+            if (buffer != null && (!bTrackevent || bufferSource != stream))
             {
                 buffer = null;
             }
@@ -446,6 +451,7 @@ namespace VMOLibrary.Audio
 				try			
 				{			
 					buffer = new SecondaryBuffer(adjStream, desc, device);	
+					bufferSource = null;
 				} 
 				catch(System.ArgumentException e)
 				{
@@ -458,11 +464,12 @@ namespace VMOLibrary.Audio
 				desc.Flags = BufferDescriptionFlags.GlobalFocus | BufferDescriptionFlags.ControlVolume;	
 				try			
 				{			
-                    if (!bTrackevent)
+                    if (buffer == null)
                     {
                         // This requests a buffer four times the stream length.
                         int Length = Convert.ToInt32(stream.Length)*4;
                         buffer = new SecondaryBuffer(stream, Length, desc, device);
+                        bufferSource = stream;
                     }
                     if (bTrackevent)
                     {

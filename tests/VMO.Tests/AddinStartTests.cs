@@ -1,0 +1,79 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using VMOLibrary.Servers;
+using VMOLibrary.Wizard;
+using Xunit;
+
+namespace VMO.Tests
+{
+    /// <summary>Outlook loads the add-in: the host example starts it on the sample mailbox.</summary>
+    public class AddinStartTests : IClassFixture<VoicemailServerFixture>
+    {
+        private const string NewVoiceMessageGroupId = "adxRibbonGroup_8ad7f8c62c1143b6890c96408505c45c";
+        private readonly VoicemailServerFixture m_Server;
+
+        public AddinStartTests(VoicemailServerFixture server)
+        {
+            m_Server = server;
+            TestEnvironment.Ensure();
+        }
+
+        private static string SampleMailbox()
+        {
+            string mailbox = Path.Combine(TestPaths.NewTempDir(), "mailbox");
+            VoicemailServerFixture.CopyFolder(Path.Combine(TestPaths.Root, "samples", "mailbox"), mailbox);
+            return mailbox;
+        }
+
+        [Fact]
+        public void StartLoadsAndConnectsTheConfiguredServer()
+        {
+            string mailbox = SampleMailbox();
+            UiThread.Run(() =>
+            {
+                ServerSetup.StartLibrary(mailbox);
+                ServerSetup.Configure(m_Server.Host);
+
+                var host = new OutlookHost.Host(mailbox);
+
+                BaseServer server = Servers.Instance.ServerList.Single();
+                Assert.Equal(ServerSetup.Account, server.AccountName);
+                Assert.True(UiThread.PumpUntil(() => server.State == ServerState.Connected));
+                // The explorer's New Voice Message group shows: the server can record.
+                var group = (AddinExpress.MSO.ADXRibbonGroup)host.Module.FindControls(NewVoiceMessageGroupId).Single();
+                Assert.True(group.Visible);
+                host.Module.Disconnect();
+            });
+        }
+
+        [Fact]
+        public void StartWithoutServerOffersTheWizard()
+        {
+            string mailbox = SampleMailbox();
+            UiThread.Run(() =>
+            {
+                ServerSetup.StartLibrary(mailbox);
+                bool offered = false;
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    Form wizard = Application.OpenForms.OfType<FirstTimeWizard>().FirstOrDefault();
+                    if (wizard != null)
+                    {
+                        offered = true;
+                        wizard.Close();
+                    }
+                };
+                timer.Start();
+
+                var host = new OutlookHost.Host(mailbox);
+
+                timer.Stop();
+                Assert.True(offered);
+                Assert.Empty(Servers.Instance.ServerList);
+                host.Module.Disconnect();
+            });
+        }
+    }
+}

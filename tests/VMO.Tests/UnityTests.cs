@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using VMOLibrary.Audio;
+using VMOLibrary.Servers;
+using VMOLibrary.Utils;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace VMO.Tests
+{
+    /// <summary>
+    /// The Unity kinds for the sample mailbox's Exchange account, against the stand-in server over
+    /// https: testing the account, playing over the phone, playing attachments on the computer.
+    /// </summary>
+    public class UnityTests : IClassFixture<HttpsServerFixture>
+    {
+        private readonly HttpsServerFixture m_Fixture;
+        private Outlook.Application m_App;
+
+        public UnityTests(HttpsServerFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        /// <summary>
+        /// Links "Alice Exchange" to a Unity kind the way the settings are saved, then starts the
+        /// library again as the add-in does, so the server is read back from the registry.
+        /// </summary>
+        private BaseServer UnityServer(string type)
+        {
+            m_App = ServerSetup.StartLibrary(m_Fixture.Mailbox);
+            AccountInfo account = AccountUtil.GetOutlookAccountByDisplayName("Alice Exchange");
+            BaseServer saved = Servers.Instance.CreateServer(account.AccountObject, account.AccountData, type, false);
+            saved.HostName = m_Fixture.Host;
+            saved.UserName = "alice";
+            saved.Password = "secret";
+            saved.PhoneNumber = "1001";
+            Assert.True(saved.Save());
+            Servers.CreateInstance(m_App, AccountUtil.ProfileName);
+            return Servers.Instance.GetServerByAccount("Alice Exchange");
+        }
+
+        [Fact]
+        public void Unity8TestAccountSettingsChecksThePassword()
+        {
+            BaseServer server = UnityServer(Servers.SERVER_TYPE_UNITY_8);
+
+            Assert.Equal(ServerError.None, server.TestAccountSettings());
+
+            server.Password = "wrong";
+            Assert.Equal(ServerError.Unauthorized, server.TestAccountSettings());
+        }
+
+        [Fact]
+        public void Unity7PlaysTheMessageOverThePhoneIntoTheCall()
+        {
+            BaseServer server = UnityServer(Servers.SERVER_TYPE_UNITY_7);
+            var item = (Outlook.MailItem)m_App.Session.GetItemFromID("voice-1234567");
+            server.AudioDevicePlayback = AudioDeviceManager.TelephoneDevices().First().Name;
+
+            Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, false));
+
+            string call = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav").Single();
+            Assert.Equal(Pcm(Path.Combine(m_Fixture.Mailbox, "Inbox", "voice-1234567", "VoiceMessage.wav")), Pcm(call));
+        }
+
+        [Fact]
+        public void UnityAudioOnTheComputerIsTheAttachmentsInOrderJoinedWithBeeps()
+        {
+            string message = Path.Combine(m_Fixture.Mailbox, "Inbox", "unity-1");
+            Directory.CreateDirectory(message);
+            File.WriteAllText(Path.Combine(message, "message.txt"), "Subject: Unity voice message\nMessage-Class: IPM.Note.Voice.Unity\n\nBody\n");
+            string[] order = { "Introduction2.wav", "Introduction.wav", "VoiceMessage.wav", "Answer2.wav", "Answer10.wav" };
+            for (int i = 0; i < order.Length; i++)
+                File.WriteAllBytes(Path.Combine(message, order[i]), Wav((short)(1000 * (i + 1)), 400));
+            string played = TestPaths.NewTempDir();
+            Environment.SetEnvironmentVariable("VMO_SOUND_OUT_DIR", played);
+            BaseServer server = UnityServer(Servers.SERVER_TYPE_UNITY_8);
+            var item = (Outlook.MailItem)m_App.Session.GetItemFromID("unity-1");
+            server.AudioDevicePlayback = AudioDeviceManager.GetDefaultPlaybackDevice().Name;
+
+            Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, true));
+
+            short[] beep = Pcm(TestPaths.Output("beep.wav"));
+            var expected = order.SelectMany((name, i) => (i == 0 ? new short[0] : beep).Concat(Pcm(Path.Combine(message, name))));
+            var heard = Directory.GetFiles(played).OrderBy(f => f, StringComparer.Ordinal).SelectMany(Pcm);
+            Assert.Equal(expected, heard);
+        }
+
+        /// <summary>
+        /// Plays the item's audio through an AudioManager on a UI thread, as the audio pane does
+        /// (with its attachments loaded first for playing on the computer); returns the error of
+        /// PLAYBACK_COMPLETE. The thread pumps its messages until then.
+        /// </summary>
+        private static AudioManager.AudioError PlayToEnd(BaseServer server, Outlook.MailItem item, bool attachments)
+        {
+            AudioManager.AudioError? result = null;
+            Exception failure = null;
+            var ui = new Thread(() =>
+            {
+                try
+                {
+                    var control = new Control();
+                    control.CreateControl();
+                    var audio = new AudioManager(server, true, control, server.GetTRaPMsgID(item), server.GetDuration(item));
+                    audio.AudioEvents += (s, e) =>
+                    {
+                        if (e.id == AudioManager.AudioEventId.PLAYBACK_COMPLETE)
+                            result = e.audioError;
+                    };
+                    if (attachments)
+                        Assert.True(server.GetAttachmentAudio(item, audio));
+                    audio.Play(100, Speed.NORMAL);
+                    for (DateTime end = DateTime.Now.AddMinutes(1); result == null && DateTime.Now < end; Thread.Sleep(10))
+                        Application.DoEvents();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ui.Join();
+            Assert.Null(failure);
+            Assert.True(result.HasValue, "playback did not complete");
+            return result.Value;
+        }
+
+        /// <summary>A WAV file of 8 kHz 16-bit mono PCM holding samples of one value.</summary>
+        private static byte[] Wav(short value, int samples)
+        {
+            var stream = new MemoryStream();
+            var w = new BinaryWriter(stream);
+            w.Write(0x46464952); w.Write(36 + samples * 2); w.Write(0x45564157);
+            w.Write(0x20746d66); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+            w.Write(0x61746164); w.Write(samples * 2);
+            for (int i = 0; i < samples; i++)
+                w.Write(value);
+            return stream.ToArray();
+        }
+
+        /// <summary>The samples of a 16-bit PCM WAV file's data chunk.</summary>
+        private static short[] Pcm(string path)
+        {
+            byte[] wav = File.ReadAllBytes(path);
+            int p = 12;
+            while (BitConverter.ToInt32(wav, p) != 0x61746164)
+                p += 8 + BitConverter.ToInt32(wav, p + 4);
+            var pcm = new short[Math.Min(BitConverter.ToInt32(wav, p + 4), wav.Length - p - 8) / 2];
+            Buffer.BlockCopy(wav, p + 8, pcm, 0, pcm.Length * 2);
+            return pcm;
+        }
+    }
+}
