@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using VMOLibrary.Servers;
@@ -19,17 +18,10 @@ namespace VMO.Tests
             TestEnvironment.Ensure();
         }
 
-        private static string SampleMailbox()
-        {
-            string mailbox = Path.Combine(TestPaths.NewTempDir(), "mailbox");
-            VoicemailServerFixture.CopyFolder(Path.Combine(TestPaths.Root, "samples", "mailbox"), mailbox);
-            return mailbox;
-        }
-
         [Fact]
         public void StartLoadsAndConnectsTheConfiguredServer()
         {
-            string mailbox = SampleMailbox();
+            string mailbox = HostSetup.SampleMailbox();
             UiThread.Run(() =>
             {
                 ServerSetup.StartLibrary(mailbox);
@@ -50,7 +42,7 @@ namespace VMO.Tests
         [Fact]
         public void StartWithoutServerOffersTheWizard()
         {
-            string mailbox = SampleMailbox();
+            string mailbox = HostSetup.SampleMailbox();
             UiThread.Run(() =>
             {
                 ServerSetup.StartLibrary(mailbox);
