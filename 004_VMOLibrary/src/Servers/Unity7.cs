@@ -1,75 +1,18 @@
-using System;
-using VMOLibrary.Logger;
-using VMOLibrary.TRaP;
-using VMOLibrary.Utils;
 using Microsoft.Win32;
+using VMOLibrary.Utils;
 
 namespace VMOLibrary.Servers
 {
     /// <summary>
-    /// Unity server that talks over a secure connection without requiring valid certificates,
-    /// and supports TRaP through the Unity SOAP services.
+    /// Unity server that talks over a secure connection without requiring valid certificates; it
+    /// plays over the phone through the Unity SOAP services as Unity8 does.
     /// </summary>
-    class Unity7 : UnityServers
+    class Unity7 : Unity8
     {
-        static NLoggerEndPoint logger = NLogger.GetLoggerModule("Unity7");
-
         public Unity7(object accountobj, AccountDataWrapper account, RegistryKey regkey, bool bTestOnly)
             : base(accountobj, account, regkey, bTestOnly)
         {
-            m_SecureCommunications = true;
-
             m_RequireValidCertficates = false;
         }
-
-        // Methods
-        public override TrapBase GetTrap()
-        {
-            // Created lazily and cached, so every caller shares one trap instance.
-            if (m_TRAP == null)
-                m_TRAP = new Unity7TrapImpl(this);
-            return m_TRAP;
-        }
-
-        public override String GetTRaPMsgID(Microsoft.Office.Interop.Outlook.MailItem msg)
-        {
-            // The TRaP message ID is the fixed prefix "02000200" followed by the item's EntryID.
-            return "02000200" + msg.EntryID;
-        }
-
-        /// <summary>
-        /// Any exception during login is reported as not connected instead of being thrown.
-        /// </summary>
-        public override bool IsConnected()
-        {
-            try
-            {
-                Unity7TrapImpl trap = (Unity7TrapImpl)GetTrap();
-                trap.Login();
-                return trap.m_Connected;
-            }
-            catch
-            {
-                return false;
-            }
-        }
-
-        public override Boolean SupportsTRaP()
-        {
-            return true;
-        }
-
-        protected override ServerError TestAccountSettingsInternal()
-        {
-            using (logger.LogMethod())
-            {
-                // A separate trap instance verifies, so the cached m_TRAP keeps its session.
-                Unity7TrapImpl tmpTrap = new Unity7TrapImpl(this);
-                return tmpTrap.VerifyServer();
-            }
-        }
-
-        // Fields
-        private Unity7TrapImpl m_TRAP;
     }
 }
