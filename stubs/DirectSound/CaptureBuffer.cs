@@ -13,9 +13,8 @@ namespace Microsoft.DirectX.DirectSound
     /// the requested format; silence once the file is used up) at the format's byte rate, with the
     /// wall clock, and signals each notification event as the capture cursor passes its offset.
     /// </summary>
-    public class CaptureBuffer : IDisposable
+    public class CaptureBuffer : ClockedBuffer, IDisposable
     {
-        private readonly object sync = new object();
         private readonly WaveFormat format;
         private readonly byte[] buffer;
         private readonly byte[] source;
@@ -23,9 +22,7 @@ namespace Microsoft.DirectX.DirectSound
         private int writePos;
         private bool running;
         private bool looping;
-        private Stopwatch clock;
         private long written;
-        private Thread worker;
         private KeyValuePair<int, EventWaitHandle>[] notifications = new KeyValuePair<int, EventWaitHandle>[0];
 
         public CaptureBuffer(CaptureBufferDescription desc, Capture parent)
@@ -66,9 +63,7 @@ namespace Microsoft.DirectX.DirectSound
                 }
                 running = true;
                 written = 0;
-                clock = Stopwatch.StartNew();
-                worker = new Thread(Run) { IsBackground = true, Name = "CaptureBuffer capture" };
-                worker.Start();
+                StartClock("CaptureBuffer capture");
             }
         }
 
@@ -78,7 +73,7 @@ namespace Microsoft.DirectX.DirectSound
             {
                 Advance();
                 running = false;
-                worker = null;
+                StopClock();
             }
         }
 
@@ -139,31 +134,14 @@ namespace Microsoft.DirectX.DirectSound
             }
         }
 
-        private void Run()
-        {
-            while (true)
-            {
-                lock (sync)
-                {
-                    if (worker != Thread.CurrentThread)
-                    {
-                        return;
-                    }
-                    Advance();
-                }
-                Thread.Sleep(10);
-            }
-        }
-
         /// <summary>Captures the bytes due by the wall clock since Start, signalling the notifications passed.</summary>
-        private void Advance()
+        protected override void Advance()
         {
             if (!running)
             {
                 return;
             }
-            long due = clock.ElapsedTicks * format.AverageBytesPerSecond / Stopwatch.Frequency;
-            due -= due % format.BlockAlign;
+            long due = BytesDue(format);
             while (written < due && running)
             {
                 int chunk = (int)Math.Min(due - written, buffer.Length - writePos);
@@ -184,7 +162,7 @@ namespace Microsoft.DirectX.DirectSound
                     if (!looping)
                     {
                         running = false;
-                        worker = null;
+                        StopClock();
                     }
                 }
                 foreach (var n in notifications)

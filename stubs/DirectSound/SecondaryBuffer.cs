@@ -12,22 +12,19 @@ namespace Microsoft.DirectX.DirectSound
     /// playback ends or is stopped, to VMO_SOUND_OUT_DIR as play-yyyyMMdd-HHmmss-fff-NNNN.wav (one
     /// file per Play; names sort by start time).
     /// </summary>
-    public class SecondaryBuffer
+    public class SecondaryBuffer : ClockedBuffer
     {
         private static int fileCounter;
 
-        private readonly object sync = new object();
         private readonly byte[] data;
         private readonly WaveFormat format;
         private int position;
         private int volume;
         private bool playing;
         private bool looping;
-        private Stopwatch clock;
         private long consumed;
         private MemoryStream played;
         private string outFile;
-        private Thread worker;
 
         public SecondaryBuffer(Stream source, BufferDescription desc, Device parent)
             : this(source, (int)Math.Min(int.MaxValue, source.Length - source.Position), desc, parent)
@@ -122,9 +119,7 @@ namespace Microsoft.DirectX.DirectSound
                 string dir = StandIn.OutDir;
                 outFile = string.IsNullOrEmpty(dir) ? null : Path.Combine(dir, string.Format("play-{0:yyyyMMdd-HHmmss-fff}-{1:D4}.wav",
                     DateTime.Now, Interlocked.Increment(ref fileCounter)));
-                clock = Stopwatch.StartNew();
-                worker = new Thread(Run) { IsBackground = true, Name = "SecondaryBuffer playback" };
-                worker.Start();
+                StartClock("SecondaryBuffer playback");
             }
         }
 
@@ -141,31 +136,14 @@ namespace Microsoft.DirectX.DirectSound
             }
         }
 
-        private void Run()
-        {
-            while (true)
-            {
-                lock (sync)
-                {
-                    if (worker != Thread.CurrentThread)
-                    {
-                        return;
-                    }
-                    Advance();
-                }
-                Thread.Sleep(10);
-            }
-        }
-
         /// <summary>Plays (copies out) the bytes due by the wall clock since Play; at the end of a non-looping buffer playback ends and the cursor returns to 0.</summary>
-        private void Advance()
+        protected override void Advance()
         {
             if (!playing)
             {
                 return;
             }
-            long due = clock.ElapsedTicks * format.AverageBytesPerSecond / Stopwatch.Frequency;
-            due -= due % format.BlockAlign;
+            long due = BytesDue(format);
             while (consumed < due)
             {
                 int chunk = (int)Math.Min(due - consumed, data.Length - position);
@@ -216,7 +194,7 @@ namespace Microsoft.DirectX.DirectSound
         private void Finish()
         {
             playing = false;
-            worker = null;
+            StopClock();
             if (outFile != null)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(outFile));
