@@ -1046,8 +1046,8 @@ namespace VMOLibrary.Servers
 
         /// <summary>
         /// The open key is closed first, since a key cannot be deleted while this instance still
-        /// holds it. The subkey is removed only if a name exactly equal to the account name exists,
-        /// compared case-sensitively.
+        /// holds it. The subkey is removed only if a name equal to the account name exists,
+        /// compared ignoring case as the registry does.
         /// </summary>
         public virtual void Delete(bool DeleteRegistry)
         {
@@ -1064,7 +1064,7 @@ namespace VMOLibrary.Servers
                     try
                     {
                         string[] keynames = rootKey.GetSubKeyNames();
-                        string key = keynames.FirstOrDefault(key1 => key1.Equals(AccountName));
+                        string key = keynames.FirstOrDefault(key1 => key1.Equals(AccountName, StringComparison.OrdinalIgnoreCase));
                         if (!string.IsNullOrEmpty(key))
                         {
                             // The account name was fund as a key under the accounts key

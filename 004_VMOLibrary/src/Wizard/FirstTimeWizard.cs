@@ -235,7 +235,7 @@ namespace VMOLibrary.Wizard
                             string ServerType = SafeAttribute(server, "type", "");
                             string ServerName = SafeAttribute(server, "server", "");
 
-                            ServerInfo svrInfo = Servers.Servers.Instance.ServerInfoByType(ServerType);
+                            ServerInfo svrInfo = Servers.Servers.Instance.ServerInfoMap.FirstOrDefault(x => x.Type == ServerType);
                             if (svrInfo != null)
                             {
                                 var accounts = AccountUtil.GetNonVoiceServerAccounts();
@@ -413,14 +413,14 @@ namespace VMOLibrary.Wizard
         {
             textUserName.Focus();
 
+            // This hides the username and password when the server type needs neither. Their
+            // Validating handlers check the same flag, so hidden empty fields add no errors.
+            SetUsernameAndPasswordRequirements();
+
             if (DoingAutoConfig)
             {
                 this.wizard.Next();
             }
-
-            // This hides the username and password when the server type needs neither. Their
-            // Validating handlers check the same flag, so hidden empty fields add no errors.
-            SetUsernameAndPasswordRequirements();
         }
 
         private void pageUser_CloseFromNext(object sender, Gui.Wizard.PageEventArgs e)
@@ -629,6 +629,8 @@ namespace VMOLibrary.Wizard
 
             textUserName.Visible = bRequiresUsernameAndPassword;
             textUserPassword.Visible = bRequiresUsernameAndPassword;
+            // Errors set while the fields were required (e.g. at Load) go once they are not.
+            this.ValidateChildren(ValidationConstraints.None);
 
             server = null;
         }
