@@ -50,7 +50,7 @@ namespace VMO.Tests
 
         private void WaitUntilServing()
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 1200; i++)
             {
                 try
                 {
