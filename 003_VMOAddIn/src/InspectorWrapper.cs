@@ -129,6 +129,15 @@ namespace VMOAddIn
                     // its server and UI.
                     m_IsVoiceMessage = (msg != null) && Servers.Instance.IsAVoiceMail(msg);
 
+                    // A reply or forward the server prepared (see ItemTracking) is marked on the
+                    // draft; the send checks read these flags.
+                    if (msg != null)
+                    {
+                        MessagePropertyUtils.OriginType origin = MessagePropertyUtils.GetOriginType(msg);
+                        m_IsForwardToVoiceMessage = (origin == MessagePropertyUtils.OriginType.Forward);
+                        m_IsReplyToVoiceMessage = (origin == MessagePropertyUtils.OriginType.Reply) || (origin == MessagePropertyUtils.OriginType.ReplyAll);
+                    }
+
                     m_ItemEventWrapper = new ItemEventWrapper(this, module);
                     m_ItemEventWrapper.ConnectTo(msg, true);
                 }
@@ -204,6 +213,12 @@ namespace VMOAddIn
 
         private void DisplayTimerElapsed(object sender, ElapsedEventArgs e)
         {
+            // The timer ticks on a pool thread; the panes and ribbons it sets up are the UI thread's.
+            if (!AsynchBase.IsUIThread())
+            {
+                AsynchBase.ExecuteOnUIThread(delegate { DisplayTimerElapsed(sender, e); }, new object[] { null });
+                return;
+            }
             using (logger.LogMethod())
             {
                 // The countdown limits how many times the timer is re-armed while waiting for the

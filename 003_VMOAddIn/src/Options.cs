@@ -94,7 +94,7 @@ namespace VMOAddIn
         private void saveOptions()
         {
             string serverType = ((ServerInfo)VoiceMailTypeComboBox.SelectedItem).Type;
-            BaseServer server = GetServerBy(serverType);
+            BaseServer server = GetServerBy(serverType, true);
             if (server == null)
             {
                 logger.Error("Server for account {0} is null", m_accountInfo.DisplayName);
@@ -239,12 +239,13 @@ namespace VMOAddIn
         }
 
         /// <summary>
-        /// Reuses the account's server when its type matches. Otherwise it removes that server,
-        /// builds a new one of the requested type from the dialog fields, and saves it at once.
-        /// Every caller therefore persists a type change, even if the dialog is later cancelled.
+        /// Reuses the account's server when its type matches. Otherwise it builds one of the
+        /// requested type from the dialog fields: on save it replaces the account's server and
+        /// saves it; before that (type change, Test Settings) it is a test-only server, so a
+        /// cancelled dialog leaves the account as it was.
         /// Returns null when the account's display name is not in AccountInfoMap.
         /// </summary>
-        private BaseServer GetServerBy(string serverType)
+        private BaseServer GetServerBy(string serverType, bool bSave = false)
         {
             BaseServer server = Servers.Instance.GetServerByAccount(m_accountInfo.DisplayName);
             if (server == null || serverType != server.Type)
@@ -253,24 +254,24 @@ namespace VMOAddIn
                 // default status.
                 bool wasDefault = (Servers.Instance.Default() == server);
 
-                if (server != null)
+                if (server != null && bSave)
                 {
                     Servers.Instance.RemoveServer(server);
-                    server = null;
                 }
+                server = null;
 
                 foreach (KeyValuePair<string, AccountInfo> keyVal in AccountUtil.AccountInfoMap)
                 {
                     if (keyVal.Key == m_accountInfo.DisplayName)
                     {
 
-                        server = Servers.Instance.CreateServer(keyVal.Value.AccountObject, keyVal.Value.AccountData, serverType, false);
+                        server = Servers.Instance.CreateServer(keyVal.Value.AccountObject, keyVal.Value.AccountData, serverType, !bSave);
                         SetAccountSettingsInServer(server);
                         break;
                     }
                 }
 
-                if (server != null)
+                if (server != null && bSave)
                 {
                     // Mark as Default Server if non is selected
                     if (Servers.Instance.Default() == null || wasDefault)
@@ -421,8 +422,8 @@ namespace VMOAddIn
             RecordDeviceComboBox.Enabled = (serverInfo.RecordingDevices.Count > 0);
             PlaybackDeviceComboBox.Enabled = (serverInfo.PlaybackDevices.Count > 0);
 
-            // Switching types here already replaces and saves the account's server through
-            // GetServerBy.
+            // Switching types here gives a test-only server of the new type; OK replaces the
+            // account's server.
             BaseServer server = GetServerBy(serverInfo.Type);
             SetUsernameAndPasswordRequirements(server.RequiresUsernameAndPassword());
 
@@ -531,7 +532,7 @@ namespace VMOAddIn
             else // No account for this email found
             {
                 // No stored server exists, so the last entry of the sorted list is chosen. Its
-                // change handler creates and saves a server of that type for the account.
+                // change handler builds a test-only server of that type; OK saves it.
                 VoiceMailTypeComboBox.SelectedIndex = VoiceMailTypeComboBox.Items.Count - 1;
             }
             // From here on ServerNameTxtBox_TextChanged keeps this button in step with the host
@@ -655,8 +656,6 @@ namespace VMOAddIn
             ServerInfo serverInfo = (ServerInfo)VoiceMailTypeComboBox.SelectedItem;
 
             ServerInfo curServerInfo = (ServerInfo)VoiceMailTypeComboBox.SelectedItem;
-            // This runs before the phone number check, so pressing Test Settings can already
-            // replace and save the server.
             BaseServer server = GetServerBy(curServerInfo.Type);
             if (MAPIHelper.PhoneNumberPatternMatching(PhoneNumberTxtBox.Text))
             {
@@ -906,8 +905,7 @@ namespace VMOAddIn
         }
 
         /// <summary>
-        /// Goes through GetServerBy, so it can replace and save the account's server like the other
-        /// callers.
+        /// Goes through GetServerBy, which gives a test-only server when the selected type differs.
         /// </summary>
         void SetUsernameAndPasswordRequirements()
         {
@@ -927,8 +925,7 @@ namespace VMOAddIn
         }
 
         /// <summary>
-        /// Same side effect as above: asking can replace and save the server when the selected type
-        /// differs.
+        /// Same as above: a test-only server answers when the selected type differs.
         /// </summary>
         bool RequiresUsernameAndPassword()
         {

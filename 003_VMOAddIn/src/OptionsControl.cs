@@ -1335,13 +1335,13 @@ namespace VMOAddIn
 
 
             // Keys flags print in ascending value, so Control|Alt gives "Control, Alt", then
-            // "Control+ Alt", then "Ctrl+ Alt". With A the box reads "Ctrl+ Alt + A", and that
+            // "Ctrl+Alt". With A the box reads "Ctrl+Alt+A", the shortcut format, and that
             // exact text is what gets stored.
-            modifiers = (_modifiers.ToString()).Replace(",", "+");
+            modifiers = (_modifiers.ToString()).Replace(", ", "+");
             modifiers = modifiers.Replace("Control", "Ctrl");
 
 
-            txtHotKey.Text = modifiers + " + " + _hotkey.ToString();
+            txtHotKey.Text = modifiers + "+" + _hotkey.ToString();
         }
         #endregion ResetHotkey
 

@@ -83,6 +83,9 @@ namespace OutlookHost
                     explorer.ClearSelection();
                     explorer.AddToSelection(InboxItem(int.Parse(arg)));
                     return "selected " + InboxItem(int.Parse(arg)).Subject;
+                case "new":
+                    ((Outlook.MailItem)Application.CreateItem(Outlook.OlItemType.olMailItem)).Display();
+                    return "new message";
                 case "open":
                     InboxItem(int.Parse(arg)).Display();
                     return "opened " + InboxItem(int.Parse(arg)).Subject;
@@ -114,8 +117,12 @@ namespace OutlookHost
                 case "forms":
                     return string.Join(Environment.NewLine, OpenForms().Select(f => f.GetType().Name + ": " + f.Text));
                 case "show":
-                    return string.Join(Environment.NewLine, Controls(OpenForms().First()).Where(c => c.Visible && c.Text.Length > 0)
-                        .Select(c => c.Name + ": " + c.Text));
+                    // A message box draws its text itself; Mono keeps it in msgbox_text.
+                    FieldInfo boxText = OpenForms().First().GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    if (boxText != null)
+                        return "text: " + boxText.GetValue(OpenForms().First());
+                    return string.Join(Environment.NewLine, Controls(OpenForms().First()).Where(c => c.Visible && (c.Text.Length > 0 || c is ListView))
+                        .Select(c => c.Name + ": " + (c is ListView ? string.Join(", ", ((ListView)c).Items.Cast<ListViewItem>().Select(i => i.Text)) : c.Text)));
                 case "press":
                     Control pressed = FindControl(arg);
                     if (pressed == null)
@@ -131,11 +138,39 @@ namespace OutlookHost
                     if (field == null)
                         return "no field " + set[0];
                     ComboBox combo = field as ComboBox;
-                    if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                    if (field is ListView)
+                        foreach (ListViewItem item in ((ListView)field).Items)
+                            item.Selected = item.Name == (set.Length > 1 ? set[1] : "");
+                    else if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
                         combo.SelectedIndex = combo.FindStringExact(set.Length > 1 ? set[1] : "");
                     else
                         field.Text = set.Length > 1 ? set[1] : "";
                     return set[0] + " = " + field.Text;
+                case "slide":
+                    // A person clicks a slider at PERCENT of its length (a track bar takes the value there).
+                    int cut = arg.LastIndexOf(' ');
+                    Control slider = FindControl(arg.Substring(0, cut));
+                    if (slider == null)
+                        return "nothing to slide named " + arg.Substring(0, cut);
+                    int percent = int.Parse(arg.Substring(cut + 1));
+                    TrackBar bar = slider as TrackBar;
+                    if (bar != null)
+                        bar.Value = bar.Minimum + (bar.Maximum - bar.Minimum) * percent / 100;
+                    else
+                        foreach (string raise in new[] { "OnMouseDown", "OnMouseUp" })
+                            typeof(Control).GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(slider,
+                                new object[] { new MouseEventArgs(MouseButtons.Left, 1, slider.Width * percent / 100, slider.Height / 2, 0) });
+                    return "slid " + arg;
+                case "type":
+                    // A person presses a key combination (e.g. Ctrl+Alt+A) in a field.
+                    string[] typed = arg.Split(new[] { ' ' }, 2);
+                    Control keyField = FindControl(typed[0]);
+                    if (keyField == null)
+                        return "no field " + typed[0];
+                    KeyEventArgs keys = new KeyEventArgs((Keys)new KeysConverter().ConvertFromInvariantString(typed[1]));
+                    foreach (string raise in new[] { "OnKeyDown", "OnKeyUp" })
+                        typeof(Control).GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(keyField, new object[] { keys });
+                    return typed[0] + " = " + keyField.Text;
                 case "options":
                     Module.ShowPropertyPage();
                     return "options page";
@@ -144,8 +179,8 @@ namespace OutlookHost
                     System.Windows.Forms.Application.ExitThread();
                     return "bye";
                 default:
-                    return "commands: list, select N, open N, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, " +
-                        "forms, show, press NAME, set NAME VALUE, wait MS, quit";
+                    return "commands: list, select N, open N, new, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, " +
+                        "forms, show, press NAME, set NAME VALUE, type NAME KEYS, slide NAME PERCENT, wait MS, quit";
             }
         }
 

@@ -21,21 +21,14 @@ namespace VMO.Tests
         [Fact]
         public void StartLoadsAndConnectsTheConfiguredServer()
         {
-            string mailbox = HostSetup.SampleMailbox();
-            UiThread.Run(() =>
+            HostSetup.Run(m_Server.Host, host =>
             {
-                ServerSetup.StartLibrary(mailbox);
-                ServerSetup.Configure(m_Server.Host);
-
-                var host = new OutlookHost.Host(mailbox);
-
                 BaseServer server = Servers.Instance.ServerList.Single();
                 Assert.Equal(ServerSetup.Account, server.AccountName);
-                Assert.True(UiThread.PumpUntil(() => server.State == ServerState.Connected));
+                Assert.Equal(ServerState.Connected, server.State);
                 // The explorer's New Voice Message group shows: the server can record.
                 var group = (AddinExpress.MSO.ADXRibbonGroup)host.Module.FindControls(NewVoiceMessageGroupId).Single();
                 Assert.True(group.Visible);
-                host.Module.Disconnect();
             });
         }
 

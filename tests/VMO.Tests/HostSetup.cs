@@ -1,11 +1,14 @@
+using System;
 using System.IO;
+using Microsoft.Win32;
 using VMOLibrary.Servers;
+using Xunit;
 
 namespace VMO.Tests
 {
     /// <summary>
     /// The add-in started in the host example (stubs/OutlookHost) on a fresh copy of the sample
-    /// mailbox; call on a UI thread (UiThread.Run).
+    /// mailbox.
     /// </summary>
     internal static class HostSetup
     {
@@ -16,15 +19,36 @@ namespace VMO.Tests
             return mailbox;
         }
 
-        /// <summary>Starts the add-in with "Alice Voicemail" linked to the stand-in server and connected.</summary>
-        public static OutlookHost.Host StartWithServer(string serverHost, string type = Servers.SERVER_TYPE_CONNECTION_8_5_INT)
+        /// <summary>
+        /// Runs job on a UI thread of its own with the add-in started on a copy of the sample mailbox
+        /// (first changed by prepare), "Alice Voicemail" linked to the stand-in server at serverHost
+        /// and connected, and Ctrl+Shift+M as the New Voice Message hot key (as in samples/registry).
+        /// The add-in is disconnected afterwards, so that none of its windows acts in a later test.
+        /// </summary>
+        public static void Run(string serverHost, Action<OutlookHost.Host> job, Action<string> prepare = null)
         {
-            string mailbox = SampleMailbox();
-            ServerSetup.StartLibrary(mailbox);
-            ServerSetup.Configure(serverHost, type);
-            var host = new OutlookHost.Host(mailbox);
-            UiThread.PumpUntil(() => Servers.Instance.Default().State == ServerState.Connected);
-            return host;
+            UiThread.Run(() =>
+            {
+                string mailbox = SampleMailbox();
+                if (prepare != null)
+                    prepare(mailbox);
+                ServerSetup.StartLibrary(mailbox);
+                ServerSetup.Configure(serverHost);
+                Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Calranex Systems\ViewMail for Outlook\VoiceMailHotKey").SetValue("VoiceMailHotKey", "Ctrl+Shift+M");
+                var host = new OutlookHost.Host(mailbox);
+                try
+                {
+                    // Once connected, the server's settings arrive and the panes are set up again.
+                    bool settled = false;
+                    Servers.Instance.ServerHasChanged += (s, e) => settled = true;
+                    Assert.True(UiThread.PumpUntil(() => settled && Servers.Instance.Default().State == ServerState.Connected));
+                    job(host);
+                }
+                finally
+                {
+                    host.Module.Disconnect();
+                }
+            });
         }
     }
 }

@@ -300,8 +300,8 @@ namespace VMOLibrary.CnxRestSvc
                     resultPath = GetMessageUriFromFolder(messageId, DeletedMessagesPath);
                 }
 
-                // The details suffix is always appended: a path P becomes "P?details=true".
-                string result = string.Format(CultureInfo.InvariantCulture, "{0}{1}", resultPath, MessagesAccessDetailsTrue);
+                // A found path P becomes "P?details=true"; a message in neither folder has no URI.
+                string result = string.IsNullOrEmpty(resultPath) ? resultPath : string.Format(CultureInfo.InvariantCulture, "{0}{1}", resultPath, MessagesAccessDetailsTrue);
 
                 return result;
             }

@@ -1421,7 +1421,10 @@ namespace VMOLibrary.TaskPanes
                             }
                             else
                             {
-                                server.GetAttachmentAudio(msg, audioManager);
+                                if (!server.GetAttachmentAudio(msg, audioManager))
+                                {
+                                    LanguageUtils.ShowLocalized("NoAudioContentAvailable");
+                                }
                                 FormatTotalMessageLength();
                                 PlayLocalAudio();
                             }

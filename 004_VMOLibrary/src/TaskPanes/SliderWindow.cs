@@ -26,6 +26,7 @@ namespace VMOLibrary.TaskPanes
             m_TrackBar.Orientation = Orientation.Vertical;
             m_TrackBar.TickStyle = TickStyle.None;
             m_TrackBar.Dock = DockStyle.Fill;
+            m_TrackBar.AccessibleName = "Volume";
             m_TrackBar.ValueChanged += new EventHandler(TrackBar_ValueChanged);
 
             FormBorderStyle = FormBorderStyle.None;

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using VMOLibrary.Logger;
+using VMOLibrary.Servers;
+using VMOLibrary.Utils;
+using VMOLibrary.Wizard;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace VMO.Tests
+{
+    /// <summary>
+    /// The settings jobs from the host example: the Settings dialog with its accounts, the
+    /// per-account Options dialog, the Outlook Options page, Email Log Files, About and Initialize.
+    /// </summary>
+    public class SettingsJobTests : IClassFixture<VoicemailServerFixture>
+    {
+        private const string Root = @"SOFTWARE\Calranex Systems\ViewMail for Outlook\";
+        private readonly VoicemailServerFixture m_Server;
+
+        public SettingsJobTests(VoicemailServerFixture server)
+        {
+            TestEnvironment.Ensure();
+            m_Server = server;
+        }
+
+        [Fact]
+        public void SettingsAddsAnAccountSetsItDefaultAndRemovesAnother()
+        {
+            string defaultSet = null;
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                Act(host, "click Settings", "press Add...", "set comboEmailAccount Bob Voicemail", "press OK", OptionsReady(host),
+                    "set PasswordTxtBox hunter2", "set PhoneNumberTxtBox 1002", "press OK",
+                    "set listView Bob Voicemail", "press Set as Default",
+                    Until(() => { defaultSet = Servers.Instance.Default().AccountName + "/" + Saved("DefaultServer"); return true; }),
+                    "set listView " + ServerSetup.Account, "press Remove", "press Cancel");
+
+                Assert.Equal("Bob Voicemail/Bob Voicemail", defaultSet);
+                BaseServer bob = Servers.Instance.ServerList.Single();
+                Assert.Equal("Bob Voicemail", bob.AccountName);
+                Assert.Equal(m_Server.Host, Saved("Host", "Bob Voicemail"));
+                Assert.Equal("bob", Saved("UserName", "Bob Voicemail"));
+                Assert.Equal("1002", Saved("Phone", "Bob Voicemail"));
+                Assert.Null(Saved("Type", ServerSetup.Account));
+            }, mailbox => File.AppendAllText(Path.Combine(mailbox, "accounts.txt"), "\nBob Voicemail|IMAP|" + m_Server.Host + "|bob|bob@example.com\n"));
+        }
+
+        [Fact]
+        public void OptionsDialogTestsTheSettingsAndSavesThem()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                string valid = LanguageUtils.GetSafeLocalizedString("AccountSettingAreValid");
+
+                List<string> said = Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                    "set PhoneNumberTxtBox 1002", "press Test Settings", Until(() => host.Execute("show").Contains(valid)), "press OK",
+                    "show", "press OK", "press Cancel");
+
+                Assert.Contains("lblServerStatusText: " + LanguageUtils.GetSafeLocalizedString("ServerStatus_Connected"), said.Single(s => s.Contains("lblServerStatusText")));
+                Assert.Equal("1002", Saved("Phone", ServerSetup.Account));
+                Assert.Equal("1002", Servers.Instance.Default().PhoneNumber);
+            });
+        }
+
+        [Fact]
+        public void OptionsDialogCancelledKeepsTheServerKind()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                BaseServer server = Servers.Instance.Default();
+
+                Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                    "set VoiceMailTypeComboBox " + Servers.Instance.ServerInfoByType(Servers.SERVER_TYPE_CONNECTION_7).DisplayName,
+                    OptionsReady(host), "press Cancel", "press Cancel");
+
+                Assert.Same(server, Servers.Instance.ServerList.Single());
+                Assert.Equal(Servers.SERVER_TYPE_CONNECTION_8_5_INT, Saved("Type", ServerSetup.Account));
+            });
+        }
+
+        [Fact]
+        public void OptionsDialogRefusesAnInvalidPhoneNumber()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                string invalid = "text: " + LanguageUtils.GetSafeLocalizedString("InvalidExtension");
+
+                // Refused by Test Settings, then by OK, which closes the dialog without saving.
+                List<string> said = Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                    "set PhoneNumberTxtBox 12a", "press Test Settings", "show", "press OK", "press OK", "show", "press OK", "press Cancel");
+
+                Assert.Equal(2, said.Count(s => s == invalid));
+                Assert.Equal("1001", Saved("Phone", ServerSetup.Account));
+                Assert.Equal("1001", Servers.Instance.Default().PhoneNumber);
+            });
+        }
+
+        [Fact]
+        public void EditIsRefusedWhileAMessageIsPaused()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                List<string> said = Act(host, "select 3", Until(() => host.Execute("press Play") == "pressed Play"), "press Pause",
+                    "click Settings", "set listView " + ServerSetup.Account, "press Edit", "show", "press OK", "press Cancel");
+
+                Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("OptionsEditAccountError"), said);
+            });
+        }
+
+        [Fact]
+        public void OptionsPageAppliesDebugLoggingLanguageAndHotKey()
+        {
+            string libraryDir = Path.GetDirectoryName(typeof(NLogger).Assembly.Location);
+            string manifest = Path.Combine(libraryDir, "adxloader.dll.manifest");
+            // A language pack installs its folder beside the add-in.
+            string french = Path.Combine(libraryDir, "fr-FR");
+            Directory.CreateDirectory(french);
+            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("generateLogFile=\"true\"", "generateLogFile=\"false\""));
+            try
+            {
+                HostSetup.Run(m_Server.Host, host =>
+                {
+                    List<string> said = Act(host, "options", "press EnableDebugger", "type txtHotKey Ctrl+Alt+A",
+                        "set languagesComboBox " + new CultureInfo("fr-FR").NativeName, "press Apply", "show", "press OK", "press OK");
+
+                    Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("RequiresRestart"), said);
+                    Assert.Equal(NLog.LogLevel.Debug, NLogger.CurrentLogLevel);
+                    Assert.Equal("Debug", Registry.CurrentUser.OpenSubKey(Root + "Logging").GetValue("LogLevel"));
+                    Assert.Contains("generateLogFile=\"true\"", File.ReadAllText(manifest));
+                    Assert.Equal("Ctrl+Alt+A", Registry.CurrentUser.OpenSubKey(Root + "VoiceMailHotKey").GetValue("VoiceMailHotKey"));
+                    Assert.Equal("fr-FR", LanguageUtils.GetSelectedLanguageFromRegistry());
+                });
+            }
+            finally
+            {
+                Directory.Delete(french);
+                Registry.CurrentUser.DeleteSubKeyTree(Root + "Language", false);
+                NLogger.ChangeLogLevel(NLog.LogLevel.Info);
+            }
+        }
+
+        [Fact]
+        public void EmailLogFilesOpensAMailWithTheZippedLogs()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                Act(host, "click Email Log Files");
+
+                Outlook.MailItem mail = (Outlook.MailItem)host.Application.ActiveInspector().CurrentItem;
+                Assert.Equal(LanguageUtils.GetSafeLocalizedString("ViewMailLogFiles"), mail.Subject);
+                string zip = Path.Combine(TestPaths.NewTempDir(), "LogFiles.zip");
+                mail.Attachments[1].SaveAsFile(zip);
+                using (var archive = Ionic.Zip.ZipFile.Read(zip))
+                    Assert.Contains(archive.Entries, e => e.FileName.EndsWith("log.txt"));
+            });
+        }
+
+        [Fact]
+        public void AboutOpensTheAboutDialog()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                List<string> said = Act(host, "click " + LanguageUtils.GetSafeLocalizedString("AboutCalranexViewMail"), "forms", "press OK");
+
+                Assert.StartsWith(typeof(VMOLibrary.HelpAboutDialog.VmoHelpAbout).Name + ":", said[1]);
+            });
+        }
+
+        [Fact]
+        public void InitializeRunsTheWizardUntilEveryAccountIsLinked()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                string initialize = "click " + LanguageUtils.GetSafeLocalizedString("WizardName");
+
+                // Alice's Exchange account is not linked yet: the wizard offers to link it.
+                Act(host, initialize, Until(() =>
+                {
+                    Form wizard = Application.OpenForms.OfType<FirstTimeWizard>().FirstOrDefault();
+                    if (wizard != null)
+                        wizard.Close();
+                    return wizard != null;
+                }));
+
+                AccountInfo exchange = AccountUtil.GetOutlookAccountByDisplayName("Alice Exchange");
+                Servers.Instance.CreateServer(exchange.AccountObject, exchange.AccountData, Servers.SERVER_TYPE_UNITY_7, false);
+                List<string> said = Act(host, initialize, "show", "press OK");
+
+                Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("AllEmailAccountsAssociated"), said);
+            });
+        }
+
+        /// <summary>
+        /// Carries out the steps on this UI thread as a person would, the way the host example
+        /// reads its commands: a host command (its answers are returned in the order the commands
+        /// end), or a condition to wait for. A command that opens a dialog ends when the dialog
+        /// closes; after a second the next steps act in the dialog meanwhile.
+        /// </summary>
+        private static List<string> Act(OutlookHost.Host host, params object[] steps)
+        {
+            var said = new List<string>();
+            var posted = new List<IAsyncResult>();
+            var ui = new Control();
+            ui.CreateControl();
+            // Under Mono a dialog's loop sees that its dialog closed only after a window message
+            // (an invoke runs inside the loop's wait): a repaint ends it before the next step.
+            Action repaint = () =>
+            {
+                ui.Invoke(new Action(() => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList().ForEach(f => f.Invalidate())));
+                Thread.Sleep(50);
+            };
+            var person = new Thread(() =>
+            {
+                foreach (object step in steps)
+                {
+                    Func<bool> until = step as Func<bool>;
+                    while (until != null && !(bool)ui.Invoke(until))
+                        repaint();
+                    if (until != null)
+                        continue;
+                    IAsyncResult command = ui.BeginInvoke(new Action(() =>
+                    {
+                        try { said.Add(host.Execute((string)step)); }
+                        catch (Exception ex) { said.Add("failed: " + ex); }
+                    }));
+                    lock (posted)
+                        posted.Add(command);
+                    command.AsyncWaitHandle.WaitOne(1000);
+                    for (int i = 0; i < 3; i++)
+                        repaint();
+                }
+            });
+            person.Start();
+            bool finished = UiThread.PumpUntil(() =>
+            {
+                lock (posted)
+                    return !person.IsAlive && posted.All(c => c.IsCompleted);
+            }, 60000);
+            ui.Dispose();
+            Assert.True(finished, "steps left undone after: " + string.Join(" | ", said));
+            return said;
+        }
+
+        private static Func<bool> Until(Func<bool> condition)
+        {
+            return condition;
+        }
+
+        /// <summary>
+        /// Waits for the per-account Options dialog with no warning over it: the warnings it gives
+        /// when it sets the devices to the computer's default while this computer has no speakers
+        /// or microphone (the library looks once, maybe before these tests) are answered.
+        /// </summary>
+        private static Func<bool> OptionsReady(OutlookHost.Host host)
+        {
+            return () =>
+            {
+                if (!host.Execute("show").StartsWith("text: "))
+                    return Application.OpenForms.OfType<VMOAddIn.Options>().Any(f => f.Visible);
+                host.Execute("press OK");
+                return false;
+            };
+        }
+
+        /// <summary>A value of the profile's Servers key, or of an account's server under it.</summary>
+        private static string Saved(string name, string account = null)
+        {
+            string key = Root + @"Profiles\" + AccountUtil.ProfileName + @"\Servers" + (account == null ? "" : @"\" + account);
+            using (RegistryKey servers = Registry.CurrentUser.OpenSubKey(key))
+                return servers == null ? null : servers.GetValue(name) as string;
+        }
+    }
+}
