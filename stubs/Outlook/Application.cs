@@ -176,6 +176,15 @@ namespace Microsoft.Office.Interop.Outlook
             throw new COMException("The item with the entry ID " + EntryIDItem + " could not be found.", OutlookStandIn.Mailbox.MAPI_E_NOT_FOUND);
         }
 
+        /// <summary>Finds a folder of the store by EntryID.</summary>
+        public MAPIFolder GetFolderFromID(string EntryIDFolder, object EntryIDStore = null)
+        {
+            MAPIFolder folder = DefaultStore == null ? null : DefaultStore.AllFolders().FirstOrDefault(f => f.EntryID == EntryIDFolder);
+            if (folder == null)
+                throw new COMException("The folder with the entry ID " + EntryIDFolder + " could not be found.", OutlookStandIn.Mailbox.MAPI_E_NOT_FOUND);
+            return folder;
+        }
+
         /// <summary>Resolves an address entry ID (AddressEntry.ID, e.g. from PR_SENT_REPRESENTING_ENTRYID as hex).</summary>
         public AddressEntry GetAddressEntryFromID(string ID)
         {

@@ -21,11 +21,12 @@ namespace VMO.Tests
 
         /// <summary>
         /// Runs job on a UI thread of its own with the add-in started on a copy of the sample mailbox
-        /// (first changed by prepare), "Alice Voicemail" linked to the stand-in server at serverHost
-        /// and connected, and Ctrl+Shift+M as the New Voice Message hot key (as in samples/registry).
+        /// (first changed by prepare), one of Alice's accounts ("Alice Voicemail" unless told)
+        /// linked to the stand-in server at serverHost as the server kind type and connected, and Ctrl+Shift+M as the New Voice Message hot key (as in samples/registry).
         /// The add-in is disconnected afterwards, so that none of its windows acts in a later test.
         /// </summary>
-        public static void Run(string serverHost, Action<OutlookHost.Host> job, Action<string> prepare = null)
+        public static void Run(string serverHost, Action<OutlookHost.Host> job, Action<string> prepare = null,
+            string type = Servers.SERVER_TYPE_CONNECTION_8_5_INT, string account = ServerSetup.Account)
         {
             UiThread.Run(() =>
             {
@@ -33,7 +34,7 @@ namespace VMO.Tests
                 if (prepare != null)
                     prepare(mailbox);
                 ServerSetup.StartLibrary(mailbox);
-                ServerSetup.Configure(serverHost);
+                ServerSetup.Configure(serverHost, type, account);
                 Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Calranex Systems\ViewMail for Outlook\VoiceMailHotKey").SetValue("VoiceMailHotKey", "Ctrl+Shift+M");
                 var host = new OutlookHost.Host(mailbox);
                 try

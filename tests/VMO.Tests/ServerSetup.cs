@@ -35,12 +35,12 @@ namespace VMO.Tests
 
         /// <summary>
         /// Creates Alice's server of the given kind (a Servers.SERVER_TYPE_* name) for host (e.g.
-        /// VoicemailServerFixture.Host) and saves it in the registry; a later
+        /// VoicemailServerFixture.Host) on one of her accounts and saves it in the registry; a later
         /// Servers.CreateInstance loads it from there, as at the add-in's start.
         /// </summary>
-        public static BaseServer Configure(string host, string type = Servers.SERVER_TYPE_CONNECTION_8_5_INT)
+        public static BaseServer Configure(string host, string type = Servers.SERVER_TYPE_CONNECTION_8_5_INT, string accountName = Account)
         {
-            AccountInfo account = AccountUtil.GetOutlookAccountByDisplayName(Account);
+            AccountInfo account = AccountUtil.GetOutlookAccountByDisplayName(accountName);
             BaseServer server = Servers.Instance.CreateServer(account.AccountObject, account.AccountData, type, false);
             server.HostName = host;
             server.UserName = "alice";

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using VMOLibrary.Audio;
+using VMOLibrary.MAPIHelper;
 using VMOLibrary.Servers;
 using VMOLibrary.Utils;
 using Xunit;
@@ -17,6 +18,7 @@ namespace VMO.Tests
     /// </summary>
     public class UnityTests : IClassFixture<HttpsServerFixture>
     {
+        private const string Exchange = "Alice Exchange";
         private readonly HttpsServerFixture m_Fixture;
         private Outlook.Application m_App;
 
@@ -32,15 +34,9 @@ namespace VMO.Tests
         private BaseServer UnityServer(string type)
         {
             m_App = ServerSetup.StartLibrary(m_Fixture.Mailbox);
-            AccountInfo account = AccountUtil.GetOutlookAccountByDisplayName("Alice Exchange");
-            BaseServer saved = Servers.Instance.CreateServer(account.AccountObject, account.AccountData, type, false);
-            saved.HostName = m_Fixture.Host;
-            saved.UserName = "alice";
-            saved.Password = "secret";
-            saved.PhoneNumber = "1001";
-            Assert.True(saved.Save());
+            ServerSetup.Configure(m_Fixture.Host, type, Exchange);
             Servers.CreateInstance(m_App, AccountUtil.ProfileName);
-            return Servers.Instance.GetServerByAccount("Alice Exchange");
+            return Servers.Instance.GetServerByAccount(Exchange);
         }
 
         [Fact]
@@ -88,6 +84,32 @@ namespace VMO.Tests
             var expected = order.SelectMany((name, i) => (i == 0 ? new short[0] : beep).Concat(Pcm(Path.Combine(message, name))));
             var heard = Directory.GetFiles(played).OrderBy(f => f, StringComparer.Ordinal).SelectMany(Pcm);
             Assert.Equal(expected, heard);
+        }
+
+        [Fact]
+        public void UnityForwardClearsTheInboxSideEffectsAndCarriesTheAudio()
+        {
+            HostSetup.Run(m_Fixture.Host, host =>
+            {
+                Outlook.Items inbox = host.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).Items;
+                foreach (Outlook.MailItem item in inbox)
+                    MAPIHelper.SetMAPIIDPropLong(item.MAPIOBJECT, 0x8510, 0x41);
+                host.Execute("select 4");
+
+                host.Execute("forward");
+
+                Assert.All(inbox.Cast<Outlook.MailItem>(), item => Assert.Equal(0, MAPIHelper.GetMAPIIDPropLong(item.MAPIOBJECT, 0x8510)));
+                Outlook.MailItem forward = host.CurrentItem;
+                Assert.StartsWith("FW: ", forward.Subject);
+                Assert.True(Servers.Instance.IsAVoiceMail(forward));
+                Assert.Equal("VoiceMessage.wav", forward.Attachments[1].FileName);
+            }, mailbox =>
+            {
+                string message = Path.Combine(mailbox, "Inbox", "voice-unity");
+                Directory.CreateDirectory(message);
+                File.WriteAllText(Path.Combine(message, "message.txt"), "Subject: Unity voice message\nFrom: Bob Example <bob@example.com>\nMessage-Class: IPM.Note.Voice.Unity\n\nBody\n");
+                File.WriteAllBytes(Path.Combine(message, "VoiceMessage.wav"), Wav(1000, 400));
+            }, Servers.SERVER_TYPE_UNITY_8, Exchange);
         }
 
         /// <summary>

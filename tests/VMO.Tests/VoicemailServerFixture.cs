@@ -11,41 +11,68 @@ namespace VMO.Tests
     /// The stand-in voicemail server on [::1] over a copy of the sample mailbox (samples/mailbox);
     /// calls play ten times faster than real time.
     /// </summary>
-    public sealed class VoicemailServerFixture : IDisposable
+    public class VoicemailServerFixture : IDisposable
     {
+        /// <summary>One certificate for the test run: cert.sh makes it once and trusts it each time.</summary>
+        private static readonly string CertDir = Path.Combine(TestPaths.NewTempDir(), "cert");
+
         public readonly string Mailbox;
         public readonly int Port;
+        private readonly int m_HttpsPort;
         private readonly Process m_Process;
 
         public VoicemailServerFixture()
+            : this(false)
         {
+        }
+
+        /// <summary>
+        /// With https, the server also serves https with a certificate that
+        /// stubs/VoicemailServer/cert.sh makes and trusts for this test run's Mono (its user store
+        /// lies under TestEnvironment's XDG_CONFIG_HOME), and Host is the https address.
+        /// </summary>
+        protected VoicemailServerFixture(bool https)
+        {
+            TestEnvironment.Ensure();
             Mailbox = Path.Combine(TestPaths.NewTempDir(), "mailbox");
             CopyFolder(Path.Combine(TestPaths.Root, "samples", "mailbox"), Mailbox);
             Port = FreePort();
             string server = Path.Combine(TestPaths.Stub("VoicemailServer"), "bin", "Debug", "net10.0", "VoicemailServer.dll");
-            var info = new ProcessStartInfo("dotnet", String.Format("\"{0}\" --mailbox \"{1}\" --port {2} --time-factor 10", server, Mailbox, Port))
+            string arguments = String.Format("\"{0}\" --mailbox \"{1}\" --port {2} --time-factor 10", server, Mailbox, Port);
+            if (https)
             {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            m_Process = Process.Start(info);
-            m_Process.OutputDataReceived += (s, e) => { };
-            m_Process.ErrorDataReceived += (s, e) => { };
-            m_Process.BeginOutputReadLine();
-            m_Process.BeginErrorReadLine();
+                m_HttpsPort = FreePort();
+                Run("sh", String.Format("\"{0}\" \"{1}\"", Path.Combine(TestPaths.Stub("VoicemailServer"), "cert.sh"), CertDir)).WaitForExit();
+                arguments += String.Format(" --https-port {0} --cert-dir \"{1}\"", m_HttpsPort, CertDir);
+            }
+            m_Process = Run("dotnet", arguments);
             WaitUntilServing();
         }
 
         /// <summary>The address the add-in's Host setting takes.</summary>
         public string Host
         {
-            get { return "[::1]:" + Port; }
+            get { return "[::1]:" + (m_HttpsPort != 0 ? m_HttpsPort : Port); }
         }
 
         public string CallsFolder
         {
             get { return Path.Combine(Mailbox, "server", "calls"); }
+        }
+
+        private static Process Run(string program, string arguments)
+        {
+            var process = Process.Start(new ProcessStartInfo(program, arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            process.OutputDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
         }
 
         private void WaitUntilServing()
@@ -54,7 +81,7 @@ namespace VMO.Tests
             {
                 try
                 {
-                    var request = (HttpWebRequest)WebRequest.Create("http://" + Host + "/vmrest/version");
+                    var request = (HttpWebRequest)WebRequest.Create("http://[::1]:" + Port + "/vmrest/version");
                     using (request.GetResponse())
                         return;
                 }

@@ -3,26 +3,24 @@ using Microsoft.Office.Interop.Outlook;
 namespace VMOLibrary.Servers
 {
     /// <summary>
-    /// An Outlook search folder that a Unity server scans for voice messages.
+    /// The Outlook folder that a Unity server scans for voice messages (ScanForSideEffects), kept by
+    /// its EntryID so that each scan works on a reference of its own.
     /// </summary>
     internal class SearchFolder
     {
-        private readonly MAPIFolder m_Folder;
+        private readonly string m_FolderID;
 
-        /// <summary>
-        /// Wraps the search folder; null stands for a search folder that does not exist.
-        /// </summary>
-        public SearchFolder(MAPIFolder folder)
+        public SearchFolder(string folderID)
         {
-            m_Folder = folder;
+            m_FolderID = folderID;
         }
 
         /// <summary>
-        /// The search folder, or null when there is none; the caller releases it.
+        /// The folder, looked up in the session; the caller releases it.
         /// </summary>
         public MAPIFolder GetSearchFolderReference()
         {
-            return m_Folder;
+            return Servers.Instance.OutlookSession.GetFolderFromID(m_FolderID);
         }
     }
 }

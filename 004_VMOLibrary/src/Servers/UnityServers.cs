@@ -57,13 +57,20 @@ namespace VMOLibrary.Servers
 
         /// <summary>
         /// Reads the account's settings through the base class and registers Unity's voice
-        /// message attachment name, so GetAudio plays it; the kinds set their security flags.
+        /// message attachment name, so GetAudio plays it, and the Inbox as the folder that
+        /// ScanForSideEffects scans; the kinds set their security flags.
         /// </summary>
         protected UnityServers(object accountobj, AccountDataWrapper account, RegistryKey regkey, bool bTestOnly)
             : base(accountobj, account, regkey, bTestOnly)
         {
             m_VoiceMessageFileName = UNITY_VOICE_MESSAGE_ATTACHMENT_NAME;
             AddAlternateAudioFileName(UNITY_VOICE_MESSAGE_ATTACHMENT_NAME);
+
+            // Unity delivers its voice messages to the Inbox: that is the folder scanned before a forward.
+            MAPIFolder inbox = Servers.Instance.OutlookSession.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
+            m_SearchFolderID = inbox.EntryID;
+            m_SearchFolder = new SearchFolder(m_SearchFolderID);
+            ComUtil.ReleaseComObject(inbox);
         }
 
         /// <summary>
@@ -193,6 +200,7 @@ namespace VMOLibrary.Servers
 
         protected override MailItem ForwardVoiceMailMessage(MailItem originalMsg, MailItem newMsg, ref bool cancel)
         {
+            ScanForSideEffects();
             return null;
         }
 
