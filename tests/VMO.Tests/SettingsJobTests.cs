@@ -254,9 +254,8 @@ namespace VMO.Tests
         }
 
         /// <summary>
-        /// Waits for the per-account Options dialog with no warning over it: the warnings it gives
-        /// when it sets the devices to the computer's default while this computer has no speakers
-        /// or microphone (the library looks once, maybe before these tests) are answered.
+        /// Waits for the per-account Options dialog with no warning over it: a warning it gives as it
+        /// sets itself up (e.g. a device it cannot find) is answered.
         /// </summary>
         private static Func<bool> OptionsReady(OutlookHost.Host host)
         {

@@ -59,7 +59,10 @@ namespace VMO.Tests
 
             Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, false));
 
-            string call = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav").Single();
+            // The stand-in server writes the call's file as the call ends, after the playback.
+            string[] calls = null;
+            Assert.True(UiThread.PumpUntil(() => Directory.Exists(m_Fixture.CallsFolder) && (calls = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav")).Length > 0));
+            string call = calls.Single();
             Assert.Equal(Pcm(Path.Combine(m_Fixture.Mailbox, "Inbox", "voice-1234567", "VoiceMessage.wav")), Pcm(call));
         }
 
