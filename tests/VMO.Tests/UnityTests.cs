@@ -29,14 +29,18 @@ namespace VMO.Tests
 
         /// <summary>
         /// Links "Alice Exchange" to a Unity kind the way the settings are saved, then starts the
-        /// library again as the add-in does, so the server is read back from the registry.
+        /// library again as the add-in does, so the server is read back from the registry and connected.
         /// </summary>
         private BaseServer UnityServer(string type)
         {
             m_App = ServerSetup.StartLibrary(m_Fixture.Mailbox);
             ServerSetup.Configure(m_Fixture.Host, type, Exchange);
             Servers.CreateInstance(m_App, AccountUtil.ProfileName);
-            return Servers.Instance.GetServerByAccount(Exchange);
+            BaseServer server = Servers.Instance.GetServerByAccount(Exchange);
+            // The library connects the server in the background; Mono's SOAP client fails requests
+            // that go out at the same time as the first ones.
+            Assert.True(UiThread.PumpUntil(() => server.State == ServerState.Connected));
+            return server;
         }
 
         [Fact]
@@ -59,10 +63,7 @@ namespace VMO.Tests
 
             Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, false));
 
-            // The stand-in server writes the call's file as the call ends, after the playback.
-            string[] calls = null;
-            Assert.True(UiThread.PumpUntil(() => Directory.Exists(m_Fixture.CallsFolder) && (calls = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav")).Length > 0));
-            string call = calls.Single();
+            string call = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav").Single();
             Assert.Equal(Pcm(Path.Combine(m_Fixture.Mailbox, "Inbox", "voice-1234567", "VoiceMessage.wav")), Pcm(call));
         }
 
