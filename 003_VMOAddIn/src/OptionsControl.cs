@@ -638,9 +638,6 @@ namespace VMOAddIn
         #region SaveDebugOptions
 
         /// <summary>
-        /// Saves the debug options set by user
-        /// </summary>
-        /// <summary>
         /// Saves the debug, language and hot key settings, and says when Outlook must restart.
         /// </summary>
         public void SaveOptions()
@@ -660,6 +657,9 @@ namespace VMOAddIn
             }
         }
 
+        /// <summary>
+        /// Saves the debug options set by user
+        /// </summary>
         public void SaveDebugOptions()
         {
             if (EnableDebugger.Checked)
