@@ -74,7 +74,7 @@ namespace VMO.Tests
                 Assert.True(UiThread.PumpUntil(() => !pane.GetAudioControl().IsPlaying));
                 Assert.Equal(recording, ComposeSetup.Wav(AudioSetup.Played(m_Played).Last()));
 
-                Assert.Equal(ComposeSetup.Text("ReplaceRecording"), ComposeSetup.Answer("No", () => host.Execute("press Record")));
+                Assert.Equal(ComposeSetup.Text("ReplaceRecording"), ComposeSetup.Answer(host, "No", () => host.Execute("press Record")));
                 Assert.False(pane.GetAudioControl().IsRecording);
                 Assert.Equal(recording, ComposeSetup.Recording(host.CurrentItem));
             });
@@ -89,7 +89,7 @@ namespace VMO.Tests
                 VMOAddIn.AudioPane pane = ComposeSetup.Pane(host);
                 // Connection 8.5 IMAP (Restricted): no phone playback of a local recording.
                 Assert.Equal(ComposeSetup.Text("PlaybackDeviceCannotBeSetToPhoneUnlessRecordDeviceIsPhone"),
-                    ComposeSetup.Answer("OK", () => host.Execute("pick Playback Phone")));
+                    ComposeSetup.Answer(host, "OK", () => host.Execute("pick Playback Phone")));
                 Assert.Equal(0, DropDown(host, "Playback").SelectedItemIndex);
 
                 Assert.Equal("picked Phone", host.Execute("pick Recording Phone"));
@@ -97,7 +97,7 @@ namespace VMO.Tests
                 host.Execute("pick Playback Phone");
                 Assert.Equal("Telephone", pane.GetAudioControl().PlaybackDevice.Name);
                 Assert.Equal(ComposeSetup.Text("IfPlaybackDeviceIsPhoneRecordDeviceMustBePhone"),
-                    ComposeSetup.Answer("OK", () => host.Execute("pick Recording 0")));
+                    ComposeSetup.Answer(host, "OK", () => host.Execute("pick Recording 0")));
                 Assert.Equal("Telephone", pane.GetAudioControl().RecordDevice.Name);
 
                 // The server calls the phone and records; the recording is downloaded into the mail.
@@ -125,7 +125,7 @@ namespace VMO.Tests
                 ComposeSetup.Pane(host);
                 ComposeSetup.Record(host, 1000);
 
-                Assert.Equal(ComposeSetup.Text("DemoteAVoiceMessage"), ComposeSetup.Answer("Yes", () => host.Execute("click Voice Message")));
+                Assert.Equal(ComposeSetup.Text("DemoteAVoiceMessage"), ComposeSetup.Answer(host, "Yes", () => host.Execute("click Voice Message")));
                 Assert.False(toggle.Pressed);
                 Assert.Null(ComposeSetup.Recording(item));
             });
@@ -230,11 +230,11 @@ namespace VMO.Tests
                 Outlook.MailItem item = host.CurrentItem;
                 host.Execute("to bob@example.com");
 
-                Assert.Equal(ComposeSetup.Text("VoiceMessageHasNoRecording"), ComposeSetup.Answer("OK", () => host.Execute("send")));
+                Assert.Equal(ComposeSetup.Text("VoiceMessageHasNoRecording"), ComposeSetup.Answer(host, "OK", () => host.Execute("send")));
                 Assert.False(item.Sent);
 
                 host.Execute("click Mark Secure");
-                Assert.Equal(ComposeSetup.Text("CloseWindowWillLoseSecureMessage"), ComposeSetup.Answer("Cancel", () => host.Execute("close")));
+                Assert.Equal(ComposeSetup.Text("CloseWindowWillLoseSecureMessage"), ComposeSetup.Answer(host, "Cancel", () => host.Execute("close")));
                 Assert.Same(item, host.CurrentItem);
             });
         }
@@ -252,7 +252,7 @@ namespace VMO.Tests
                 host.Execute("to carol@example.com");
                 host.Execute("press Record");
 
-                Assert.Equal(ComposeSetup.Text("MessageIsStillRecordedOrDownloaded"), ComposeSetup.Answer("OK", () => host.Execute("send")));
+                Assert.Equal(ComposeSetup.Text("MessageIsStillRecordedOrDownloaded"), ComposeSetup.Answer(host, "OK", () => host.Execute("send")));
                 Assert.False(item.Sent);
                 host.Execute("press Stop");
             });

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using VMOAddIn;
@@ -31,20 +30,19 @@ namespace VMO.Tests
 
         /// <summary>
         /// Does action, answers the message box it brings up with button and returns the box's text
-        /// (null: no box). Mono's message box draws its text itself and keeps it in msgbox_text.
+        /// (null: no box), as a person does through the host's show and press.
         /// </summary>
-        public static string Answer(string button, Action action)
+        public static string Answer(OutlookHost.Host host, string button, Action action)
         {
-            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
             string text = null;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && !before.Contains(f) && f.GetType().Name == "MessageBoxForm");
-                if (box != null && text == null)
+                string shown = host.Execute("show");
+                if (shown.StartsWith("text: ") && text == null)
                 {
-                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-                    box.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+                    text = shown.Substring(6);
+                    host.Execute("press " + button);
                 }
             };
             timer.Start();

@@ -254,7 +254,7 @@ namespace VMO.Tests
                 host.Execute("select 3");
                 Pane<AudioPane>(host);
 
-                Assert.Equal("No audio content is available.", ComposeSetup.Answer("OK", () => Press(host, "Play")));
+                Assert.Equal("No audio content is available.", ComposeSetup.Answer(host, "OK", () => Press(host, "Play")));
                 Assert.Empty(AudioSetup.Played(m_Played));
             }, mailbox => File.Delete(Path.Combine(mailbox, VoiceMessage, "VoiceMessage.wav")));
         }
@@ -269,7 +269,7 @@ namespace VMO.Tests
                 Pane<AudioPane>(host);
                 host.Execute("pick " + ReadPlayback + " Phone");
 
-                Assert.Equal("Recording or playback failed: no phone number is set.", ComposeSetup.Answer("OK", () => Press(host, "Play")));
+                Assert.Equal("Recording or playback failed: no phone number is set.", ComposeSetup.Answer(host, "OK", () => Press(host, "Play")));
             });
         }
     }

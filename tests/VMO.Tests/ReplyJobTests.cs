@@ -117,7 +117,7 @@ namespace VMO.Tests
                 ComposeSetup.Record(host, 1000);
 
                 Assert.Equal(ComposeSetup.Text("MessageIsReplyToPrivateMessageOnlyOriginalSenderCanListedAsRecipient"),
-                    ComposeSetup.Answer("OK", () => host.Execute("send")));
+                    ComposeSetup.Answer(host, "OK", () => host.Execute("send")));
                 Assert.False(reply.Sent);
             }, mailbox =>
             {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using VMOLibrary.Audio;
 using VMOLibrary.MAPIHelper;
@@ -75,7 +74,7 @@ namespace VMO.Tests
             File.WriteAllText(Path.Combine(message, "message.txt"), "Subject: Unity voice message\nMessage-Class: IPM.Note.Voice.Unity\n\nBody\n");
             string[] order = { "Introduction2.wav", "Introduction.wav", "VoiceMessage.wav", "Answer2.wav", "Answer10.wav" };
             for (int i = 0; i < order.Length; i++)
-                File.WriteAllBytes(Path.Combine(message, order[i]), Wav((short)(1000 * (i + 1)), 400));
+                File.WriteAllBytes(Path.Combine(message, order[i]), AudioSetup.Wav(Enumerable.Repeat((short)(1000 * (i + 1)), 400).ToArray()));
             string played = TestPaths.NewTempDir();
             Environment.SetEnvironmentVariable("VMO_SOUND_OUT_DIR", played);
             BaseServer server = UnityServer(Servers.SERVER_TYPE_UNITY_8);
@@ -112,7 +111,7 @@ namespace VMO.Tests
                 string message = Path.Combine(mailbox, "Inbox", "voice-unity");
                 Directory.CreateDirectory(message);
                 File.WriteAllText(Path.Combine(message, "message.txt"), "Subject: Unity voice message\nFrom: Bob Example <bob@example.com>\nMessage-Class: IPM.Note.Voice.Unity\n\nBody\n");
-                File.WriteAllBytes(Path.Combine(message, "VoiceMessage.wav"), Wav(1000, 400));
+                File.WriteAllBytes(Path.Combine(message, "VoiceMessage.wav"), AudioSetup.Wav(Enumerable.Repeat((short)1000, 400).ToArray()));
             }, Servers.SERVER_TYPE_UNITY_8, Exchange);
         }
 
@@ -124,49 +123,23 @@ namespace VMO.Tests
         private static AudioManager.AudioError PlayToEnd(BaseServer server, Outlook.MailItem item, bool attachments)
         {
             AudioManager.AudioError? result = null;
-            Exception failure = null;
-            var ui = new Thread(() =>
+            UiThread.Run(() =>
             {
-                try
+                var control = new Control();
+                control.CreateControl();
+                var audio = new AudioManager(server, true, control, server.GetTRaPMsgID(item), server.GetDuration(item));
+                audio.AudioEvents += (s, e) =>
                 {
-                    var control = new Control();
-                    control.CreateControl();
-                    var audio = new AudioManager(server, true, control, server.GetTRaPMsgID(item), server.GetDuration(item));
-                    audio.AudioEvents += (s, e) =>
-                    {
-                        if (e.id == AudioManager.AudioEventId.PLAYBACK_COMPLETE)
-                            result = e.audioError;
-                    };
-                    if (attachments)
-                        Assert.True(server.GetAttachmentAudio(item, audio));
-                    audio.Play(100, Speed.NORMAL);
-                    for (DateTime end = DateTime.Now.AddMinutes(1); result == null && DateTime.Now < end; Thread.Sleep(10))
-                        Application.DoEvents();
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
+                    if (e.id == AudioManager.AudioEventId.PLAYBACK_COMPLETE)
+                        result = e.audioError;
+                };
+                if (attachments)
+                    Assert.True(server.GetAttachmentAudio(item, audio));
+                audio.Play(100, Speed.NORMAL);
+                UiThread.PumpUntil(() => result != null, 60000);
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
-            Assert.Null(failure);
             Assert.True(result.HasValue, "playback did not complete");
             return result.Value;
-        }
-
-        /// <summary>A WAV file of 8 kHz 16-bit mono PCM holding samples of one value.</summary>
-        private static byte[] Wav(short value, int samples)
-        {
-            var stream = new MemoryStream();
-            var w = new BinaryWriter(stream);
-            w.Write(0x46464952); w.Write(36 + samples * 2); w.Write(0x45564157);
-            w.Write(0x20746d66); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-            w.Write(0x61746164); w.Write(samples * 2);
-            for (int i = 0; i < samples; i++)
-                w.Write(value);
-            return stream.ToArray();
         }
 
         /// <summary>The samples of a 16-bit PCM WAV file's data chunk.</summary>
