@@ -25,13 +25,16 @@ namespace VMO.Tests
         /// <summary>
         /// Runs body in a new application domain; micWav (or null: no microphone) is the capture
         /// input, outDir gets what is played. The domain is not unloaded: under Mono, a domain made
-        /// after an unload aborts the runtime when NLog scans its assemblies.
+        /// after an unload aborts the runtime when NLog scans its assemblies. It logs into user
+        /// folders of its own, so that it does not take the test run's log file.
         /// </summary>
         public static void InOwnDomain(string micWav, string outDir, CrossAppDomainDelegate body)
         {
             string inWav = Environment.GetEnvironmentVariable("VMO_SOUND_IN_WAV"), outWav = Environment.GetEnvironmentVariable("VMO_SOUND_OUT_DIR");
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("VMO_SOUND_IN_WAV", micWav);
             Environment.SetEnvironmentVariable("VMO_SOUND_OUT_DIR", outDir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(TestPaths.NewTempDir(), "config"));
             try
             {
                 AppDomain.CreateDomain("audio", null, AppDomain.CurrentDomain.SetupInformation).DoCallBack(new Reporter { Body = body }.Run);
@@ -40,6 +43,7 @@ namespace VMO.Tests
             {
                 Environment.SetEnvironmentVariable("VMO_SOUND_IN_WAV", inWav);
                 Environment.SetEnvironmentVariable("VMO_SOUND_OUT_DIR", outWav);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             }
         }
 
