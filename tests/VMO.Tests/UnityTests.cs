@@ -36,8 +36,7 @@ namespace VMO.Tests
             ServerSetup.Configure(m_Fixture.Host, type, Exchange);
             Servers.CreateInstance(m_App, AccountUtil.ProfileName);
             BaseServer server = Servers.Instance.GetServerByAccount(Exchange);
-            // The library connects the server in the background; Mono's SOAP client fails requests
-            // that go out at the same time as the first ones.
+            // The library connects the server in the background; the test goes on once it has.
             Assert.True(UiThread.PumpUntil(() => server.State == ServerState.Connected));
             return server;
         }
