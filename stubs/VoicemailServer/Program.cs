@@ -47,6 +47,9 @@ public static class Program
         builder.Logging.ClearProviders();
         builder.WebHost.ConfigureKestrel(k =>
         {
+            // Mono's client can hold a request body back for seconds under load (it then read an
+            // empty answer): the body is waited for however slowly it comes.
+            k.Limits.MinRequestBodyDataRate = null;
             k.Listen(IPAddress.IPv6Loopback, port);
             if (cert != null)
                 k.Listen(IPAddress.IPv6Loopback, httpsPort, l => l.UseHttps(cert));

@@ -19,9 +19,6 @@ namespace VMO.Tests
             if (Environment.GetEnvironmentVariable("VMO_TESTS_STARTED") != null)
                 return;
             Environment.SetEnvironmentVariable("VMO_TESTS_STARTED", "1");
-            // The add-ins that earlier tests started leave pool threads busy, and Mono's pool adds threads
-            // slowly: a later test's SOAP requests then stalled for seconds and failed inside Mono's client.
-            System.Threading.ThreadPool.SetMinThreads(256, 256);
             Environment.SetEnvironmentVariable("VMO_SOUND_IN_WAV", Path.Combine(TestPaths.Root, "samples", "mailbox", "server", "record.wav"));
             Environment.SetEnvironmentVariable("VMO_SOUND_OUT_DIR", TestPaths.NewTempDir());
             if (Directory.Exists(Path.Combine(Home, ".mono")))
