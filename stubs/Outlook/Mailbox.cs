@@ -4,7 +4,8 @@
 //   <mailbox>/accounts.txt    one account a line: DisplayName|AccountType|IncomingServer|LoginName|SmtpAddress
 //                             AccountType is IMAP, Exchange or POP3 (OlAccountType); the first line is the default
 //                             account; blank lines and lines starting with # are ignored.
-//   <mailbox>/profile.txt     optional: the profile name (first line); "Outlook" without it.
+//   <mailbox>/profile.txt     optional: the profile name (first line); "Outlook" without it. The host example reads
+//                             its Name=Value lines as the profile's store settings (stubs/OutlookHost/Host.cs).
 //   <mailbox>/<Folder>/<message-folder>/message.txt
 //                             <Folder> is Inbox, Sent Items, Drafts, Deleted Items or Outbox (default folders); any other
 //                             folder name is an extra folder. message.txt: RFC 822 style header lines "Name: value"

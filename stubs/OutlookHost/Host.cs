@@ -3,6 +3,7 @@
 // the add-in framework raise at start; then each command stands for a person's action in Outlook
 // or in the add-in's windows.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -40,8 +41,23 @@ namespace OutlookHost
             OutlookMapi.MapiStandIn.Install();
             Application = Mailbox.Load(mailbox);
             AccountManager.AddProfile(Application);
+            OutlookMapi.MapiStandIn.RegisterProfileStore(Application.Session.CurrentProfileName, ProfileStore(mailbox));
             Module = new VMOAddIn.AddinModule();
             Module.Connect(Application);
+        }
+
+        /// <summary>
+        /// The store that a logon to the profile opens: its named properties (e.g. a single-inbox
+        /// server's SIBServer, SIBToken, TRaPCallbackNumber) are profile.txt's Name=Value lines.
+        /// </summary>
+        private static PropertyStore ProfileStore(string mailbox)
+        {
+            PropertyStore store = new PropertyStore();
+            string profile = Path.Combine(mailbox, "profile.txt");
+            if (File.Exists(profile))
+                foreach (string[] setting in File.ReadAllLines(profile).Select(l => l.Split(new[] { '=' }, 2)).Where(s => s.Length == 2))
+                    store.Set(PropertyStore.StringPrefix + "{00020329-0000-0000-C000-000000000046}/" + setting[0].Trim(), setting[1].Trim());
+            return store;
         }
 
         public Outlook.MAPIFolder Inbox
@@ -79,10 +95,13 @@ namespace OutlookHost
                 case "list":
                     return string.Join(Environment.NewLine, Enumerable.Range(1, Inbox.Items.Count).Select(i => i + " " + InboxItem(i).Subject));
                 case "select":
+                case "rightclick":
                     Outlook.Explorer explorer = Application.ActiveExplorer();
                     explorer.ClearSelection();
                     explorer.AddToSelection(InboxItem(int.Parse(arg)));
-                    return "selected " + InboxItem(int.Parse(arg)).Subject;
+                    if (words[0] == "rightclick")
+                        explorer.ShowItemContextMenu();
+                    return words[0] + "ed " + InboxItem(int.Parse(arg)).Subject;
                 case "new":
                     ((Outlook.MailItem)Application.CreateItem(Outlook.OlItemType.olMailItem)).Display();
                     return "new message";
@@ -127,6 +146,8 @@ namespace OutlookHost
                     Control pressed = FindControl(arg);
                     if (pressed == null)
                         return "nothing to press named " + arg;
+                    // A click gives the control the focus: the field left behind is validated.
+                    pressed.Focus();
                     if (pressed is Button)
                         ((Button)pressed).PerformClick();
                     else
@@ -137,6 +158,7 @@ namespace OutlookHost
                     Control field = FindControl(set[0]);
                     if (field == null)
                         return "no field " + set[0];
+                    field.Focus();
                     ComboBox combo = field as ComboBox;
                     if (field is ListView)
                         foreach (ListViewItem item in ((ListView)field).Items)
@@ -179,7 +201,7 @@ namespace OutlookHost
                     System.Windows.Forms.Application.ExitThread();
                     return "bye";
                 default:
-                    return "commands: list, select N, open N, new, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, " +
+                    return "commands: list, select N, rightclick N, open N, new, click CONTROL, pick CONTROL ITEM, key SHORTCUT, to ADDRESS, reply, replyall, forward, send, close, options, " +
                         "forms, show, press NAME, set NAME VALUE, type NAME KEYS, slide NAME PERCENT, wait MS, quit";
             }
         }

@@ -1,3 +1,4 @@
+// The host example's start: stands in for Outlook loading the add-in (see Host.cs).
 using System;
 using System.Threading;
 using System.Windows.Forms;

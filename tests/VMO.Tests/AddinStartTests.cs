@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using VMOLibrary.Servers;
@@ -59,6 +61,29 @@ namespace VMO.Tests
                 Assert.Empty(Servers.Instance.ServerList);
                 host.Module.Disconnect();
             });
+        }
+
+        [Fact]
+        public void StartWithOnlyPopAccountsOffersNoWizard()
+        {
+            string mailbox = HostSetup.SampleMailbox();
+            File.WriteAllText(Path.Combine(mailbox, "accounts.txt"), "Carol POP|POP3|pop.example.com|carol|carol@example.com\n");
+            TextWriter console = Console.Error;
+            var errors = new StringWriter();
+            Console.SetError(errors);
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    ServerSetup.StartLibrary(mailbox);
+                    new OutlookHost.Host(mailbox).Module.Disconnect();
+                });
+            }
+            finally
+            {
+                Console.SetError(console);
+            }
+            Assert.Equal("", errors.ToString());
         }
     }
 }

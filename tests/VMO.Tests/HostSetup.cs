@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using VMOLibrary.Servers;
 using Xunit;
@@ -50,6 +54,62 @@ namespace VMO.Tests
                     host.Module.Disconnect();
                 }
             });
+        }
+
+        /// <summary>
+        /// Carries out the steps on this UI thread as a person would, the way the host example
+        /// reads its commands: a host command (its answers are returned in the order the commands
+        /// end), or a condition to wait for. A command that opens a dialog ends when the dialog
+        /// closes; after a second the next steps act in the dialog meanwhile.
+        /// </summary>
+        public static List<string> Act(OutlookHost.Host host, params object[] steps)
+        {
+            var said = new List<string>();
+            var posted = new List<IAsyncResult>();
+            var ui = new Control();
+            ui.CreateControl();
+            // Under Mono a dialog's loop sees that its dialog closed only after a window message
+            // (an invoke runs inside the loop's wait): a repaint ends it before the next step.
+            Action repaint = () =>
+            {
+                ui.Invoke(new Action(() => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList().ForEach(f => f.Invalidate())));
+                Thread.Sleep(50);
+            };
+            var person = new Thread(() =>
+            {
+                foreach (object step in steps)
+                {
+                    Func<bool> until = step as Func<bool>;
+                    while (until != null && !(bool)ui.Invoke(until))
+                        repaint();
+                    if (until != null)
+                        continue;
+                    IAsyncResult command = ui.BeginInvoke(new Action(() =>
+                    {
+                        try { said.Add(host.Execute((string)step)); }
+                        catch (Exception ex) { said.Add("failed: " + ex); }
+                    }));
+                    lock (posted)
+                        posted.Add(command);
+                    command.AsyncWaitHandle.WaitOne(1000);
+                    for (int i = 0; i < 3; i++)
+                        repaint();
+                }
+            });
+            person.Start();
+            bool finished = UiThread.PumpUntil(() =>
+            {
+                lock (posted)
+                    return !person.IsAlive && posted.All(c => c.IsCompleted);
+            }, 60000);
+            ui.Dispose();
+            Assert.True(finished, "steps left undone after: " + string.Join(" | ", said));
+            return said;
+        }
+
+        public static Func<bool> Until(Func<bool> condition)
+        {
+            return condition;
         }
     }
 }

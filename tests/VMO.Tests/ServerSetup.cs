@@ -55,10 +55,11 @@ namespace VMO.Tests
             get { return @"SOFTWARE\Calranex Systems\ViewMail for Outlook\Profiles\" + AccountUtil.ProfileName; }
         }
 
-        /// <summary>The registry key of Alice's server.</summary>
-        public static RegistryKey ServerKey()
+        /// <summary>A value of the profile's Servers key, or of an account's server under it.</summary>
+        public static object Saved(string name, string account = null)
         {
-            return Registry.CurrentUser.OpenSubKey(ProfileKey + @"\Servers\" + Account);
+            using (RegistryKey servers = Registry.CurrentUser.OpenSubKey(ProfileKey + @"\Servers" + (account == null ? "" : @"\" + account)))
+                return servers == null ? null : servers.GetValue(name);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace VMO.Tests
             }
 
             Assert.Equal(49, m_Server.RecordingCodec);
-            Assert.Equal(49, ServerSetup.ServerKey().GetValue("RecordingCodec"));
+            Assert.Equal(49, ServerSetup.Saved("RecordingCodec", ServerSetup.Account));
             Assert.Equal(CxnRestSvcConstants.RequireSecureMessage.ASK, m_Server.RequireSecureMessage);
             Assert.True(m_Server.ShowTranscription(InboxItem("secure-2345678")));
             Assert.True(BaseServer.m_seticon);

@@ -36,19 +36,19 @@ namespace VMO.Tests
             string defaultSet = null;
             HostSetup.Run(m_Server.Host, host =>
             {
-                Act(host, "click Settings", "press Add...", "set comboEmailAccount Bob Voicemail", "press OK", OptionsReady(host),
+                HostSetup.Act(host, "click Settings", "press Add...", "set comboEmailAccount Bob Voicemail", "press OK", OptionsReady(host),
                     "set PasswordTxtBox hunter2", "set PhoneNumberTxtBox 1002", "press OK",
                     "set listView Bob Voicemail", "press Set as Default",
-                    Until(() => { defaultSet = Servers.Instance.Default().AccountName + "/" + Saved("DefaultServer"); return true; }),
+                    HostSetup.Until(() => { defaultSet = Servers.Instance.Default().AccountName + "/" + ServerSetup.Saved("DefaultServer"); return true; }),
                     "set listView " + ServerSetup.Account, "press Remove", "press Cancel");
 
                 Assert.Equal("Bob Voicemail/Bob Voicemail", defaultSet);
                 BaseServer bob = Servers.Instance.ServerList.Single();
                 Assert.Equal("Bob Voicemail", bob.AccountName);
-                Assert.Equal(m_Server.Host, Saved("Host", "Bob Voicemail"));
-                Assert.Equal("bob", Saved("UserName", "Bob Voicemail"));
-                Assert.Equal("1002", Saved("Phone", "Bob Voicemail"));
-                Assert.Null(Saved("Type", ServerSetup.Account));
+                Assert.Equal(m_Server.Host, ServerSetup.Saved("Host", "Bob Voicemail"));
+                Assert.Equal("bob", ServerSetup.Saved("UserName", "Bob Voicemail"));
+                Assert.Equal("1002", ServerSetup.Saved("Phone", "Bob Voicemail"));
+                Assert.Null(ServerSetup.Saved("Type", ServerSetup.Account));
             }, mailbox => File.AppendAllText(Path.Combine(mailbox, "accounts.txt"), "\nBob Voicemail|IMAP|" + m_Server.Host + "|bob|bob@example.com\n"));
         }
 
@@ -59,12 +59,12 @@ namespace VMO.Tests
             {
                 string valid = LanguageUtils.GetSafeLocalizedString("AccountSettingAreValid");
 
-                List<string> said = Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
-                    "set PhoneNumberTxtBox 1002", "press Test Settings", Until(() => host.Execute("show").Contains(valid)), "press OK",
+                List<string> said = HostSetup.Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                    "set PhoneNumberTxtBox 1002", "press Test Settings", HostSetup.Until(() => host.Execute("show").Contains(valid)), "press OK",
                     "show", "press OK", "press Cancel");
 
                 Assert.Contains("lblServerStatusText: " + LanguageUtils.GetSafeLocalizedString("ServerStatus_Connected"), said.Single(s => s.Contains("lblServerStatusText")));
-                Assert.Equal("1002", Saved("Phone", ServerSetup.Account));
+                Assert.Equal("1002", ServerSetup.Saved("Phone", ServerSetup.Account));
                 Assert.Equal("1002", Servers.Instance.Default().PhoneNumber);
             });
         }
@@ -76,12 +76,12 @@ namespace VMO.Tests
             {
                 BaseServer server = Servers.Instance.Default();
 
-                Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                HostSetup.Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
                     "set VoiceMailTypeComboBox " + Servers.Instance.ServerInfoByType(Servers.SERVER_TYPE_CONNECTION_7).DisplayName,
                     OptionsReady(host), "press Cancel", "press Cancel");
 
                 Assert.Same(server, Servers.Instance.ServerList.Single());
-                Assert.Equal(Servers.SERVER_TYPE_CONNECTION_8_5_INT, Saved("Type", ServerSetup.Account));
+                Assert.Equal(Servers.SERVER_TYPE_CONNECTION_8_5_INT, ServerSetup.Saved("Type", ServerSetup.Account));
             });
         }
 
@@ -93,11 +93,11 @@ namespace VMO.Tests
                 string invalid = "text: " + LanguageUtils.GetSafeLocalizedString("InvalidExtension");
 
                 // Refused by Test Settings, then by OK, which closes the dialog without saving.
-                List<string> said = Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
+                List<string> said = HostSetup.Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
                     "set PhoneNumberTxtBox 12a", "press Test Settings", "show", "press OK", "press OK", "show", "press OK", "press Cancel");
 
                 Assert.Equal(2, said.Count(s => s == invalid));
-                Assert.Equal("1001", Saved("Phone", ServerSetup.Account));
+                Assert.Equal("1001", ServerSetup.Saved("Phone", ServerSetup.Account));
                 Assert.Equal("1001", Servers.Instance.Default().PhoneNumber);
             });
         }
@@ -107,7 +107,7 @@ namespace VMO.Tests
         {
             HostSetup.Run(m_Server.Host, host =>
             {
-                List<string> said = Act(host, "select 3", Until(() => host.Execute("press Play") == "pressed Play"), "press Pause",
+                List<string> said = HostSetup.Act(host, "select 3", HostSetup.Until(() => host.Execute("press Play") == "pressed Play"), "press Pause",
                     "click Settings", "set listView " + ServerSetup.Account, "press Edit", "show", "press OK", "press Cancel");
 
                 Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("OptionsEditAccountError"), said);
@@ -127,7 +127,7 @@ namespace VMO.Tests
             {
                 HostSetup.Run(m_Server.Host, host =>
                 {
-                    List<string> said = Act(host, "options", "press EnableDebugger", "type txtHotKey Ctrl+Alt+A",
+                    List<string> said = HostSetup.Act(host, "options", "press EnableDebugger", "type txtHotKey Ctrl+Alt+A",
                         "set languagesComboBox " + new CultureInfo("fr-FR").NativeName, "press Apply", "show", "press OK", "press OK");
 
                     Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("RequiresRestart"), said);
@@ -151,7 +151,7 @@ namespace VMO.Tests
         {
             HostSetup.Run(m_Server.Host, host =>
             {
-                Act(host, "click Email Log Files");
+                HostSetup.Act(host, "click Email Log Files");
 
                 Outlook.MailItem mail = (Outlook.MailItem)host.Application.ActiveInspector().CurrentItem;
                 Assert.Equal(LanguageUtils.GetSafeLocalizedString("ViewMailLogFiles"), mail.Subject);
@@ -167,7 +167,7 @@ namespace VMO.Tests
         {
             HostSetup.Run(m_Server.Host, host =>
             {
-                List<string> said = Act(host, "click " + LanguageUtils.GetSafeLocalizedString("AboutCalranexViewMail"), "forms", "press OK");
+                List<string> said = HostSetup.Act(host, "click " + LanguageUtils.GetSafeLocalizedString("AboutCalranexViewMail"), "forms", "press OK");
 
                 Assert.StartsWith(typeof(VMOLibrary.HelpAboutDialog.VmoHelpAbout).Name + ":", said[1]);
             });
@@ -181,7 +181,7 @@ namespace VMO.Tests
                 string initialize = "click " + LanguageUtils.GetSafeLocalizedString("WizardName");
 
                 // Alice's Exchange account is not linked yet: the wizard offers to link it.
-                Act(host, initialize, Until(() =>
+                HostSetup.Act(host, initialize, HostSetup.Until(() =>
                 {
                     Form wizard = Application.OpenForms.OfType<FirstTimeWizard>().FirstOrDefault();
                     if (wizard != null)
@@ -191,66 +191,10 @@ namespace VMO.Tests
 
                 AccountInfo exchange = AccountUtil.GetOutlookAccountByDisplayName("Alice Exchange");
                 Servers.Instance.CreateServer(exchange.AccountObject, exchange.AccountData, Servers.SERVER_TYPE_UNITY_7, false);
-                List<string> said = Act(host, initialize, "show", "press OK");
+                List<string> said = HostSetup.Act(host, initialize, "show", "press OK");
 
                 Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("AllEmailAccountsAssociated"), said);
             });
-        }
-
-        /// <summary>
-        /// Carries out the steps on this UI thread as a person would, the way the host example
-        /// reads its commands: a host command (its answers are returned in the order the commands
-        /// end), or a condition to wait for. A command that opens a dialog ends when the dialog
-        /// closes; after a second the next steps act in the dialog meanwhile.
-        /// </summary>
-        private static List<string> Act(OutlookHost.Host host, params object[] steps)
-        {
-            var said = new List<string>();
-            var posted = new List<IAsyncResult>();
-            var ui = new Control();
-            ui.CreateControl();
-            // Under Mono a dialog's loop sees that its dialog closed only after a window message
-            // (an invoke runs inside the loop's wait): a repaint ends it before the next step.
-            Action repaint = () =>
-            {
-                ui.Invoke(new Action(() => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList().ForEach(f => f.Invalidate())));
-                Thread.Sleep(50);
-            };
-            var person = new Thread(() =>
-            {
-                foreach (object step in steps)
-                {
-                    Func<bool> until = step as Func<bool>;
-                    while (until != null && !(bool)ui.Invoke(until))
-                        repaint();
-                    if (until != null)
-                        continue;
-                    IAsyncResult command = ui.BeginInvoke(new Action(() =>
-                    {
-                        try { said.Add(host.Execute((string)step)); }
-                        catch (Exception ex) { said.Add("failed: " + ex); }
-                    }));
-                    lock (posted)
-                        posted.Add(command);
-                    command.AsyncWaitHandle.WaitOne(1000);
-                    for (int i = 0; i < 3; i++)
-                        repaint();
-                }
-            });
-            person.Start();
-            bool finished = UiThread.PumpUntil(() =>
-            {
-                lock (posted)
-                    return !person.IsAlive && posted.All(c => c.IsCompleted);
-            }, 60000);
-            ui.Dispose();
-            Assert.True(finished, "steps left undone after: " + string.Join(" | ", said));
-            return said;
-        }
-
-        private static Func<bool> Until(Func<bool> condition)
-        {
-            return condition;
         }
 
         /// <summary>
@@ -266,14 +210,6 @@ namespace VMO.Tests
                 host.Execute("press OK");
                 return false;
             };
-        }
-
-        /// <summary>A value of the profile's Servers key, or of an account's server under it.</summary>
-        private static string Saved(string name, string account = null)
-        {
-            string key = Root + @"Profiles\" + AccountUtil.ProfileName + @"\Servers" + (account == null ? "" : @"\" + account);
-            using (RegistryKey servers = Registry.CurrentUser.OpenSubKey(key))
-                return servers == null ? null : servers.GetValue(name) as string;
         }
     }
 }

@@ -139,12 +139,14 @@ namespace VMOLibrary.Utils
         }
 
         /// <summary>
-        /// The accounts that no voice server is linked to yet.
+        /// The accounts that no voice server is linked to yet, of a kind that some server type
+        /// serves (not POP).
         /// </summary>
         public static List<AccountInfo> GetNonVoiceServerAccounts()
         {
             VMOLibrary.Servers.Servers servers = VMOLibrary.Servers.Servers.SafeInstance;
-            return AccountInfoMap.Values.Where(x => servers == null || servers.GetServerByAccount(x.DisplayName) == null).ToList();
+            return AccountInfoMap.Values.Where(x => servers == null || (servers.GetServerByAccount(x.DisplayName) == null &&
+                servers.ServerInfoMap.Any(s => s.OutlookAccountType == x.AccountType))).ToList();
         }
 
         /// <summary>

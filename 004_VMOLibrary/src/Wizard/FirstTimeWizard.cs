@@ -168,12 +168,10 @@ namespace VMOLibrary.Wizard
             XDocument doc = null;
             bool bFoundProfile = false;
 
-            // Only accounts of a type some server type serves (not POP) are offered.
-            comboEmailAccount.Items.AddRange(AccountUtil.GetNonVoiceServerAccounts().Where(
-                a => Servers.Servers.Instance.ServerInfoMap.Any(x => x.OutlookAccountType == a.AccountType)).ToArray());
+            comboEmailAccount.Items.AddRange(AccountUtil.GetNonVoiceServerAccounts().ToArray());
             // SelectedItem raises comboEmailAccount_SelectedIndexChanged, which fills the server
             // type list and, for an IMAP account, the server name and username. Items[0] requires
-            // at least one such account.
+            // at least one non-voice account.
             comboEmailAccount.SelectedItem = comboEmailAccount.Items[0];
             AccountInfo currentAccount = comboEmailAccount.SelectedItem as AccountInfo;
 
