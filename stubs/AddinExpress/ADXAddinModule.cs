@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -51,8 +50,7 @@ namespace AddinExpress.MSO
         private bool connected;
         private Outlook.ExplorersEvents_Event explorersEvents;
         private Outlook.InspectorsEvents_Event inspectorsEvents;
-        private EventInfo contextMenuEvent;
-        private Delegate contextMenuHandler;
+        private Outlook.ApplicationEvents_11_Event applicationEvents;
 
         public ADXAddinModule()
         {
@@ -65,7 +63,7 @@ namespace AddinExpress.MSO
         public object HostApplication { get; private set; }
 
         /// <summary>The Explorer or Inspector the user works in (the last one activated that is still open).</summary>
-        public object ActiveWindow { get; private set; }
+        internal object ActiveWindow { get; private set; }
 
         public string AddinName { get; set; }
         public string Description { get; set; }
@@ -76,8 +74,6 @@ namespace AddinExpress.MSO
         public ADXOfficeHostApp SupportedApps { get; set; }
 
         public event ADXEvents_EventHandler AddinInitialize;
-        public event ADXEvents_EventHandler AddinStartupComplete;
-        public event ADXEvents_EventHandler AddinBeginShutdown;
         public event ADXEvents_EventHandler AddinFinalize;
         public event ADXError_EventHandler OnError;
         public event ADXRibbonBeforeLoad_EventHandler OnRibbonBeforeLoad;
@@ -120,7 +116,7 @@ namespace AddinExpress.MSO
         /// <summary>
         /// What Outlook and the framework do when the add-in loads: set HostApplication, raise AddinInitialize,
         /// load the ribbons (OnRibbonBeforeLoad, OnRibbonLoaded per ribbon), start listening to Outlook's
-        /// windows, raise AddinStartupComplete and show the panes of the active explorer.
+        /// windows and show the panes of the active explorer.
         /// </summary>
         public void Connect(object application)
         {
@@ -139,20 +135,14 @@ namespace AddinExpress.MSO
                 Outlook.Inspectors inspectors = app.Inspectors;
                 inspectorsEvents = (Outlook.InspectorsEvents_Event)inspectors;
                 inspectorsEvents.NewInspector += Application_NewInspector;
-                // ItemContextMenuDisplay(CommandBar, Selection) is taken by name: the Outlook stand-in may not declare it.
-                contextMenuEvent = typeof(Outlook.ApplicationEvents_11_Event).GetEvent("ItemContextMenuDisplay");
-                if (contextMenuEvent != null && application is Outlook.ApplicationEvents_11_Event)
-                {
-                    contextMenuHandler = Delegate.CreateDelegate(contextMenuEvent.EventHandlerType, this,
-                        typeof(ADXAddinModule).GetMethod("Application_ItemContextMenuDisplay", BindingFlags.NonPublic | BindingFlags.Instance));
-                    contextMenuEvent.AddEventHandler(application, contextMenuHandler);
-                }
+                applicationEvents = application as Outlook.ApplicationEvents_11_Event;
+                if (applicationEvents != null)
+                    applicationEvents.ItemContextMenuDisplay += Application_ItemContextMenuDisplay;
                 for (int i = 1; i <= explorers.Count; i++)
                     HookExplorer(explorers.Item(i));
                 for (int i = 1; i <= inspectors.Count; i++)
                     HookInspector(inspectors.Item(i));
             }
-            Raise(AddinStartupComplete);
 
             if (app != null)
             {
@@ -162,21 +152,19 @@ namespace AddinExpress.MSO
             }
         }
 
-        /// <summary>What happens when Outlook unloads the add-in: AddinBeginShutdown, panes closed, AddinFinalize.</summary>
+        /// <summary>What happens when Outlook unloads the add-in: panes closed, AddinFinalize.</summary>
         public void Disconnect()
         {
             if (!connected)
                 return;
-            Raise(AddinBeginShutdown);
             foreach (ADXOlFormsManager manager in formsManagers)
                 Raise(() => manager.CloseAll());
             if (explorersEvents != null)
                 explorersEvents.NewExplorer -= Application_NewExplorer;
             if (inspectorsEvents != null)
                 inspectorsEvents.NewInspector -= Application_NewInspector;
-            if (contextMenuHandler != null)
-                contextMenuEvent.RemoveEventHandler(HostApplication, contextMenuHandler);
-            contextMenuHandler = null;
+            if (applicationEvents != null)
+                applicationEvents.ItemContextMenuDisplay -= Application_ItemContextMenuDisplay;
             connected = false;
             Raise(AddinFinalize);
         }
@@ -420,7 +408,7 @@ namespace AddinExpress.MSO
             HookInspector(inspector);
         }
 
-        private void Application_ItemContextMenuDisplay(object commandBar, object selection)
+        private void Application_ItemContextMenuDisplay(Microsoft.Office.Core.CommandBar commandBar, Outlook.Selection selection)
         {
             if (!connected)
                 return;

@@ -149,7 +149,7 @@ namespace Microsoft.DirectX.DirectSound
     }
 
     [Flags]
-    public enum BufferPlayFlags { Default = 0, Looping = 1 }
+    public enum BufferPlayFlags { Default = 0 }
 
     public enum LockFlag { None = 0 }
 
@@ -166,7 +166,6 @@ namespace Microsoft.DirectX.DirectSound
     public struct BufferStatus
     {
         public bool Playing { get; internal set; }
-        public bool Looping { get; internal set; }
     }
 
     public struct BufferPositionNotify

@@ -21,7 +21,6 @@ namespace Microsoft.DirectX.DirectSound
         private int position;
         private int volume;
         private bool playing;
-        private bool looping;
         private long consumed;
         private MemoryStream played;
         private string outFile;
@@ -56,7 +55,7 @@ namespace Microsoft.DirectX.DirectSound
                 lock (sync)
                 {
                     Advance();
-                    return new BufferStatus { Playing = playing, Looping = playing && looping };
+                    return new BufferStatus { Playing = playing };
                 }
             }
         }
@@ -108,7 +107,6 @@ namespace Microsoft.DirectX.DirectSound
             lock (sync)
             {
                 Advance();
-                looping = (flags & BufferPlayFlags.Looping) != 0;
                 if (playing || data.Length == 0)
                 {
                     return;
@@ -136,7 +134,7 @@ namespace Microsoft.DirectX.DirectSound
             }
         }
 
-        /// <summary>Plays (copies out) the bytes due by the wall clock since Play; at the end of a non-looping buffer playback ends and the cursor returns to 0.</summary>
+        /// <summary>Plays (copies out) the bytes due by the wall clock since Play; at the end of the buffer playback ends and the cursor returns to 0.</summary>
         protected override void Advance()
         {
             if (!playing)
@@ -153,11 +151,8 @@ namespace Microsoft.DirectX.DirectSound
                 if (position == data.Length)
                 {
                     position = 0;
-                    if (!looping)
-                    {
-                        Finish();
-                        return;
-                    }
+                    Finish();
+                    return;
                 }
             }
         }

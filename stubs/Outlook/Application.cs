@@ -18,7 +18,6 @@ namespace Microsoft.Office.Interop.Outlook
         // Open windows (Explorer or Inspector), least recently activated first.
         private readonly List<object> m_Windows = new List<object>();
         private object m_Focused;
-        private ApplicationEvents_11_QuitEventHandler m_Quit;
 
         internal ApplicationClass(string mailboxFolder, string profileName)
         {
@@ -29,8 +28,6 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         internal string MailboxFolder { get; }
-        /// <summary>Message folders on disk already loaded or written (SendAndReceive skips them).</summary>
-        internal readonly HashSet<string> KnownMessageDirs = new HashSet<string>();
 
         public Application Application { get { return this; } }
         public NameSpace Session { get { return m_Session; } }
@@ -39,10 +36,7 @@ namespace Microsoft.Office.Interop.Outlook
         public Explorers Explorers { get { return m_Explorers; } }
         public Inspectors Inspectors { get { return m_Inspectors; } }
 
-        public event ApplicationEvents_11_ItemSendEventHandler ItemSend;
-        public event ApplicationEvents_11_NewMailExEventHandler NewMailEx;
         public event ApplicationEvents_11_ItemContextMenuDisplayEventHandler ItemContextMenuDisplay;
-        event ApplicationEvents_11_QuitEventHandler ApplicationEvents_11_Event.Quit { add { m_Quit += value; } remove { m_Quit -= value; } }
 
         public NameSpace GetNamespace(string Type)
         {
@@ -70,31 +64,9 @@ namespace Microsoft.Office.Interop.Outlook
             return new MailItem(this, OutlookStandIn.Mailbox.NewDraftStore(), null);
         }
 
-        /// <summary>Closes every inspector (discarding) and explorer, then raises Quit.</summary>
-        public void Quit()
-        {
-            foreach (Inspector i in m_Windows.OfType<Inspector>().ToList())
-                i.Close(OlInspectorClose.olDiscard);
-            foreach (Explorer e in m_Windows.OfType<Explorer>().ToList())
-                e.Close();
-            if (m_Quit != null) m_Quit();
-        }
-
-        internal bool RaiseItemSend(object item)
-        {
-            bool cancel = false;
-            if (ItemSend != null) ItemSend(item, ref cancel);
-            return cancel;
-        }
-
         internal void RaiseItemContextMenuDisplay(Selection selection)
         {
             if (ItemContextMenuDisplay != null) ItemContextMenuDisplay(new Microsoft.Office.Core.CommandBar("Context Menu"), selection);
-        }
-
-        internal void RaiseNewMailEx(string entryIds)
-        {
-            if (NewMailEx != null) NewMailEx(entryIds);
         }
 
         /// <summary>Brings a window to the front: Deactivate on the one that had focus, Activate on this one.</summary>
@@ -154,9 +126,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Categories Categories { get { return m_Categories; } }
         public Store DefaultStore { get; internal set; }
 
-        /// <summary>The root folders of the stores.</summary>
-        public Folders Folders { get { return new Folders(DefaultStore == null ? new List<MAPIFolder>() : new List<MAPIFolder> { DefaultStore.GetRootFolder() }); } }
-
         public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType)
         {
             return DefaultStore.GetDefaultFolder(FolderType);
@@ -192,12 +161,6 @@ namespace Microsoft.Office.Interop.Outlook
             if (entry == null)
                 throw new COMException("The address entry ID is not valid.", OutlookStandIn.Mailbox.MAPI_E_NOT_FOUND);
             return entry;
-        }
-
-        /// <summary>Reads the mailbox folder on disk again and adds the messages not loaded yet (NewMailEx for the Inbox ones).</summary>
-        public void SendAndReceive(bool showProgressDialog)
-        {
-            OutlookStandIn.Mailbox.Receive(m_App);
         }
     }
 

@@ -112,7 +112,6 @@ namespace Microsoft.Office.Interop.Outlook
         public PropertyAccessor PropertyAccessor { get; }
         public int Index { get { return m_Owner.IndexOf(this); } }
         public string FileName { get { return Tags.Get(Store, Tags.PR_ATTACH_LONG_FILENAME) as string ?? ""; } }
-        public string PathName { get { return ""; } }
 
         public string DisplayName
         {

@@ -1,4 +1,4 @@
-// Stand-in for Outlook's MAPIFolder, Folders and Items (with ItemAdd/ItemChange/ItemRemove), in memory.
+// Stand-in for Outlook's MAPIFolder, Folders and Items (with ItemAdd), in memory.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,29 +37,7 @@ namespace Microsoft.Office.Interop.Outlook
         public string StoreID { get { return Store.StoreID; } }
         public object Parent { get { return (object)m_Parent ?? m_App.Session; } }
         public Items Items { get; }
-        public Folders Folders { get { return new Folders(FolderList); } }
         public string FolderPath { get { return m_Parent == null ? "\\\\" + Name : m_Parent.FolderPath + "\\" + Name; } }
-    }
-
-    public class Folders : IEnumerable
-    {
-        private readonly List<MAPIFolder> m_List;
-
-        internal Folders(List<MAPIFolder> list) { m_List = list; }
-
-        public int Count { get { return m_List.Count; } }
-
-        /// <summary>1-based index or folder name.</summary>
-        public MAPIFolder Item(object Index)
-        {
-            MAPIFolder f = Index is string
-                ? m_List.FirstOrDefault(x => string.Equals(x.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-                : (Convert.ToInt32(Index) >= 1 && Convert.ToInt32(Index) <= m_List.Count ? m_List[Convert.ToInt32(Index) - 1] : null);
-            if (f == null) throw new COMException("The folder " + Index + " could not be found.", OutlookStandIn.Mailbox.MAPI_E_NOT_FOUND);
-            return f;
-        }
-
-        public IEnumerator GetEnumerator() { return m_List.ToList().GetEnumerator(); }
     }
 
     public class Items : IEnumerable, ItemsEvents_Event
@@ -83,8 +61,6 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         public event ItemsEvents_ItemAddEventHandler ItemAdd;
-        public event ItemsEvents_ItemChangeEventHandler ItemChange;
-        public event ItemsEvents_ItemRemoveEventHandler ItemRemove;
 
         public IEnumerator GetEnumerator() { return m_List.ToList().GetEnumerator(); }
 
@@ -100,12 +76,6 @@ namespace Microsoft.Office.Interop.Outlook
         {
             if (!m_List.Remove(item)) return;
             ((ApplicationClass)Parent.Application).ItemLeftFolder(item, Parent);
-            if (ItemRemove != null) ItemRemove();
-        }
-
-        internal void Changed(object item)
-        {
-            if (ItemChange != null) ItemChange(item);
         }
     }
 }

@@ -89,7 +89,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string SenderEmailAddress { get { return Str(Tags.PR_SENDER_EMAIL_ADDRESS); } }
         public string SenderEmailType { get { return Str(Tags.PR_SENDER_ADDRTYPE); } }
         public DateTime ReceivedTime { get { return Time(Tags.PR_MESSAGE_DELIVERY_TIME); } }
-        public DateTime SentOn { get { return Time(Tags.PR_CLIENT_SUBMIT_TIME); } }
         public DateTime CreationTime { get { return Time(Tags.PR_CREATION_TIME); } }
         public bool Sent { get { return (Flags & Tags.MSGFLAG_UNSENT) == 0; } }
 
@@ -132,11 +131,10 @@ namespace Microsoft.Office.Interop.Outlook
             if (m_EntryID == "") SetEntryID(Mailbox.NewEntryID());
             m_Saved = true;
             if (m_Folder == null) MoveTo(DefaultFolder(OlDefaultFolders.olFolderDrafts));
-            else m_Folder.Items.Changed(this);
         }
 
         /// <summary>
-        /// Raises Send and Application.ItemSend (either may cancel), closes the inspector, puts the item
+        /// Raises Send (may cancel), closes the inspector, puts the item
         /// in the Outbox (unsent), then, unless a handler took it from there, marks it sent, moves it to
         /// Sent Items and writes it under &lt;mailbox&gt;/Sent Items.
         /// </summary>
@@ -146,7 +144,7 @@ namespace Microsoft.Office.Interop.Outlook
             if (Recipients.Count == 0) throw new COMException("There must be at least one name or contact group in the To, Cc, or Bcc box.");
             bool cancel = false;
             if (m_Send != null) m_Send(ref cancel);
-            if (cancel || m_App.RaiseItemSend(this)) return;
+            if (cancel) return;
 
             if (m_EntryID == "") SetEntryID(Mailbox.NewEntryID());
             Account account = m_SendUsingAccount ?? m_App.Session.Accounts.List.FirstOrDefault();
@@ -190,24 +188,6 @@ namespace Microsoft.Office.Interop.Outlook
             MAPIFolder f = m_Folder;
             m_Folder = null;
             f.Items.Remove(this);
-        }
-
-        public object Move(MAPIFolder DestFldr)
-        {
-            if (m_EntryID == "") SetEntryID(Mailbox.NewEntryID());
-            m_Saved = true;
-            MoveTo(DestFldr);
-            return this;
-        }
-
-        /// <summary>A copy with its own EntryID, put in the same folder (Drafts for an item in none).</summary>
-        public object Copy()
-        {
-            MailItem copy = new MailItem(m_App, m_Store.Clone(), Mailbox.NewEntryID());
-            foreach (Recipient r in Recipients.List) copy.Recipients.Add(r.Name, r.Address, r.Type);
-            copy.m_SendUsingAccount = m_SendUsingAccount;
-            copy.MoveTo(m_Folder ?? DefaultFolder(OlDefaultFolders.olFolderDrafts));
-            return copy;
         }
 
         public MailItem Reply()
@@ -328,7 +308,7 @@ namespace Microsoft.Office.Interop.Outlook
             r.m_Store.Set(Tags.PR_SUBJECT, subject.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? subject : prefix + subject);
             StringBuilder b = new StringBuilder("\r\n\r\n-----Original Message-----\r\n");
             b.Append("From: ").Append(SenderName).Append(" <").Append(SenderEmailAddress).Append(">\r\n");
-            if (Sent) b.Append("Sent: ").Append(SentOn.ToString("f", System.Globalization.CultureInfo.InvariantCulture)).Append("\r\n");
+            if (Sent) b.Append("Sent: ").Append(Time(Tags.PR_CLIENT_SUBMIT_TIME).ToString("f", System.Globalization.CultureInfo.InvariantCulture)).Append("\r\n");
             b.Append("To: ").Append(To).Append("\r\n");
             if (CC != "") b.Append("Cc: ").Append(CC).Append("\r\n");
             b.Append("Subject: ").Append(subject).Append("\r\n\r\n").Append(Body);
@@ -376,13 +356,6 @@ namespace Microsoft.Office.Interop.Outlook
         public void SetProperty(string SchemaName, object Value)
         {
             Tags.Set(m_Store, SchemaName, Value);
-            if (m_OnChange != null) m_OnChange();
-        }
-
-        public void DeleteProperty(string SchemaName)
-        {
-            if (!m_Store.Remove(SchemaName) && !m_Store.Remove(Tags.Twin(SchemaName)))
-                throw new COMException("The property \"" + SchemaName + "\" is unknown or cannot be found.", Mailbox.MAPI_E_NOT_FOUND);
             if (m_OnChange != null) m_OnChange();
         }
 

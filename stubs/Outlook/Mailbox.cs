@@ -22,8 +22,7 @@
 //                             message file format below.
 // Message file (MailItem.SaveAs, *.msg attachments): the message.txt format; with attachments the body is MIME
 // multipart/mixed (a text/plain part, then one base64 part per attachment, message/rfc822 for embedded messages).
-// Sent messages are written to <mailbox>/Sent Items/<EntryID>/ (message.txt + attachment files). NameSpace.SendAndReceive
-// loads message folders that appeared on disk since (Inbox ones unread, with NewMailEx).
+// Sent messages are written to <mailbox>/Sent Items/<EntryID>/ (message.txt + attachment files).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,7 +85,7 @@ namespace OutlookStandIn
                 if (!DefaultFolders.Any(d => string.Equals(d[0], name, StringComparison.OrdinalIgnoreCase)))
                     new MAPIFolder(app, store, root, name, null);
             }
-            LoadNewMessages(app, false);
+            LoadMessages(app);
 
             Explorer explorer = CreateExplorer(app, store.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
             app.Explorers.Add(explorer, false);
@@ -124,32 +123,20 @@ namespace OutlookStandIn
             return a == null ? null : a.Record;
         }
 
-        /// <summary>Adds message folders that appeared on disk since loading; Inbox ones come unread and raise NewMailEx.</summary>
-        internal static void Receive(ApplicationClass app)
+        private static void LoadMessages(ApplicationClass app)
         {
-            LoadNewMessages(app, true);
-        }
-
-        private static void LoadNewMessages(ApplicationClass app, bool arriving)
-        {
-            List<string> newMail = new List<string>();
             foreach (MAPIFolder f in app.Session.DefaultStore.AllFolders().Where(x => x.DiskPath != null).ToList())
             {
                 if (!Directory.Exists(f.DiskPath)) continue;
                 foreach (string dir in Directory.GetDirectories(f.DiskPath).OrderBy(x => x, StringComparer.Ordinal))
                 {
-                    if (app.KnownMessageDirs.Contains(dir) || !File.Exists(Path.Combine(dir, "message.txt"))) continue;
-                    app.KnownMessageDirs.Add(dir);
-                    bool inbox = f.DefaultFolderType == OlDefaultFolders.olFolderInbox;
-                    MailItem item = LoadMessage(app, dir, f, arriving && inbox);
-                    item.MoveTo(f);
-                    if (arriving && inbox) newMail.Add(item.EntryID);
+                    if (!File.Exists(Path.Combine(dir, "message.txt"))) continue;
+                    LoadMessage(app, dir, f).MoveTo(f);
                 }
             }
-            if (newMail.Count > 0) app.RaiseNewMailEx(string.Join(",", newMail));
         }
 
-        private static MailItem LoadMessage(ApplicationClass app, string dir, MAPIFolder folder, bool unread)
+        private static MailItem LoadMessage(ApplicationClass app, string dir, MAPIFolder folder)
         {
             PropertyStore store = ParseMessage(File.ReadAllBytes(Path.Combine(dir, "message.txt")));
             foreach (string file in Directory.GetFiles(dir).OrderBy(x => x, StringComparer.Ordinal))
@@ -172,7 +159,7 @@ namespace OutlookStandIn
                 store.Set(Tags.PR_CLIENT_SUBMIT_TIME, Directory.GetLastWriteTimeUtc(dir));
             }
             if (store.Get(Tags.PR_CREATION_TIME) == null) store.Set(Tags.PR_CREATION_TIME, Directory.GetLastWriteTimeUtc(dir));
-            store.Set(Tags.PR_MESSAGE_FLAGS, (unread ? 0 : Tags.MSGFLAG_READ) | (unsent ? Tags.MSGFLAG_UNSENT : 0));
+            store.Set(Tags.PR_MESSAGE_FLAGS, Tags.MSGFLAG_READ | (unsent ? Tags.MSGFLAG_UNSENT : 0));
 
             MailItem item = new MailItem(app, store, Path.GetFileName(dir));
             item.DiskPath = dir;
@@ -202,7 +189,6 @@ namespace OutlookStandIn
             }
             if (item.DiskPath != null && item.DiskPath != dir && Directory.Exists(item.DiskPath)) Directory.Delete(item.DiskPath, true);
             item.DiskPath = dir;
-            ((ApplicationClass)item.Application).KnownMessageDirs.Add(dir);
         }
 
         // ---------------- message files ----------------

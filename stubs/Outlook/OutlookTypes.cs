@@ -68,14 +68,10 @@ namespace Microsoft.Office.Interop.Outlook
 
     // Folder contents events.
     public delegate void ItemsEvents_ItemAddEventHandler(object Item);
-    public delegate void ItemsEvents_ItemChangeEventHandler(object Item);
-    public delegate void ItemsEvents_ItemRemoveEventHandler();
 
     public interface ItemsEvents_Event
     {
         event ItemsEvents_ItemAddEventHandler ItemAdd;
-        event ItemsEvents_ItemChangeEventHandler ItemChange;
-        event ItemsEvents_ItemRemoveEventHandler ItemRemove;
     }
 
     // Window events.
@@ -83,7 +79,6 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void ExplorerEvents_10_DeactivateEventHandler();
     public delegate void ExplorerEvents_10_CloseEventHandler();
     public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
-    public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
 
     public interface ExplorerEvents_10_Event
     {
@@ -91,7 +86,6 @@ namespace Microsoft.Office.Interop.Outlook
         event ExplorerEvents_10_DeactivateEventHandler Deactivate;
         event ExplorerEvents_10_CloseEventHandler Close;
         event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-        event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
     }
 
     public delegate void InspectorEvents_10_ActivateEventHandler();
@@ -112,16 +106,10 @@ namespace Microsoft.Office.Interop.Outlook
     public interface InspectorsEvents_Event { event InspectorsEvents_NewInspectorEventHandler NewInspector; }
 
     // Application events.
-    public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
-    public delegate void ApplicationEvents_11_NewMailExEventHandler(string EntryIDCollection);
-    public delegate void ApplicationEvents_11_QuitEventHandler();
     public delegate void ApplicationEvents_11_ItemContextMenuDisplayEventHandler(Microsoft.Office.Core.CommandBar CommandBar, Selection Selection);
 
     public interface ApplicationEvents_11_Event
     {
-        event ApplicationEvents_11_ItemSendEventHandler ItemSend;
-        event ApplicationEvents_11_NewMailExEventHandler NewMailEx;
-        event ApplicationEvents_11_QuitEventHandler Quit;
         event ApplicationEvents_11_ItemContextMenuDisplayEventHandler ItemContextMenuDisplay;
     }
 
@@ -137,7 +125,6 @@ namespace Microsoft.Office.Interop.Outlook
         Inspector ActiveInspector();
         object CreateItem(OlItemType ItemType);
         NameSpace GetNamespace(string Type);
-        void Quit();
     }
 
     public interface _MailItem
@@ -157,7 +144,6 @@ namespace Microsoft.Office.Interop.Outlook
         bool Sent { get; }
         bool Saved { get; }
         DateTime ReceivedTime { get; }
-        DateTime SentOn { get; }
         DateTime CreationTime { get; }
         string SenderName { get; }
         string SenderEmailAddress { get; }
@@ -175,8 +161,6 @@ namespace Microsoft.Office.Interop.Outlook
         void Close(OlInspectorClose SaveMode);
         void Display(object Modal = null);
         void Delete();
-        object Move(MAPIFolder DestFldr);
-        object Copy();
         MailItem Reply();
         MailItem ReplyAll();
         MailItem Forward();

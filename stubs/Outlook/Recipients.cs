@@ -44,11 +44,6 @@ namespace Microsoft.Office.Interop.Outlook
             Item(Index).Delete();
         }
 
-        public bool ResolveAll()
-        {
-            return List.All(r => r.Resolve());
-        }
-
         public IEnumerator GetEnumerator() { return List.ToList().GetEnumerator(); }
 
         internal Recipient Add(string name, string address, int type)

@@ -32,29 +32,14 @@ namespace Microsoft.Office.Interop.Outlook
 
         public event ExplorerEvents_10_DeactivateEventHandler Deactivate;
         public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-        public event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
         event ExplorerEvents_10_ActivateEventHandler ExplorerEvents_10_Event.Activate { add { m_Activate += value; } remove { m_Activate -= value; } }
         event ExplorerEvents_10_CloseEventHandler ExplorerEvents_10_Event.Close { add { m_Close += value; } remove { m_Close -= value; } }
 
         public Application Application { get { return m_App; } }
         public NameSpace Session { get { return m_App.Session; } }
-        public string Caption { get { return m_Folder.Name + " - Outlook"; } }
         public Selection Selection { get { return new Selection(m_Selected.ToList()); } }
 
-        /// <summary>Setting it switches folders (FolderSwitch) and empties the selection (SelectionChange).</summary>
-        public MAPIFolder CurrentFolder
-        {
-            get { return m_Folder; }
-            set
-            {
-                if (value == null || value == m_Folder) return;
-                m_Folder = value;
-                bool had = m_Selected.Count > 0;
-                m_Selected.Clear();
-                if (FolderSwitch != null) FolderSwitch();
-                if (had && SelectionChange != null) SelectionChange();
-            }
-        }
+        public MAPIFolder CurrentFolder { get { return m_Folder; } }
 
         /// <summary>Selects an item of the current folder (SelectionChange).</summary>
         public void AddToSelection(object Item)

@@ -125,7 +125,7 @@ public class PhoneCall
     CancellationTokenSource op;
 
     /// <summary>TRaP-style result codes.</summary>
-    public const int Ok = 0, NumberRestricted = 3, NoConnection = 7, InUse = 9, Silence = 24;
+    public const int Ok = 0, NoConnection = 7, InUse = 9, Silence = 24;
 
     public static PhoneCall Place(string phone, string owner)
     {
@@ -167,8 +167,6 @@ public class PhoneCall
         lock (this)
             op = null;
     }
-
-    public bool Busy { get { lock (this) return op != null; } }
 
     public void Stop()
     {

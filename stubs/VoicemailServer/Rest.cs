@@ -53,17 +53,6 @@ public static class Rest
         var seg = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
         string route = string.Join("/", seg.Select(s => s.ToLowerInvariant()));
 
-        int forced = Store.ConfigInt("RestStatus", 0);
-        if (forced >= 400)
-        {
-            if (forced == 401)
-                ctx.Response.Headers.WWWAuthenticate = "Basic realm=\"voicemail\"";
-            if (forced is 401 or 404 or 502 or 503)
-                ctx.Response.StatusCode = forced;
-            else
-                await Error(ctx, forced, "INTERNAL_ERROR", "RestStatus is set in config.txt");
-            return;
-        }
         if (route == "version" && HttpMethods.IsGet(method))
         {
             await Xml(ctx, E("VersionInformation", E("version", Store.Config("Version", "12.5.1.10000-1"))));

@@ -89,8 +89,6 @@ public static class Soap
                 return None;
             case "RenewLogin":
                 return new() { ["sessionId"] = session.Id };
-            case "GetCallId":
-                return new() { ["callId"] = session.Call?.Id ?? "" };
             case "PlaceCall":
             {
                 string phone = f("phoneNumber");
@@ -105,8 +103,6 @@ public static class Soap
         var call = string.IsNullOrEmpty(callId) ? session.Call : PhoneCall.Get(callId);
         if (call != null && call.Owner != session.User.Alias)
             call = null;
-        if (op == "IsConnected")
-            return new() { ["connected"] = call != null && call.Connected ? "true" : "false" };
         if (call == null || !call.Connected)
             throw new Fault("soap:Server", "7:No connection");
         switch (op)
@@ -118,16 +114,6 @@ public static class Soap
                 return None;
             case "Stop":
                 call.Stop();
-                return None;
-            case "GetVolume":
-                return new() { ["volume"] = Str(call.Volume) };
-            case "SetVolume":
-                call.Volume = Int(f("volume"), call.Volume);
-                return None;
-            case "GetSpeed":
-                return new() { ["speed"] = Str(call.Speed) };
-            case "SetSpeed":
-                call.Speed = Int(f("speed"), call.Speed);
                 return None;
             case "Play":
             {
@@ -149,14 +135,6 @@ public static class Soap
                     throw new Fault("soap:Server", "24:Recording too short");
                 id = AudioStore.SaveRecording(id, Int(f("startPosition"), 0), pcm);
                 return new() { ["messageId"] = id, ["duration"] = Str(pcm.Length * 1000 / Wav.Rate) };
-            }
-            case "RunConversation":
-            {
-                string name = f("conversation");
-                if (string.IsNullOrEmpty(name))
-                    throw new Fault("soap:Client", "11:Missing conversation");
-                Console.WriteLine($"  phone: call {call.Id} runs conversation {name}");
-                return None;
             }
             default:
                 throw new Fault("soap:Client", "17:Unknown operation " + op);

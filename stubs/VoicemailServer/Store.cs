@@ -91,7 +91,7 @@ public static class Store
         SendQuotaExceeded = Bool(Col(c, 8)), SibToken = Col(c, 9),
     }).ToList();
 
-    /// <summary>server/config.txt: Name=Value lines (Version, FormatTag, RestStatus).</summary>
+    /// <summary>server/config.txt: Name=Value lines (Version, FormatTag).</summary>
     public static string Config(string name, string dflt)
     {
         foreach (var c in Lines(Path.Combine(ServerDir, "config.txt")))
@@ -110,7 +110,6 @@ public static class Store
     {
         "inbox" => "Inbox",
         "deleted" => "Deleted Items",
-        "sent" => "Sent Items",
         _ => null,
     };
 

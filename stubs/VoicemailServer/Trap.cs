@@ -186,12 +186,12 @@ public static class Trap
 
     /// <summary>
     /// ciscopca/unitymessageserver/ums.do?opCode=getAudio&amp;messageId={audio id or message id}&amp;streamId=n:
-    /// the n-th stream as WAV, for a logged-in TRaP session (cookie) or SOAP login (sessionId=).
+    /// the n-th stream as WAV, for a logged-in TRaP session (cookie).
     /// </summary>
     public static async Task GetAudio(HttpContext ctx)
     {
         var q = ctx.Request.Query;
-        var s = Session.Get(ctx.Request.Cookies["JSESSIONID"]) ?? Session.Get(q["sessionId"]);
+        var s = Session.Get(ctx.Request.Cookies["JSESSIONID"]);
         if (s?.User == null)
         {
             ctx.Response.StatusCode = 401;

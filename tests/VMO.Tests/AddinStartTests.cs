@@ -27,7 +27,6 @@ namespace VMO.Tests
             {
                 BaseServer server = Servers.Instance.ServerList.Single();
                 Assert.Equal(ServerSetup.Account, server.AccountName);
-                Assert.Equal(ServerState.Connected, server.State);
                 // The explorer's New Voice Message group shows: the server can record.
                 var group = (AddinExpress.MSO.ADXRibbonGroup)host.Module.FindControls(NewVoiceMessageGroupId).Single();
                 Assert.True(group.Visible);

@@ -97,13 +97,6 @@ namespace VMO.Tests
             Assert.False(audio.IsPlaying(), "playback did not end");
         }
 
-        /// <summary>What the audio pane's pause button does (AudioControl.pauseBox_Click).</summary>
-        public static void PauseAsThePane(AudioManager audio)
-        {
-            audio.Pause();
-            VmoAudio.bTrackevent = true;
-        }
-
         /// <summary>A 16-bit mono 8 kHz PCM WAV of the samples.</summary>
         public static byte[] Wav(short[] samples)
         {
@@ -134,12 +127,16 @@ namespace VMO.Tests
                 .ToArray();
         }
 
-        /// <summary>The samples of a 16-bit mono PCM WAV with the canonical 44-byte header.</summary>
-        public static short[] Samples(byte[] wav)
+        /// <summary>The samples of a 16-bit mono PCM WAV file (its data chunk).</summary>
+        public static short[] Samples(string path)
         {
-            var samples = new short[(wav.Length - 44) / 2];
-            Buffer.BlockCopy(wav, 44, samples, 0, samples.Length * 2);
-            return samples;
+            byte[] wav = File.ReadAllBytes(path);
+            int p = 12;
+            while (BitConverter.ToInt32(wav, p) != 0x61746164)
+                p += 8 + BitConverter.ToInt32(wav, p + 4);
+            var pcm = new short[Math.Min(BitConverter.ToInt32(wav, p + 4), wav.Length - p - 8) / 2];
+            Buffer.BlockCopy(wav, p + 8, pcm, 0, pcm.Length * 2);
+            return pcm;
         }
 
         /// <summary>The files the playback stand-in wrote, in playing order.</summary>

@@ -42,7 +42,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 Assert.Equal("pressed Ctrl+Shift+M", host.Execute("key Ctrl+Shift+M"));
-                Assert.Equal("Voice Message", ComposeSetup.Pane(host).Text);
+                Assert.Equal("Voice Message", ComposeSetup.Pane<VMOAddIn.AudioPane>(host).Text);
                 Outlook.MailItem item = host.CurrentItem;
                 Assert.Equal(ServerSetup.Account, item.SendUsingAccount.DisplayName);
                 Assert.True(Servers.Instance.IsAVoiceMail(item));
@@ -50,7 +50,7 @@ namespace VMO.Tests
                 // The ribbon button of an open message does the same.
                 host.Execute("open 1");
                 Assert.Equal("clicked New Voice Message", host.Execute("click New Voice Message"));
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 Assert.NotSame(item, host.CurrentItem);
                 Assert.True(Servers.Instance.IsAVoiceMail(host.CurrentItem));
             });
@@ -62,9 +62,9 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                VMOAddIn.AudioPane pane = ComposeSetup.Pane(host);
+                VMOAddIn.AudioPane pane = ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 short[] recording = ComposeSetup.Record(host, 1500);
-                short[] microphone = ComposeSetup.Wav(m_Microphone);
+                short[] microphone = AudioSetup.Samples(m_Microphone);
                 Assert.InRange(recording.Length, 8000, microphone.Length);
                 Assert.Equal(microphone.Take(recording.Length), recording);
 
@@ -72,7 +72,7 @@ namespace VMO.Tests
                 host.Execute("press Play");
                 Assert.True(UiThread.PumpUntil(() => AudioSetup.Played(m_Played).Length > beeps));
                 Assert.True(UiThread.PumpUntil(() => !pane.GetAudioControl().IsPlaying));
-                Assert.Equal(recording, ComposeSetup.Wav(AudioSetup.Played(m_Played).Last()));
+                Assert.Equal(recording, AudioSetup.Samples(AudioSetup.Played(m_Played).Last()));
 
                 Assert.Equal(ComposeSetup.Text("ReplaceRecording"), ComposeSetup.Answer(host, "No", () => host.Execute("press Record")));
                 Assert.False(pane.GetAudioControl().IsRecording);
@@ -86,7 +86,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                VMOAddIn.AudioPane pane = ComposeSetup.Pane(host);
+                VMOAddIn.AudioPane pane = ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 // Connection 8.5 IMAP (Restricted): no phone playback of a local recording.
                 Assert.Equal(ComposeSetup.Text("PlaybackDeviceCannotBeSetToPhoneUnlessRecordDeviceIsPhone"),
                     ComposeSetup.Answer(host, "OK", () => host.Execute("pick Playback Phone")));
@@ -104,7 +104,7 @@ namespace VMO.Tests
                 host.Execute("press Record");
                 short[] recording = null;
                 Assert.True(UiThread.PumpUntil(() => (recording = ComposeSetup.Recording(host.CurrentItem)) != null));
-                Assert.Equal(ComposeSetup.Wav(Path.Combine(m_ServerMailbox, "server", "record.wav")), recording);
+                Assert.Equal(AudioSetup.Samples(Path.Combine(m_ServerMailbox, "server", "record.wav")), recording);
             });
         }
 
@@ -122,7 +122,7 @@ namespace VMO.Tests
                 Assert.Equal("clicked Voice Message", host.Execute("click Voice Message"));
                 Assert.True(Servers.Instance.IsAVoiceMail(item));
                 Assert.Equal(ServerSetup.Account, item.SendUsingAccount.DisplayName);
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 ComposeSetup.Record(host, 1000);
 
                 Assert.Equal(ComposeSetup.Text("DemoteAVoiceMessage"), ComposeSetup.Answer(host, "Yes", () => host.Execute("click Voice Message")));
@@ -137,7 +137,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                VMOAddIn.AudioPane pane = ComposeSetup.Pane(host);
+                VMOAddIn.AudioPane pane = ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 Outlook.MailItem item = host.CurrentItem;
                 BaseServer server = Servers.Instance.Default();
 
@@ -164,7 +164,7 @@ namespace VMO.Tests
                 Run(host =>
                 {
                     host.Execute("key Ctrl+Shift+M");
-                    ComposeSetup.Pane(host);
+                    ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                     var button = host.Module.FindControls("Mark Secure").OfType<ADXRibbonButton>().Single();
                     Assert.False(host.Module.IsAvailable(button));
                     Assert.Equal(secure, button.Pressed);
@@ -183,7 +183,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 host.Execute("to bob@example.com");
                 short[] recording = ComposeSetup.Record(host, 1000);
 
@@ -204,7 +204,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 host.Execute("to bob@example.com");
                 short[] recording = ComposeSetup.Record(host, 1000);
                 host.Execute("click Mark Secure");
@@ -226,7 +226,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("key Ctrl+Shift+M");
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 Outlook.MailItem item = host.CurrentItem;
                 host.Execute("to bob@example.com");
 
@@ -247,7 +247,7 @@ namespace VMO.Tests
                 // A forward needs no recording of its own, so only the recording under way stops it.
                 host.Execute("select 3");
                 host.Execute("forward");
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 Outlook.MailItem item = host.CurrentItem;
                 host.Execute("to carol@example.com");
                 host.Execute("press Record");

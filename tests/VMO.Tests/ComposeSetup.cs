@@ -17,12 +17,16 @@ namespace VMO.Tests
     /// </summary>
     internal static class ComposeSetup
     {
-        /// <summary>The audio pane of the active voice message window, once the window is set up with its server.</summary>
-        public static AudioPane Pane(OutlookHost.Host host)
+        /// <summary>
+        /// The pane of the active window (the open message's, else the main window's), once shown and,
+        /// for an audio pane, set up with its server.
+        /// </summary>
+        public static T Pane<T>(OutlookHost.Host host) where T : AddinExpress.OL.ADXOlForm
         {
-            AudioPane pane = null;
-            Assert.True(UiThread.PumpUntil(() => (pane = Application.OpenForms.OfType<AudioPane>().FirstOrDefault(p => p.Visible &&
-                p.InspectorObj != null && ReferenceEquals(p.InspectorObj, host.Application.ActiveInspector()) && p.GetAudioControl().Server != null)) != null));
+            T pane = null;
+            Assert.True(UiThread.PumpUntil(() => (pane = Application.OpenForms.OfType<T>().FirstOrDefault(p => p.Visible &&
+                ReferenceEquals(p.InspectorObj ?? p.ExplorerObj, (object)host.Application.ActiveInspector() ?? host.Application.ActiveExplorer()) &&
+                (!(p is AudioPane) || (p as AudioPane).GetAudioControl().Server != null))) != null));
             // The window sets its ribbon and pane up from a timer (250 ms).
             UiThread.PumpUntil(() => false, 600);
             return pane;
@@ -77,19 +81,14 @@ namespace VMO.Tests
                 return null;
             string file = Path.Combine(TestPaths.NewTempDir(), "VoiceMessage.wav");
             wav.SaveAsFile(file);
-            return AudioSetup.Samples(File.ReadAllBytes(file));
-        }
-
-        public static short[] Wav(string file)
-        {
-            return AudioSetup.Samples(File.ReadAllBytes(file));
+            return AudioSetup.Samples(file);
         }
 
         /// <summary>The samples of a secure message the stand-in server stored (its message folder ends with the audio's id).</summary>
         public static short[] ServerAudio(string serverMailbox, string messageFolder)
         {
             string id = Path.GetFileName(messageFolder).Split('-').Last();
-            return Wav(Directory.GetFiles(Path.Combine(serverMailbox, "server", "audio"), id + "*.wav").Single());
+            return AudioSetup.Samples(Directory.GetFiles(Path.Combine(serverMailbox, "server", "audio"), id + "*.wav").Single());
         }
 
         /// <summary>The folders that appeared under folder since before.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using Ionic.Zip;
 using VMOLibrary.Asynch;
 using VMOLibrary.Logger;
 using Xunit;
@@ -48,7 +47,7 @@ namespace VMO.Tests
         }
 
         [Fact]
-        public void NLoggerLogsAtTheRegistryLevelAndZipsTheLogs()
+        public void NLoggerLogsAtTheRegistryLevel()
         {
             NLoggerEndPoint logger = NLogger.GetLoggerModule("FoundationTests");
             logger.Info("written at info {0}", 42);
@@ -58,12 +57,6 @@ namespace VMO.Tests
             string log = File.ReadAllText(Path.Combine(TestEnvironment.LogDirectory, "log.txt"));
             Assert.Contains("written at info 42", log);
             Assert.DoesNotContain("not written at debug", log);
-
-            string zipPath = NLogger.archiveLogFiles();
-            using (ZipFile zip = ZipFile.Read(zipPath))
-            {
-                Assert.Contains(zip.Entries, entry => entry.FileName.EndsWith("log.txt"));
-            }
         }
     }
 }

@@ -41,16 +41,6 @@ namespace VMO.Tests
             });
         }
 
-        /// <summary>The pane of the active window (the open message's, else the main window's), once shown.</summary>
-        private static T Pane<T>(OutlookHost.Host host) where T : AddinExpress.OL.ADXOlForm
-        {
-            object window = (object)host.Application.ActiveInspector() ?? host.Application.ActiveExplorer();
-            T pane = null;
-            Assert.True(UiThread.PumpUntil(() => (pane = Application.OpenForms.OfType<T>().FirstOrDefault(p => p.Visible &&
-                ReferenceEquals(p.InspectorObj ?? p.ExplorerObj, window))) != null));
-            return pane;
-        }
-
         /// <summary>Presses the button once it is there (after what the pane does in between).</summary>
         private static void Press(OutlookHost.Host host, string name)
         {
@@ -61,7 +51,7 @@ namespace VMO.Tests
         private short[][] Played(int count)
         {
             short[][] played = null;
-            Assert.True(UiThread.PumpUntil(() => Written(() => played = AudioSetup.Played(m_Played).Select(ComposeSetup.Wav).ToArray()) && played.Length >= count), "nothing more was played");
+            Assert.True(UiThread.PumpUntil(() => Written(() => played = AudioSetup.Played(m_Played).Select(AudioSetup.Samples).ToArray()) && played.Length >= count), "nothing more was played");
             return played;
         }
 
@@ -88,7 +78,7 @@ namespace VMO.Tests
             Assert.True(UiThread.PumpUntil(() =>
             {
                 string file = Directory.GetFiles(m_Server.CallsFolder).Except(before).SingleOrDefault();
-                return file != null && Written(() => heard = ComposeSetup.Wav(file)) && heard.Length >= length;
+                return file != null && Written(() => heard = AudioSetup.Samples(file)) && heard.Length >= length;
             }), "no call played the message");
             return heard;
         }
@@ -99,11 +89,11 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("select 3");
-                Assert.Equal("Voice Message", Pane<AudioPane>(host).Text);
+                Assert.Equal("Voice Message", ComposeSetup.Pane<AudioPane>(host).Text);
 
                 Press(host, "Play");
 
-                Assert.Equal(ComposeSetup.Wav(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav")), Played(1)[0]);
+                Assert.Equal(AudioSetup.Samples(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav")), Played(1)[0]);
             });
         }
 
@@ -112,9 +102,9 @@ namespace VMO.Tests
         {
             Run(host =>
             {
-                short[] wav = ComposeSetup.Wav(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav"));
+                short[] wav = AudioSetup.Samples(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav"));
                 host.Execute("select 3");
-                Control play = Pane<AudioPane>(host).GetAudioControl().Controls.Find("playBox", true).Single();
+                Control play = ComposeSetup.Pane<AudioPane>(host).GetAudioControl().Controls.Find("playBox", true).Single();
 
                 Press(host, "Play");
                 UiThread.PumpUntil(() => false, 700);
@@ -152,7 +142,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("open 3");
-                Assert.Equal("Voice Message", Pane<AudioPane>(host).Text);
+                Assert.Equal("Voice Message", ComposeSetup.Pane<AudioPane>(host).Text);
                 var devices = host.Module.FindControls(ReadPlayback).OfType<ADXRibbonDropDown>().Single(host.Module.IsAvailable);
                 Assert.Contains("Phone", devices.Items.Select(i => i.Caption));
 
@@ -160,7 +150,7 @@ namespace VMO.Tests
                 UiThread.PumpUntil(() => false, 700);
                 Press(host, "Pause");
 
-                short[] wav = ComposeSetup.Wav(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav"));
+                short[] wav = AudioSetup.Samples(Path.Combine(m_Mailbox, VoiceMessage, "VoiceMessage.wav"));
                 short[] played = Played(1)[0];
                 Assert.InRange(played.Length, 1, wav.Length - 4000);
                 Assert.Equal(wav.Take(played.Length), played);
@@ -173,10 +163,10 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("open 3");
-                Pane<AudioPane>(host);
+                ComposeSetup.Pane<AudioPane>(host);
                 Assert.Equal("picked Phone", host.Execute("pick " + ReadPlayback + " Phone"));
 
-                short[] heard = ComposeSetup.Wav(Path.Combine(m_Server.Mailbox, VoiceMessage, "VoiceMessage.wav"));
+                short[] heard = AudioSetup.Samples(Path.Combine(m_Server.Mailbox, VoiceMessage, "VoiceMessage.wav"));
                 Assert.Equal(heard, Call(() => Press(host, "Play"), heard.Length));
                 Assert.Empty(AudioSetup.Played(m_Played));
             });
@@ -194,7 +184,7 @@ namespace VMO.Tests
                 Run(host =>
                 {
                     host.Execute("open 3");
-                    Pane<AudioPane>(host);
+                    ComposeSetup.Pane<AudioPane>(host);
                     host.Execute("pick " + ReadPlayback + " Phone");
 
                     Assert.Equal(tone, Call(() => Press(host, "Play"), tone.Length));
@@ -212,18 +202,18 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("select 2");
-                Assert.Equal("Secure Voice Message", Pane<AudioPane>(host).Text);
+                Assert.Equal("Secure Voice Message", ComposeSetup.Pane<AudioPane>(host).Text);
 
                 Press(host, "Play");
 
-                Assert.Equal(ComposeSetup.Wav(Path.Combine(m_Server.Mailbox, "server", "audio", "2345678.wav")), Played(1)[0]);
+                Assert.Equal(AudioSetup.Samples(Path.Combine(m_Server.Mailbox, "server", "audio", "2345678.wav")), Played(1)[0]);
             });
         }
 
         private static string Transcription(OutlookHost.Host host, string select)
         {
             host.Execute(select);
-            Control box = Pane<TranscriptionPane>(host).Controls.Find("transcriptionBox", true).Single();
+            Control box = ComposeSetup.Pane<TranscriptionPane>(host).Controls.Find("transcriptionBox", true).Single();
             Assert.True(UiThread.PumpUntil(() => box.Text != "Loading..."));
             return box.Text;
         }
@@ -252,7 +242,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("select 3");
-                Pane<AudioPane>(host);
+                ComposeSetup.Pane<AudioPane>(host);
 
                 Assert.Equal("No audio content is available.", ComposeSetup.Answer(host, "OK", () => Press(host, "Play")));
                 Assert.Empty(AudioSetup.Played(m_Played));
@@ -266,7 +256,7 @@ namespace VMO.Tests
             {
                 Servers.Instance.Default().PhoneNumber = "";
                 host.Execute("open 3");
-                Pane<AudioPane>(host);
+                ComposeSetup.Pane<AudioPane>(host);
                 host.Execute("pick " + ReadPlayback + " Phone");
 
                 Assert.Equal("Recording or playback failed: no phone number is set.", ComposeSetup.Answer(host, "OK", () => Press(host, "Play")));

@@ -33,7 +33,7 @@ namespace VMO.Tests
         {
             Outlook.MailItem original = host.CurrentItem;
             host.Execute(command);
-            ComposeSetup.Pane(host);
+            ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
             Assert.NotSame(original, host.CurrentItem);
             return host.CurrentItem;
         }
@@ -59,7 +59,7 @@ namespace VMO.Tests
             Run(host =>
             {
                 host.Execute("open 3");
-                ComposeSetup.Pane(host);
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
                 Outlook.MailItem reply = Respond(host, "replyall");
 
                 Assert.Equal(MessagePropertyUtils.OriginType.ReplyAll, MessagePropertyUtils.GetOriginType(reply));
@@ -101,7 +101,7 @@ namespace VMO.Tests
 
                 // The stand-in server appends the original's audio to a forward.
                 string message = ComposeSetup.NewFolders(inbox, before).Single();
-                Assert.Equal(ComposeSetup.Wav(Path.Combine(m_Server.Mailbox, "server", "audio", "2345678.wav")), ComposeSetup.ServerAudio(m_Server.Mailbox, message));
+                Assert.Equal(AudioSetup.Samples(Path.Combine(m_Server.Mailbox, "server", "audio", "2345678.wav")), ComposeSetup.ServerAudio(m_Server.Mailbox, message));
                 Assert.Equal(0, host.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderSentMail).Items.Count);
             });
         }

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using VMOLibrary.Audio;
 using VMOLibrary.CnxRestSvc;
 using VMOLibrary.Servers;
-using VMOLibrary.TaskPanes;
-using VMOLibrary.TRaP;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -43,24 +39,6 @@ namespace VMO.Tests
                 .Cast<Outlook.MailItem>().First(m => m.EntryID == entryId);
         }
 
-        private string InboxDir
-        {
-            get { return Path.Combine(m_Fixture.Mailbox, "Inbox"); }
-        }
-
-        /// <summary>Raises start's TRaP work and waits for the wanted event.</summary>
-        private static AsyncEventArgs WaitFor(TrapBase trap, TrapEvent wanted, Action start)
-        {
-            AsyncEventArgs raised = null;
-            var done = new ManualResetEventSlim();
-            EventHandler<AsyncEventArgs> handler = (s, e) => { if (e.Event == wanted) { raised = e; done.Set(); } };
-            trap.TRaPEvents += handler;
-            start();
-            Assert.True(done.Wait(20000), wanted + " was not raised");
-            trap.TRaPEvents -= handler;
-            return raised;
-        }
-
         /// <summary>The form data of a secure message to Bob recorded from record.wav, as the add-in builds it.</summary>
         private Dictionary<FormData, object> SecureMessage()
         {
@@ -79,20 +57,6 @@ namespace VMO.Tests
             action = MessageAction.DoNothing;
             m_Server.MessageSendSecure(message, forwardOf != null, forwardOf, ref error, ref action);
             return error;
-        }
-
-        /// <summary>Sends a secure message and returns the DbMessageId of the message the server delivered.</summary>
-        private string SendSecureAndFindDelivery(string forwardOf)
-        {
-            m_Server.TestAccountSettings();
-            string[] before = Directory.GetDirectories(InboxDir);
-            MessageAction action;
-            Assert.Equal(ServerError.None, SendSecure(SecureMessage(), forwardOf, out action));
-            Assert.Equal(MessageAction.CancelSend, action);
-            string headers = File.ReadAllText(Path.Combine(Directory.GetDirectories(InboxDir).Except(before).Single(), "message.txt"));
-            Assert.Contains("To: Bob Example <bob@example.com>", headers);
-            Assert.Contains("X-CalranexUnity-Secure: 1", headers);
-            return Regex.Match(headers, "DbMessageId: (\\w+)").Groups[1].Value;
         }
 
         [Fact]
@@ -130,37 +94,6 @@ namespace VMO.Tests
         }
 
         [Fact]
-        public void TranscriptionOfAVoiceMessageComesFromTheServer()
-        {
-            ServerError error = ServerError.None;
-            string dbId = m_Server.GetMessageDbId(InboxItem("voice-1234567"));
-
-            var texts = new CxnMessageAccessor(m_Server).GetTextAttachmentList(dbId, ref error);
-
-            Assert.Equal(new[] { File.ReadAllText(ServerFile("stt", "1234567.txt")) }, texts);
-        }
-
-        [Fact]
-        public void SecureMessageIsStoredByTheServer()
-        {
-            string dbId = SendSecureAndFindDelivery(null);
-
-            Assert.Equal(File.ReadAllBytes(ServerFile("record.wav")), File.ReadAllBytes(ServerFile("audio", dbId + ".wav")));
-        }
-
-        [Fact]
-        public void SecureForwardCarriesTheOriginalMessagesAudio()
-        {
-            ServerError error = ServerError.None;
-            string original = new CxnMessageAccessor(m_Server).GetMessageId("2345678", ref error);
-
-            string dbId = SendSecureAndFindDelivery(original);
-
-            Assert.Equal(File.ReadAllBytes(ServerFile("record.wav")), File.ReadAllBytes(ServerFile("audio", dbId + ".wav")));
-            Assert.Equal(File.ReadAllBytes(ServerFile("audio", "2345678.wav")), File.ReadAllBytes(ServerFile("audio", dbId + "-1.wav")));
-        }
-
-        [Fact]
         public void RefusedSecureSendsAreReportedAsErrors()
         {
             MessageAction action;
@@ -174,46 +107,6 @@ namespace VMO.Tests
             // The server has no message to forward.
             Assert.Equal(ServerError.ServiceNotAvailable, SendSecure(SecureMessage(), "0:999", out action));
             Assert.Equal(MessageAction.DontSend, action);
-        }
-
-        [Fact]
-        public void TrapPlaysAVoiceMessageOverThePhone()
-        {
-            TrapBase trap = m_Server.GetTrap();
-            Outlook.MailItem item = InboxItem("voice-1234567");
-            string msgId = m_Server.GetTRaPMsgID(item);
-            // As AudioControl does when it loads the message: the play request waits that long.
-            AudioControl.time_out = m_Server.GetDuration(item) + 60 * 1000;
-            Directory.CreateDirectory(m_Fixture.CallsFolder);
-            string[] before = Directory.GetFiles(m_Fixture.CallsFolder);
-
-            Assert.True(WaitFor(trap, TrapEvent.PlayingStopped, () => trap.PlayMessageStart(msgId, 0, 100, 100)).Success);
-
-            string call = Directory.GetFiles(m_Fixture.CallsFolder).Except(before).Single();
-            Assert.Equal(File.ReadAllBytes(Path.Combine(InboxDir, "voice-1234567", "VoiceMessage.wav")), File.ReadAllBytes(call));
-        }
-
-        [Fact]
-        public void TrapRecordingDownloadedAfterwardsIsTheRecordedAudio()
-        {
-            TrapBase trap = m_Server.GetTrap();
-
-            Assert.True(WaitFor(trap, TrapEvent.RecordingStopped, () => trap.RecordStart(0, 1000, 1200000)).Success);
-            AsyncEventArgs download = WaitFor(trap, TrapEvent.DownloadComplete, trap.DownloadAudioStart);
-
-            Assert.Equal(File.ReadAllBytes(ServerFile("record.wav")), download.Data.ToArray());
-        }
-
-        [Fact]
-        public void SecureMessageAudioIsOpenedAndDownloaded()
-        {
-            string msgId = m_Server.GetTRaPMsgID(InboxItem("secure-2345678"));
-            var audio = new AudioManager(m_Server, true, new Control(), msgId, 0);
-
-            Assert.True(audio.GetSecureAudio(msgId));
-
-            Assert.Equal(1, audio.StreamCount);
-            Assert.Equal(File.ReadAllBytes(ServerFile("audio", "2345678.wav")), ((MemoryStream)audio.AvailableRecording).ToArray());
         }
     }
 

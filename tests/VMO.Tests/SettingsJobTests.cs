@@ -122,7 +122,8 @@ namespace VMO.Tests
             // A language pack installs its folder beside the add-in.
             string french = Path.Combine(libraryDir, "fr-FR");
             Directory.CreateDirectory(french);
-            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("generateLogFile=\"true\"", "generateLogFile=\"false\""));
+            string shipped = File.ReadAllText(manifest);
+            File.WriteAllText(manifest, shipped.Replace("generateLogFile=\"true\"", "generateLogFile=\"false\""));
             try
             {
                 HostSetup.Run(m_Server.Host, host =>
@@ -140,6 +141,7 @@ namespace VMO.Tests
             }
             finally
             {
+                File.WriteAllText(manifest, shipped);
                 Directory.Delete(french);
                 Registry.CurrentUser.DeleteSubKeyTree(Root + "Language", false);
                 NLogger.ChangeLogLevel(NLog.LogLevel.Info);

@@ -62,7 +62,7 @@ namespace VMO.Tests
             Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, false));
 
             string call = Directory.GetFiles(m_Fixture.CallsFolder, "call-1001-*.wav").Single();
-            Assert.Equal(Pcm(Path.Combine(m_Fixture.Mailbox, "Inbox", "voice-1234567", "VoiceMessage.wav")), Pcm(call));
+            Assert.Equal(AudioSetup.Samples(Path.Combine(m_Fixture.Mailbox, "Inbox", "voice-1234567", "VoiceMessage.wav")), AudioSetup.Samples(call));
         }
 
         [Fact]
@@ -82,9 +82,9 @@ namespace VMO.Tests
 
             Assert.Equal(AudioManager.AudioError.S_OK, PlayToEnd(server, item, true));
 
-            short[] beep = Pcm(TestPaths.Output("beep.wav"));
-            var expected = order.SelectMany((name, i) => (i == 0 ? new short[0] : beep).Concat(Pcm(Path.Combine(message, name))));
-            var heard = Directory.GetFiles(played).OrderBy(f => f, StringComparer.Ordinal).SelectMany(Pcm);
+            short[] beep = AudioSetup.Samples(TestPaths.Output("beep.wav"));
+            var expected = order.SelectMany((name, i) => (i == 0 ? new short[0] : beep).Concat(AudioSetup.Samples(Path.Combine(message, name))));
+            var heard = Directory.GetFiles(played).OrderBy(f => f, StringComparer.Ordinal).SelectMany(AudioSetup.Samples);
             Assert.Equal(expected, heard);
         }
 
@@ -139,18 +139,6 @@ namespace VMO.Tests
             });
             Assert.True(result.HasValue, "playback did not complete");
             return result.Value;
-        }
-
-        /// <summary>The samples of a 16-bit PCM WAV file's data chunk.</summary>
-        private static short[] Pcm(string path)
-        {
-            byte[] wav = File.ReadAllBytes(path);
-            int p = 12;
-            while (BitConverter.ToInt32(wav, p) != 0x61746164)
-                p += 8 + BitConverter.ToInt32(wav, p + 4);
-            var pcm = new short[Math.Min(BitConverter.ToInt32(wav, p + 4), wav.Length - p - 8) / 2];
-            Buffer.BlockCopy(wav, p + 8, pcm, 0, pcm.Length * 2);
-            return pcm;
         }
     }
 }
