@@ -89,14 +89,15 @@ namespace PostInstall
                     // intact.
                     msiInstall.StartInfo.Arguments = String.Format("/i \"{0}\" /qn", msiPath);
                     msiInstall.Start();
-                    // Waits at most 180000 ms (three minutes) per package; on timeout the loop
-                    // moves on without reading ExitCode, which could throw while the process is
-                    // still running, and the next msiexec may start while this one still holds the
-                    // installer.
-                    if (msiInstall.WaitForExit(180000))
+                    // Waits 180000 ms (three minutes) per package before it reports a package
+                    // still installing; the next msiexec starts only once this one has ended and
+                    // released the installer.
+                    if (!msiInstall.WaitForExit(180000))
                     {
-                        Console.WriteLine("Language pack installed: " + msiInstall.ExitCode);
+                        Console.WriteLine("Language pack still installing: " + msiPath);
+                        msiInstall.WaitForExit();
                     }
+                    Console.WriteLine("Language pack installed: " + msiInstall.ExitCode);
                 }
 
             }

@@ -68,11 +68,10 @@ namespace RemoveVMOInstallations
 
                         Process proc = Process.Start(pi);
 
-                        // Waits at most five minutes; if msiexec is still running, reading
-                        // ExitCode throws instead of returning a code.
-                        proc.WaitForExit(5*60*1000);
-
-                        exitCode = proc.ExitCode;
+                        // Waits at most five minutes; if msiexec is still running, exitCode stays
+                        // -1 and the entry is reported as failed.
+                        if (proc.WaitForExit(5*60*1000))
+                            exitCode = proc.ExitCode;
 
                         // Output is read only after the wait, so a child that fills the redirected
                         // pipe can block until the timeout.

@@ -65,7 +65,8 @@ public static class Trap
         if (path == "j_security_check")
         {
             s ??= NewSession(ctx);
-            s.User = FindUser(q["j_username"], q["j_password"]);
+            var form = ctx.Request.HasFormContentType ? await ctx.Request.ReadFormAsync() : null;
+            s.User = form == null ? null : FindUser(form["j_username"], form["j_password"]);
             await (s.User == null ? Reply(ctx, 23, "Access denied") : Reply(ctx, 0, "OK"));
             return;
         }

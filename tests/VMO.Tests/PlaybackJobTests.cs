@@ -175,8 +175,9 @@ namespace VMO.Tests
         [Fact]
         public void DelegatePlaybackUploadsTheMessageAudioToTheCall()
         {
-            RegistryKey tui = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Calranex Systems\ViewMail for Outlook\VoiceMailTUI");
-            tui.SetValue("VoiceMailTUI", 1);
+            // Set and put back by name: under Mono, the library's own Close of this key ends every handle to it.
+            const string tui = @"HKEY_CURRENT_USER\SOFTWARE\Calranex Systems\ViewMail for Outlook\VoiceMailTUI";
+            Registry.SetValue(tui, "VoiceMailTUI", 1);
             short[] tone = AudioSetup.Tone(1);
             try
             {
@@ -192,7 +193,7 @@ namespace VMO.Tests
             }
             finally
             {
-                tui.SetValue("VoiceMailTUI", 0);
+                Registry.SetValue(tui, "VoiceMailTUI", 0);
             }
         }
 

@@ -130,6 +130,12 @@ namespace VMO.Tests
 
             server.Password = "wrong";
             Assert.Equal(ServerError.Unauthorized, server.TestAccountSettings());
+
+            // The credentials go as a form, so a user name with a form's own characters logs on too.
+            File.AppendAllText(Path.Combine(m_Fixture.Mailbox, "server", "users.txt"), "r&d|a&b=c|1003|0|false|0|rd@example.com|R and D|false|\n");
+            server.UserName = "r&d";
+            server.Password = "a&b=c";
+            Assert.Equal(ServerError.None, server.TestAccountSettings());
         }
     }
 }

@@ -231,7 +231,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             /// Form the request to the host for downloading the voice message                        
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(messageIdPath, m_Server);
@@ -292,12 +292,12 @@ namespace VMOLibrary.CnxRestSvc
             using (endLogger.LogMethod())
             {
                 //Try to find the Uri in the Inbox
-                string resultPath = GetMessageUriFromFolder(messageId, InboxMessagesPath);
+                string resultPath = GetMessageUriFromFolder(messageId, InboxMessagesPath, ref serverError);
 
                 //If the Uri is not found in the Inbox try to find the Uri in the deleted messages 
                 if (resultPath == null || resultPath.Length == 0)
                 {
-                    resultPath = GetMessageUriFromFolder(messageId, DeletedMessagesPath);
+                    resultPath = GetMessageUriFromFolder(messageId, DeletedMessagesPath, ref serverError);
                 }
 
                 // A found path P becomes "P?details=true"; a message in neither folder has no URI.
@@ -312,8 +312,9 @@ namespace VMOLibrary.CnxRestSvc
         /// </summary>
         /// <param name="messageId">Message Id to be searched.</param>
         /// <param name="folderPath">Folder path to be searched.</param>
+        /// <param name="serverError">detailed server error for further display.</param>
         /// <returns>uri string.</returns>
-        private string GetMessageUriFromFolder(string messageId, string folderPath)
+        private string GetMessageUriFromFolder(string messageId, string folderPath, ref ServerError serverError)
         {
             // Fetches the folder's whole message list and returns the URI of the first message
             // whose MsgId contains messageId. Returns null when nothing matches or every request
@@ -362,9 +363,8 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            ServerError error;
-                            error = HandleErrorDetails(errorResponse);
-                            if (!WebAPIHelper.IsConnectionaAvailable(ex, error))
+                            serverError = HandleErrorDetails(errorResponse);
+                            if (!WebAPIHelper.IsConnectionaAvailable(ex, serverError))
                             {
                                 HttpWebResponse responseNew = null;
                                 string hostnameNew = null;
@@ -389,7 +389,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             /// Form the request to the host for downloading the voice message                        
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(folderPath, m_Server);
@@ -556,7 +556,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             /// Form the request to the host for downloading the voice message                        
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(folderPath, m_Server);
@@ -684,7 +684,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             /// Form the request to the host for downloading the voice message                        
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(messageAccessPath, m_Server);
@@ -1033,7 +1033,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             // Send the request to built uri
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(MessagesPath, m_Server);
@@ -1150,7 +1150,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             // Send the request to built uri
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(MessagesPath, m_Server) + "?messageid=" + originalMsgId;
@@ -1301,7 +1301,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
 
                                             // Send the request to built uri
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(MailboxSyncPath, m_Server);
@@ -1575,7 +1575,7 @@ namespace VMOLibrary.CnxRestSvc
                 {
                     Name = "message",
                     IsAttachment = false,
-                    ContentType = "aplication/xml"
+                    ContentType = "application/xml"
                 }, controlDataXml);
 
                 logger.Debug("Call Control data added to Multi form.");
@@ -1677,7 +1677,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(UserCosPath, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server, preAuthenticate);
@@ -1794,7 +1794,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(UserCosPath, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
@@ -1916,7 +1916,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(UserPath, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
@@ -2011,7 +2011,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(Mailbox, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
@@ -2108,7 +2108,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(LocationPath, m_Server);
 
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
@@ -2189,7 +2189,7 @@ namespace VMOLibrary.CnxRestSvc
                     {
                         // The retry below reuses the location fetched earlier; only the host
                         // changes.
-                        HttpWebResponse errorResponse = (HttpWebResponse)ex.Response;
+                        using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
                             serverError = HandleErrorDetails(errorResponse);
                             if (!WebAPIHelper.IsConnectionaAvailable(ex, serverError))
@@ -2214,7 +2214,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(string.Format(CultureInfo.InvariantCulture, "{0}/{1}", WaveformatPath, location.DefaultWaveFormatObjectId), m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
@@ -2323,7 +2323,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(attachURI, m_Server);
                                             logger.Info("pathname new:" + fullPathNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(fullPathNew, m_Server);
@@ -2476,7 +2476,7 @@ namespace VMOLibrary.CnxRestSvc
                                                 m_Server.m_State = ServerState.Connected;
 
                                             // Save the latest data.
-                                            BaseServer.reg_key.SetValue("Host", hostnameNew);
+                                            m_Server.RegistryKey.SetValue("Host", hostnameNew);
                                             string pathNameNew = CxnRestSvcHelper.BuildUri(VersionPath, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);

@@ -163,11 +163,13 @@ namespace VMOLibrary.Servers
                 {
                     m_Delegate = true;
                 }
+                rk.Close();
                 RegistryKey rk1 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailReplywithText");
                 if ((int)rk1.GetValue("VoiceMailReplywithText", 0) == 1)
                 {
                     m_ReplyWithText = true;
                 }
+                rk1.Close();
                 RegistryKey rk2 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailUpload_Play");
                 foreach (string rValueName in rk2.GetValueNames())
                 {
@@ -186,6 +188,7 @@ namespace VMOLibrary.Servers
                 {
                     rk2.SetValue("VoiceMailUpload_Play", 0, RegistryValueKind.DWord);
                 }
+                rk2.Close();
                 // Makes sure .wav files under the current user have the audio/wav content type,
                 // creating the key if it is missing. Failures are only logged.
                 try
@@ -206,6 +209,7 @@ namespace VMOLibrary.Servers
                         hkRoot.SetValue("Content Type", "audio/wav");
                         logger.Debug("Set Content Type .wav");
                     }
+                    hkRoot.Close();
                 }
                 catch (Exception ex)
                 {
@@ -233,6 +237,7 @@ namespace VMOLibrary.Servers
                         {
                             showOrIconnotification.SetValue("VoiceMailIcon_Notification", 0, RegistryValueKind.DWord);
                         }
+                        showOrIconnotification.Close();
                     }
                     else
                     {
@@ -450,10 +455,10 @@ namespace VMOLibrary.Servers
                     //the body, don't need to add to collection
                     break;
                 }
-                else if (element.StartsWith("\t", StringComparison.OrdinalIgnoreCase)
+                else if ((element.StartsWith("\t", StringComparison.OrdinalIgnoreCase) || element.StartsWith(" ", StringComparison.OrdinalIgnoreCase))
                                  && (headers.Count > 0))
                 {
-                    //concatenate to previous, strip leading tab
+                    //concatenate to previous, strip leading tab or space
                     // Fix for defect id CSCud74454
                     string lastElement = headers.Last();
                     headers[headers.Count - 1] = lastElement + element.Remove(0, 1);
@@ -662,7 +667,7 @@ namespace VMOLibrary.Servers
                                 badState = false;
                                 logger.Info("failover:new host is" + m_HostName.ToString());
                                 //update the host value in registry
-                                reg_key.SetValue("Host", newServer);
+                                m_RegistryKey.SetValue("Host", newServer);
                                 return badState;
                             }
                         }
@@ -938,6 +943,14 @@ namespace VMOLibrary.Servers
         {
             get { return m_HostName; }
             set { m_HostName = value; }
+        }
+
+        /// <summary>
+        /// The registry key of this server's settings.
+        /// </summary>
+        public RegistryKey RegistryKey
+        {
+            get { return m_RegistryKey; }
         }
 
         public string Password

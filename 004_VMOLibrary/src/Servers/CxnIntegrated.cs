@@ -126,7 +126,7 @@ namespace VMOLibrary.Servers
 
 
             // Acts only on voice messages, and only while BaseServer.m_seticon is on.
-            if (IsAVoiceMail((Microsoft.Office.Interop.Outlook.MailItem)item) && BaseServer.m_seticon == true)
+            if (item is Microsoft.Office.Interop.Outlook.MailItem && IsAVoiceMail((Microsoft.Office.Interop.Outlook.MailItem)item) && BaseServer.m_seticon == true)
             {
                 // Items flagged as a forward or reply keep their icon.
                 if (BaseServer.m_forward_or_reply == false)

@@ -108,9 +108,7 @@ namespace VMOLibrary.TRaP
         public override void Stop(string MsgID)
         {
             logger.Debug("Entering Stop");
-            // The parameterless AsyncStop leaves MsgID null, so the MsgID passed in is not
-            // forwarded and StopAudio always receives null from this path.
-            AsyncStop asynch = new AsyncStop();
+            AsyncStop asynch = new AsyncStop(MsgID);
             ThreadPool.QueueUserWorkItem(AsyncHandlerStop, asynch);
         }
 

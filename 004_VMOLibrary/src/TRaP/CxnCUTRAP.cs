@@ -46,7 +46,7 @@ namespace VMOLibrary.TRaP
 		public override void Stop( string MsgID )
 		{
 			logger.Debug("Entering Stop");
-			AsyncStop asyncStop = new AsyncStop();
+			AsyncStop asyncStop = new AsyncStop(MsgID);
 			System.Threading.ThreadPool.QueueUserWorkItem(AsyncHandlerStop, asyncStop);
 		}
 
@@ -98,10 +98,14 @@ namespace VMOLibrary.TRaP
 		{
 			HttpWebRequest request = BuildRequest( Command );
 
-			// Write the data to send to the CUTRAP server
+			// Write the data to send to the CUTRAP server, a form
 			//
 			request.Method = "POST";
-			data.WriteTo( request.GetRequestStream() );
+			request.ContentType = "application/x-www-form-urlencoded";
+			using (Stream requestStream = request.GetRequestStream())
+			{
+				data.WriteTo( requestStream );
+			}
 
 			return request;
 		}
@@ -236,9 +240,9 @@ namespace VMOLibrary.TRaP
 				int loc = result.strResponseContent.IndexOf (":", StringComparison.OrdinalIgnoreCase);
 				if (loc > -1)
 				{
-					int errorCode = Int32.Parse (result.strResponseContent.Substring (0, loc), CultureInfo.InvariantCulture);
+					int errorCode;
 					result.TrapError = Errors.TRAP_E_REALLY_UNKNOWN;
-					if (Enum.IsDefined (typeof (Errors), errorCode))
+					if (Int32.TryParse (result.strResponseContent.Substring (0, loc), NumberStyles.Integer, CultureInfo.InvariantCulture, out errorCode) && Enum.IsDefined (typeof (Errors), errorCode))
 					{
 						result.TrapError = (Errors)errorCode;
 					}
@@ -321,9 +325,9 @@ namespace VMOLibrary.TRaP
                 // done with a second request.  This hands along a new session header and relies
                 // on the session being exactly the same for all requests.  If it is unsure it will
                 // always default to requiring SSL with a self signed certificate.
-                HttpWebRequest request2 = BuildRequest(string.Format(CultureInfo.InvariantCulture,
-                    "cutrap/j_security_check?j_username={0}&j_password={1}",
-                    UserName, Password));
+                HttpWebRequest request2 = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture,
+                    "j_username={0}&j_password={1}",
+                    HttpUtility.UrlEncode(UserName), Password))));
                 ServerResponse result2 = SendSynchRequest(request2, ResponseType.TRaPResponse);
                 if (!result2.IsSuccess())
                 {
@@ -397,14 +401,14 @@ namespace VMOLibrary.TRaP
 					// always default to requiring SSL with a self signed certificate.
 					//
 					String Password = HttpUtility.UrlEncode(m_Server.Password);
-					HttpWebRequest request2 = BuildRequest(String.Format(CultureInfo.InvariantCulture,
-						"cutrap/j_security_check?j_username={0}&j_password={1}",
-						m_Server.UserName, Password));
+					HttpWebRequest request2 = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(String.Format(CultureInfo.InvariantCulture,
+						"j_username={0}&j_password={1}",
+						HttpUtility.UrlEncode(m_Server.UserName), Password))));
 					ServerResponse result2 = SendSynchRequest( request2, ResponseType.TRaPResponse );
 					if( false == result2.IsSuccess() )
 					{
-						logger.Error("Failed to authenticate with the TRaP server.  TRaP Response: {0}", res.strResponseContent);
-						GenerateEvent( TrapEvent.Error, false, res.TrapError);
+						logger.Error("Failed to authenticate with the TRaP server.  TRaP Response: {0}", result2.strResponseContent);
+						GenerateEvent( TrapEvent.Error, false, result2.TrapError);
 						return false;
 					}
 				}
@@ -430,7 +434,7 @@ namespace VMOLibrary.TRaP
 				// Check to see if we could not Initiate the session
 				logger.Error("Unable to obtain second session with Connection!");
 				logger.Error("Unable to obtain second session with Connection: status={0} error={1}:{2}",
-					res.response.StatusCode.ToString(), res.TrapError, res.TrapErrorStr);
+					(res.response == null) ? null : res.response.StatusCode.ToString(), res.TrapError, res.TrapErrorStr);
 				GenerateEvent( TrapEvent.Error, false, res.TrapError );
 
 			}
@@ -440,7 +444,7 @@ namespace VMOLibrary.TRaP
 			    res = new ServerResponse();
 				res.TrapError = Errors.TRAP_E_NO_SERVER_RESPONSE;
 				logger.ErrorException("WebException caught: ", webEx );
-				if (webEx.Message == "Unable to connect to the remote server" || webEx.Message == "The operation has timed out")
+				if (webEx.Status == WebExceptionStatus.ConnectFailure || webEx.Status == WebExceptionStatus.Timeout)
 				{
 				   hostValue = MAPIHelper.MAPIHelper.GetUCxNDataNamedProp(CxnMessageAccessor.Mailboxdn, "SIBServer");
 					if (m_Server.HostName == hostValue)
@@ -457,7 +461,7 @@ namespace VMOLibrary.TRaP
 											
 						try
 						{
-							BaseServer.reg_key.SetValue("Host", hostValue);
+							m_Server.RegistryKey.SetValue("Host", hostValue);
 						   	HttpWebRequest retryRequest = BuildRequest( "cutrap/go?op=session" );
 							res = SendSynchRequest( retryRequest, ResponseType.TRaPResponse );    // make the first request
 
@@ -484,14 +488,14 @@ namespace VMOLibrary.TRaP
 								// always default to requiring SSL with a self signed certificate.
 								//
 								String   Password = HttpUtility.UrlEncode(m_Server.Password);
-								HttpWebRequest authrequest = BuildRequest(String.Format(CultureInfo.InvariantCulture,
-									"cutrap/j_security_check?j_username={0}&j_password={1}",
-									m_Server.UserName, Password));
+								HttpWebRequest authrequest = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(String.Format(CultureInfo.InvariantCulture,
+									"j_username={0}&j_password={1}",
+									HttpUtility.UrlEncode(m_Server.UserName), Password))));
 								ServerResponse resultAuth = SendSynchRequest( authrequest, ResponseType.TRaPResponse );
 								if( false == resultAuth.IsSuccess() )
 								{
-									logger.Error("Failed to authenticate with the TRaP server.  TRaP Response: {0}", res.strResponseContent);
-									GenerateEvent( TrapEvent.Error, false, res.TrapError );
+									logger.Error("Failed to authenticate with the TRaP server.  TRaP Response: {0}", resultAuth.strResponseContent);
+									GenerateEvent( TrapEvent.Error, false, resultAuth.TrapError );
 									return false;
 								}
 							}
@@ -517,7 +521,7 @@ namespace VMOLibrary.TRaP
 							// Check to see if we could not Initiate the session
 							logger.Error("Unable to obtain second session with Connection!");
 							logger.Error("Unable to obtain second session with Connection: status={0} error={1}:{2}",
-								res.response.StatusCode.ToString(), res.TrapError, res.TrapErrorStr);
+								(res.response == null) ? null : res.response.StatusCode.ToString(), res.TrapError, res.TrapErrorStr);
 							GenerateEvent( TrapEvent.Error, false, res.TrapError );
 					       
 						}

@@ -349,7 +349,7 @@ namespace VMOLibrary.Wizard
         {
             this.errorServer.SetError(textServerName, "");
             var svrInfo = comboServerType.SelectedItem as ServerInfo;
-            if (svrInfo.NeedServer && textServerName.Text.Trim().Length == 0)
+            if (svrInfo != null && svrInfo.NeedServer && textServerName.Text.Trim().Length == 0)
             {
                 this.errorServer.SetError(textServerName, LanguageUtils.GetSafeLocalizedString("ErrorNoServerAddressOrNameGiven"));
             }
@@ -389,7 +389,7 @@ namespace VMOLibrary.Wizard
             if (svrInfo == null) labelDescriptionText.Text = "";
             else labelDescriptionText.Text = svrInfo.Description;
 
-            if (!svrInfo.NeedServer)
+            if (svrInfo != null && !svrInfo.NeedServer)
             {
                 labelServerName.Text =
                     LanguageUtils.GetSafeLocalizedString("WizardServerNameNotRequired");
@@ -531,6 +531,12 @@ namespace VMOLibrary.Wizard
         /// </summary>
         void ValidateDone(AsynchBase asynch, Exception e)
         {
+            // An exception on the worker fails the test, whatever serverError held then.
+            if (e != null)
+            {
+                serverError = VMOLibrary.Servers.ServerError.Other;
+            }
+
             if (serverError != VMOLibrary.Servers.ServerError.None)
             {
                 pleaseWait.SetTextToDisplay(ServerErrorUtils.GetLocalizedServerErrorString(serverError));
