@@ -221,9 +221,9 @@ namespace VMOAddIn
                 }
                 catch (Exception e)
                 {
-                    // An exception leaves retVal at its last value, which is still true if it was
-                    // thrown before any check failed.
+                    // A comparison that throws cannot show the inspectors are the same.
                     logger.ErrorException("Exception caught.", e);
+                    retVal = false;
                 }
                 finally
                 {

@@ -221,7 +221,9 @@ namespace VMOAddIn
                 }
                 catch (Exception e)
                 {
+                    // A comparison that throws cannot show the inspectors are the same.
                     logger.ErrorException("Exception caught.", e);
+                    retVal = false;
                 }
                 finally
                 {
@@ -328,6 +330,8 @@ namespace VMOAddIn
 
         private void asynch_GetTranscriptions(AsynchBase asynch)
         {
+            // Cleared first, so a fetch that throws leaves no earlier message's transcriptions.
+            transcriptions = null;
             AsynchServerBased actual_asynch = asynch as AsynchServerBased;
 
             if (actual_asynch != null)

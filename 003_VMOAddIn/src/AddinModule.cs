@@ -1074,26 +1074,29 @@ namespace VMOAddIn
                 return;
             }
 
-            FirstTimeWizard dlg = new FirstTimeWizard();
             var ranOk = true;
-            switch (dlg.ShowDialog())
+            using (FirstTimeWizard dlg = new FirstTimeWizard())
             {
-                case DialogResult.Retry:
-                    //In this scenario the user wants to try the wizard again for whatever reason (like chnaging passwords)
-                    ranOk = false;
-                    break;
-                case DialogResult.OK:
-                    break;
-                case System.Windows.Forms.DialogResult.Cancel:
-                    break;
-                case System.Windows.Forms.DialogResult.Abort:
-                    break;
+                switch (dlg.ShowDialog())
+                {
+                    case DialogResult.Retry:
+                        //In this scenario the user wants to try the wizard again for whatever reason (like chnaging passwords)
+                        ranOk = false;
+                        break;
+                    case DialogResult.OK:
+                        break;
+                    case System.Windows.Forms.DialogResult.Cancel:
+                        break;
+                    case System.Windows.Forms.DialogResult.Abort:
+                        break;
+                }
             }
             // A Retry result leaves HasRun unset so the wizard is offered again next time. OK,
             // Cancel and Abort all mark it as run.
             if (ranOk) {
                 RegistryKey wizKey = WizardRegKey();
                 wizKey.SetValue("HasRun", 1);
+                wizKey.Close();
             }
         }
 
@@ -1115,6 +1118,7 @@ namespace VMOAddIn
                 logger.Info("Registry says Wizard has already run");
                 run = false;
             }
+            wizKey.Close();
             // Any one of these conditions turns the wizard off: it has already run, a voice server
             // exists, or no e-mail account is left to link. The checks only ever clear the flag,
             // so their order does not change the result.
@@ -1433,10 +1437,12 @@ namespace VMOAddIn
                                 // users has already recorded, bad!!!
                                 DialogResult res = LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString("DemoteAVoiceMessage"), LanguageUtils.GetSafeLocalizedString("DeleteRecording"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                                 // Answering No keeps the message a voice message and leaves the
-                                // recording in place. Pressed is set explicitly only on the Yes
-                                // path.
+                                // recording in place, so the toggle is pressed again.
                                 if (res == DialogResult.No)
+                                {
+                                    adxButtonVoiceMail.Pressed = true;
                                     return;
+                                }
 
                                 adxButtonVoiceMail.Pressed = false;
                             }
@@ -1500,9 +1506,10 @@ namespace VMOAddIn
         private void adxRibbonOptionsButton_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             // OPTION DIALOG
-            RibbonOptions dlginst;
-            dlginst = new RibbonOptions();
-            dlginst.ShowDialog();
+            using (RibbonOptions dlginst = new RibbonOptions())
+            {
+                dlginst.ShowDialog();
+            }
 
         }
         #region Context Menu Handlers
@@ -1824,6 +1831,7 @@ namespace VMOAddIn
             // Returns a trimmed hot-key string. It is empty when nothing is configured, and that
             // empty value is then applied as the shortcut text.
             String value = (String)key.GetValue("VoiceMailHotKey", "");
+            key.Close();
             return value.Trim();
         }
         #region "Helper Functions"
@@ -1871,6 +1879,8 @@ namespace VMOAddIn
             catch
             {
             }
+            if (key != null)
+                key.Close();
 
             key = Microsoft.Win32.Registry.LocalMachine;
             if (String.IsNullOrEmpty(output))
@@ -1928,7 +1938,6 @@ namespace VMOAddIn
                     {
                         myKey.DeleteSubKeyTree("Servers");
                         myKey.Flush();
-                        myKey.Close();
                     }
                 }
                 catch (ArgumentNullException e)
@@ -1937,6 +1946,7 @@ namespace VMOAddIn
                 }
                 finally
                 {
+                    myKey.Close();
                     VMOLibrary.Servers.BaseServer.bchkpwd = false;
                 }
                 // Runs whether or not the "Servers" subkey existed, so the in-memory server list

@@ -156,6 +156,7 @@ namespace VMOAddIn
                 // makes IsOpen return false.
                 ItemTracking.RemoveAllMailItems( this);
 
+                ComUtil.ReleaseComObject(m_Explorer);
                 m_Explorer = null;
                 m_Module.m_ExplorerWrappers.Remove(this);
             }
@@ -282,13 +283,14 @@ namespace VMOAddIn
                     if (currentFolder != null)
                     {
                         // Items in these folders get no pane refresh and no tracking change at
-                        // all. The folder object is released only on this early return.
+                        // all. The folder object is released on either path.
                         if (currentFolder.Name.Equals("Outbox") ||
                             currentFolder.Name.Equals("VoiceOutbox"))
                         {
                             ComUtil.ReleaseComObject(currentFolder);
                             return;
                         }
+                        ComUtil.ReleaseComObject(currentFolder);
                     }
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
@@ -468,7 +470,7 @@ namespace VMOAddIn
 
     internal static class VMOConstants
     {
-        public const int OUTLOOK_2010_MAJOR_VERSION_NUMBER = 13;
+        public const int OUTLOOK_2010_MAJOR_VERSION_NUMBER = 14;
         public const int OUTLOOK_2007_MAJOR_VERSION_NUMBER = 12;
         public const int OUTLOOK_2003_MAJOR_VERSION_NUMBER = 11;
         public const int OUTLOOK_2002_MAJOR_VERSION_NUMBER = 10;

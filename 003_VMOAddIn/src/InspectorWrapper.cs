@@ -285,7 +285,7 @@ namespace VMOAddIn
                     if (m_SetSendingAccountForOutlook2003 && (VMOLibrary.Constants.OutlookInfo.Version == VMOLibrary.Constants.OutlookVersion.OK2003))
                     {
                         SetOutlook2003SendingAccount(this.m_Server);
-                        m_SetSendingAccountForOutlook2003 = true;
+                        m_SetSendingAccountForOutlook2003 = false;
                     }
                 }
             }
@@ -1029,11 +1029,11 @@ namespace VMOAddIn
                     }
                     else
                     {
-                        if (this.Message != null)
+                        Outlook.MailItem msg = this.Message;
+                        if (msg != null)
                         {
-                            // Message is read twice here, and neither reference is released in
-                            // this setter.
-                            ItemTracking.ActivateMailItem(this.Message, this);
+                            ItemTracking.ActivateMailItem(msg, this);
+                            ComUtil.ReleaseComObject(msg);
                         }
                     }
                 }
@@ -1351,7 +1351,7 @@ namespace VMOAddIn
 
                         // A reply to a private message may go only to the original sender. That
                         // means exactly one recipient whose address equals the sender's, compared
-                        // case-sensitively.
+                        // without regard to case.
                         if (m_Server.isReplyPrivateMsg(msg, ref originalSenderAddress))
                         {
                             if (msg.Recipients.Count != 1)
@@ -1373,7 +1373,7 @@ namespace VMOAddIn
                                         try
                                         {
                                             string recipientAddress = aeRecipient.Address;
-                                            if (!recipientAddress.Equals(originalSenderAddress))
+                                            if (!recipientAddress.Equals(originalSenderAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString("MessageIsReplyToPrivateMessageOnlyOriginalSenderCanListedAsRecipient"),
                                                           LanguageUtils.GetSafeLocalizedString("ViewMailForOutlook"),
@@ -1529,10 +1529,11 @@ namespace VMOAddIn
                                 // Senarios
                                 // 1. When server answers a send failure message (WSMessageStatus == MessageAction.DontSend)
                                 cancel = true;
-                                // Reset both so the next send attempt from this window starts
+                                // Reset all three so the next send attempt from this window starts
                                 // clean. Otherwise a stale CancelMessage would cancel it at once.
                                 m_MsgAction = MessageAction.DoNothing;
                                 b_CancelRequested = false;
+                                b_CancelMessage = false;
                                 
                                 //Show mailbox size limit exceeded message bos to notify the end user
                                 if (serverError == ServerError.MailboxSendQuotaExceeded)
@@ -1664,7 +1665,9 @@ namespace VMOAddIn
             else
             {
                 //Add a 'sent by API' property to Undelivered Message
-                VMOLibrary.MAPIHelper.MAPIHelper.SetMAPINamedProp(this.Message, "X-CalranexUnity-VMO-Sent-By-Api", "true");
+                Outlook.MailItem msg = this.Message;
+                VMOLibrary.MAPIHelper.MAPIHelper.SetMAPINamedProp(msg, "X-CalranexUnity-VMO-Sent-By-Api", "true");
+                ComUtil.ReleaseComObject(msg);
 
                 if (pleaseWait != null)
                 {

@@ -91,14 +91,17 @@ namespace VMOAddIn
             }
         }
 
-        private void saveOptions()
+        /// <summary>
+        /// Returns false when nothing was saved, so the dialog stays open for a correction.
+        /// </summary>
+        private bool saveOptions()
         {
             string serverType = ((ServerInfo)VoiceMailTypeComboBox.SelectedItem).Type;
             BaseServer server = GetServerBy(serverType, true);
             if (server == null)
             {
                 logger.Error("Server for account {0} is null", m_accountInfo.DisplayName);
-                return;
+                return false;
             }
 
             if (MAPIHelper.PhoneNumberPatternMatching(PhoneNumberTxtBox.Text))
@@ -151,7 +154,9 @@ namespace VMOAddIn
             {
                 logger.Error(MAPIHelper.InvalidExtensionMessage);
                 LanguageUtils.ShowLocalized("InvalidExtension", MessageBoxButtons.OK);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
@@ -313,7 +318,10 @@ namespace VMOAddIn
 
             // The settings are saved before the dialog closes. Listeners are told after it has
             // closed.
-            saveOptions();
+            if (!saveOptions())
+            {
+                return;
+            }
             DialogResult = DialogResult.OK;
             Close();
             Servers.Instance.TriggerServersHaveChanged();
@@ -718,12 +726,14 @@ namespace VMOAddIn
 
                 AsynchServerBased.CreateAndStart(server, ValidateExecute, ValidateDone, null);
 
-                pleaseWait = new ProcessingWindow();
-                pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
-                pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
-                // Blocks until the user closes the wait window. ValidateDone only relabels its
-                // button and never closes it.
-                pleaseWait.ShowDialog(this);
+                using (pleaseWait = new ProcessingWindow())
+                {
+                    pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
+                    pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
+                    // Blocks until the user closes the wait window. ValidateDone only relabels its
+                    // button and never closes it.
+                    pleaseWait.ShowDialog(this);
+                }
                 SetServerStatusText(server);
 
                 server.UserName = saveUserName;

@@ -109,10 +109,17 @@ namespace VMOAddIn
             listView.BringToFront();
 
             RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
-            // Only the display text is restored; _hotkey and _modifiers stay None until a key is
-            // pressed. CreateSubKey creates the key if it is missing, so a first run shows an
-            // empty box.
+            // The display text and the _hotkey and _modifiers behind it are restored, so a key
+            // released in the box (the Tab that moved there) does not blank it. CreateSubKey
+            // creates the key if it is missing, so a first run shows an empty box.
             txtHotKey.Text = (string)rKey.GetValue("VoiceMailHotKey", "");
+            rKey.Close();
+            if (txtHotKey.Text.Length > 0)
+            {
+                Keys restored = (Keys)new KeysConverter().ConvertFromInvariantString(txtHotKey.Text);
+                _modifiers = restored & Keys.Modifiers;
+                _hotkey = restored & Keys.KeyCode;
+            }
           
           
            
@@ -1449,6 +1456,7 @@ namespace VMOAddIn
 
             RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             rKey.SetValue("VoiceMailHotKey", txtHotKey.Text.Trim());
+            rKey.Close();
 
             if (strPrevKey != txtHotKey.Text.Trim())
             {
@@ -1463,6 +1471,7 @@ namespace VMOAddIn
             // first use.
             RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
             strPrevKey = (string)rKey.GetValue("VoiceMailHotKey", "");
+            rKey.Close();
             return strPrevKey;
         }
         #endregion Voicemail HotKey

@@ -221,6 +221,39 @@ namespace VMO.Tests
         }
 
         [Fact]
+        public void MessageWhoseSecureSendFailedCanBeSentAgain()
+        {
+            string users = Path.Combine(m_ServerMailbox, "server", "users.txt");
+            string sample = File.ReadAllText(users);
+            Run(host =>
+            {
+                host.Execute("key Ctrl+Shift+M");
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
+                Outlook.MailItem item = host.CurrentItem;
+                host.Execute("to bob@example.com");
+                ComposeSetup.Record(host, 1000);
+                host.Execute("click Mark Secure");
+
+                // The server refuses the secure send: Alice's send quota is exceeded.
+                File.WriteAllText(users, sample.Replace("Alice Example|false|", "Alice Example|true|"));
+                try
+                {
+                    string failed = ComposeSetup.Text("FailedToSendSecureMessage").Split('{')[0];
+                    HostSetup.Act(host, "send", HostSetup.Until(() => host.Execute("show").Contains(failed)), "press OK");
+                }
+                finally
+                {
+                    File.WriteAllText(users, sample);
+                }
+                Assert.False(item.Sent);
+
+                host.Execute("click Mark Secure");
+                host.Execute("send");
+                Assert.True(item.Sent);
+            });
+        }
+
+        [Fact]
         public void SendWithoutRecordingIsRefusedAndClosingAnUnsentSecureMessageWarns()
         {
             Run(host =>

@@ -237,6 +237,20 @@ namespace VMO.Tests
         }
 
         [Fact]
+        public void MessageWithoutItsServerIdDoesNotShowThePreviousTranscription()
+        {
+            Run(host =>
+            {
+                Transcription(host, "select 3");
+                Assert.Equal("No transcription is available.", Transcription(host, "select 2"));
+            }, mailbox =>
+            {
+                string message = Path.Combine(mailbox, "Inbox", "secure-2345678", "message.txt");
+                File.WriteAllText(message, File.ReadAllText(message).Replace("x-CalranexUnity-DbMessageId: 2345678\n", ""));
+            });
+        }
+
+        [Fact]
         public void VoiceMessageWithoutItsAudioSaysSo()
         {
             Run(host =>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -92,13 +93,14 @@ namespace VMO.Tests
             {
                 string invalid = "text: " + LanguageUtils.GetSafeLocalizedString("InvalidExtension");
 
-                // Refused by Test Settings, then by OK, which closes the dialog without saving.
+                // Refused by Test Settings, then by OK, which keeps the dialog open for a correction.
                 List<string> said = HostSetup.Act(host, "click Settings", "set listView " + ServerSetup.Account, "press Edit", OptionsReady(host),
-                    "set PhoneNumberTxtBox 12a", "press Test Settings", "show", "press OK", "press OK", "show", "press OK", "press Cancel");
+                    "set PhoneNumberTxtBox 12a", "press Test Settings", "show", "press OK", "press OK", "show", "press OK",
+                    "set PhoneNumberTxtBox 1002", "press OK", "press Cancel");
 
                 Assert.Equal(2, said.Count(s => s == invalid));
-                Assert.Equal("1001", ServerSetup.Saved("Phone", ServerSetup.Account));
-                Assert.Equal("1001", Servers.Instance.Default().PhoneNumber);
+                Assert.Equal("1002", ServerSetup.Saved("Phone", ServerSetup.Account));
+                Assert.Equal("1002", Servers.Instance.Default().PhoneNumber);
             });
         }
 
@@ -146,6 +148,25 @@ namespace VMO.Tests
                 Registry.CurrentUser.DeleteSubKeyTree(Root + "Language", false);
                 NLogger.ChangeLogLevel(NLog.LogLevel.Info);
             }
+        }
+
+        [Fact]
+        public void OptionsPageKeepsTheHotKeyOfABoxTabbedInto()
+        {
+            HostSetup.Run(m_Server.Host, host =>
+            {
+                // The Tab that moves into the hot key box is released there.
+                List<string> said = HostSetup.Act(host, "options", HostSetup.Until(() =>
+                {
+                    Control box = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("txtHotKey", true)).FirstOrDefault();
+                    if (box != null)
+                        typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Tab) });
+                    return box != null;
+                }), "press OK", "show", "press OK");
+
+                Assert.DoesNotContain("text: " + LanguageUtils.GetSafeLocalizedString("RequiresRestart"), said);
+                Assert.Equal("Ctrl+Shift+M", Registry.CurrentUser.OpenSubKey(Root + "VoiceMailHotKey").GetValue("VoiceMailHotKey"));
+            });
         }
 
         [Fact]
