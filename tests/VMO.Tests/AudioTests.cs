@@ -55,6 +55,38 @@ namespace VMO.Tests
         }
 
         [Fact]
+        public void RecordingKeepsWhatWasCapturedUpToStop()
+        {
+            AudioSetup.InOwnDomain(m_Mic, m_Dir, () =>
+            {
+                AudioManager audio = AudioSetup.NewManager(WaveFmt.PCM);
+
+                audio.Record();
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                Thread.Sleep(1050);
+                int elapsedMs = (int)clock.ElapsedMilliseconds;
+                audio.Stop();
+                string recorded = Path.Combine(m_Dir, "recorded.wav");
+                File.WriteAllBytes(recorded, ((MemoryStream)audio.GetRecording()).ToArray());
+
+                short[] recording = AudioSetup.Samples(recorded);
+                Assert.InRange(recording.Length * 1000 / AudioSetup.Rate, elapsedMs - 10, elapsedMs + 100);
+                Assert.Equal(m_Tone.Take(recording.Length), recording);
+            });
+        }
+
+        [Fact]
+        public void StoredComputerDefaultRecordDeviceIsTheRecordingEntry()
+        {
+            AudioSetup.InOwnDomain(m_Mic, m_Dir, () =>
+            {
+                VMOAudioDevice device = AudioDeviceManager.CurrentlyValidDeviceByName(VMOMessageProperties.COMPUTER_DEFAULT, AudioDeviceRole.Compose);
+
+                Assert.True(device.SupportsRecording);
+            });
+        }
+
+        [Fact]
         public void WithoutMicrophoneRecordingTellsTheUserNoRecordingDeviceWasFound()
         {
             AudioSetup.InOwnDomain(null, m_Dir, () =>

@@ -109,6 +109,22 @@ namespace VMO.Tests
         }
 
         [Fact]
+        public void PhonePlaybackOfALocalRecordingIsRefusedAndThePaneStaysUsable()
+        {
+            Run(host =>
+            {
+                host.Execute("key Ctrl+Shift+M");
+                ComposeSetup.Pane<VMOAddIn.AudioPane>(host);
+                ComposeSetup.Record(host, 1000);
+                host.Execute("pick Recording Phone");
+                host.Execute("pick Playback Phone");
+
+                Assert.Equal(ComposeSetup.Text("PlaybackDeviceCannotBeSetToPhoneToPlaybackLocalAudio"), ComposeSetup.Answer(host, "OK", () => host.Execute("press Play")));
+                Assert.Equal(ComposeSetup.Text("ReplaceRecording"), ComposeSetup.Answer(host, "No", () => host.Execute("press Record")));
+            });
+        }
+
+        [Fact]
         public void VoiceMessageToggleTurnsADraftIntoAVoiceMessageAndBackAskingFirst()
         {
             Run(host =>

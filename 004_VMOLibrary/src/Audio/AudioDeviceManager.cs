@@ -134,7 +134,7 @@ namespace VMOLibrary.Audio
 
         public static VMOAudioDevice CurrentlyValidDeviceByName(string Name, AudioDeviceRole Role)
         {
-            VMOAudioDevice audioDevice = DeviceByName(Name);
+            VMOAudioDevice audioDevice = (Role == AudioDeviceRole.Compose) ? RecordingDeviceByName(Name) : PlaybackDeviceByName(Name);
             return GetValidSystemDefault(audioDevice, Role);
         }
 

@@ -545,7 +545,9 @@ namespace VMOLibrary.Audio
                 case TrapEvent.PlayingStopped:
                     {
                         logger.Info("Received PlayingStopped event");
-                        if ((m_State == State.Playing))
+                        // Only a playback still running ends at the start again; Pause and Stop
+                        // have cleared the start time and set the position themselves.
+                        if ((m_State == State.Playing) && m_TrapStartTime.Ticks != 0)
                         {
                             m_TrapStartTime = new DateTime(0);
                             m_playPos = 0;
@@ -571,10 +573,11 @@ namespace VMOLibrary.Audio
                 case TrapEvent.RecordingStopped:
                     {
                         logger.Info("Received RecordingStopped event");
-                        if (m_State == State.Recording)
+                        if (m_State == State.Recording && m_TrapStartTime.Ticks != 0)
                         {
                             // Captures the recorded length from elapsed time before the start time
-                            // is cleared, because GetCurrentPosition needs the start time.
+                            // is cleared, because GetCurrentPosition needs the start time. When
+                            // Stop came first, it has captured the length already.
                             m_TrapDuration = GetCurrentPosition();
                             m_TrapStartTime = new DateTime(0);
                             m_playPos = 0;
@@ -829,7 +832,8 @@ namespace VMOLibrary.Audio
             logger.Info("Entering PlayBeep");
             m_volume = volume;
             m_speed = speed;
-            if (m_AudioPlaybackDevice.DeviceType == AudioDeviceType.LocalDevice)
+            // Without a beep (beep.wav missing or unreadable) there is nothing to play.
+            if (m_AudioPlaybackDevice.DeviceType == AudioDeviceType.LocalDevice && BeepStreem != null)
             {
                 if (!m_LocalPlayback.CheckPlaybackDevice())
                 {
@@ -979,12 +983,16 @@ namespace VMOLibrary.Audio
                 {
                     m_LocalRecord.Stop();
                     // Only a recording of nonzero length is kept and changes the state to
-                    // AudioPresent. An empty recording leaves the state at Recording while
-                    // RECORDING_COMPLETE is still raised.
+                    // AudioPresent. An empty recording leaves no audio; RECORDING_COMPLETE is
+                    // raised either way.
                     if (m_LocalRecord.GetDuration() > 0)
                     {
                         AddStream(m_LocalRecord.AudioStream);
                         SetState(State.AudioPresent);
+                    }
+                    else
+                    {
+                        SetState(State.NoAudio);
                     }
                     RaiseAudioEvent(new AudioEventArgs(AudioEventId.RECORDING_COMPLETE));
                 }
@@ -992,8 +1000,11 @@ namespace VMOLibrary.Audio
                 {
                     m_TRaP.Stop(null);
                     // Estimates the recorded length from elapsed time while m_State is still
-                    // Recording; the final value comes from the RecordingStopped event.
-                    m_TrapDuration = GetCurrentPosition(); 
+                    // Recording, unless the RecordingStopped event came first and set it.
+                    if (m_TrapStartTime.Ticks != 0)
+                    {
+                        m_TrapDuration = GetCurrentPosition();
+                    }
                     m_playPos = 0;
                     m_TrapStartTime = new DateTime(0);
                 }
@@ -1091,6 +1102,11 @@ namespace VMOLibrary.Audio
         private static int GetStreamDuration(Stream stream)
         {
             logger.Info("Entering GetStreamDuration");
+            // A missing stream (the beep when beep.wav could not be loaded) has no duration.
+            if (stream == null)
+            {
+                return 0;
+            }
             // Reads the whole stream into memory to measure it. Streams longer than int.MaxValue
             // bytes overflow the casts, and a single Read may legally return fewer bytes, which is
             // then treated as a failure.

@@ -41,8 +41,11 @@ namespace VMOLibrary.Audio
             if (fmtChunk != "fmt ")
             {
                 logger.Error("The fmt chunk was not found at the 12th byte in the stream");
+                stream.Seek(0L, SeekOrigin.Begin);
                 return result;
             }
+
+            result.FormatTag = WaveFormatTag.Pcm;
 
             // NumChannels
             stream.Seek(currentPos + 10, SeekOrigin.Begin);

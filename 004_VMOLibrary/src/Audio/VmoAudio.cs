@@ -466,8 +466,8 @@ namespace VMOLibrary.Audio
 				{			
                     if (buffer == null)
                     {
-                        // This requests a buffer four times the stream length.
-                        int Length = Convert.ToInt32(stream.Length)*4;
+                        // The buffer holds the whole stream.
+                        int Length = Convert.ToInt32(stream.Length);
                         buffer = new SecondaryBuffer(stream, Length, desc, device);
                         bufferSource = stream;
                     }
@@ -642,6 +642,8 @@ namespace VMOLibrary.Audio
             growBuffer = new ArrayList();
 
             byte[] final = null;
+            // Start of the half that is not copied yet
+            int next = 0;
 
             while (isRecording)
             {                
@@ -650,9 +652,14 @@ namespace VMOLibrary.Audio
                 captureEvent.WaitOne();                
                 captureBuffer.GetCurrentPosition(out play, out write);
                 captureEvent.Reset();
-                // Stop's wake-up brings no new half: both were copied already.
+                // Stop's wake-up brings no full half: what was captured since the last copied
+                // half is the end of the recording.
                 if (!isRecording)
                 {
+                    if (play != next)
+                    {
+                        growBuffer.AddRange((byte[])captureBuffer.Read(next, typeof(byte), LockFlag.None, (play - next + bufSize) % bufSize));
+                    }
                     break;
                 }
 
@@ -661,10 +668,12 @@ namespace VMOLibrary.Audio
                 if(play > bufSize/2 - 1) 
                 { 
                     data = (byte[])captureBuffer.Read(0, typeof(byte), LockFlag.None, bufSize/2); 
+                    next = bufSize/2;
                 }
                 else
                 {
                     data = (byte[])captureBuffer.Read(bufSize/2, typeof(byte), LockFlag.None, bufSize/2); 
+                    next = 0;
                 }
                 
                 growBuffer.AddRange(data);

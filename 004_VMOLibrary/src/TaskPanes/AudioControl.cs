@@ -1399,6 +1399,7 @@ namespace VMOLibrary.TaskPanes
                         else
                         {
                             LanguageUtils.ShowLocalized("PlaybackDeviceCannotBeSetToPhoneToPlaybackLocalAudio");
+                            RecordingCompletedAudioControlsUpdate();
                         }
 
                         return;
@@ -1446,6 +1447,9 @@ namespace VMOLibrary.TaskPanes
                 catch (Exception ex)
                 {
                     logger.Error("Exception caught: {0}\n{1}", ex.Message, ex.StackTrace);
+                    LanguageUtils.ShowLocalized("UnableToPlay");
+                    playBox.Enabled = true;
+                    playBox.Image = Resources.play_default;
                        }
             }
         }
@@ -1700,9 +1704,11 @@ namespace VMOLibrary.TaskPanes
                 if (length == 0)
                 {
                     // The server should know what the duration of the audio is.
+                    Outlook.MailItem msg = null;
                     try
                     {
-                        length = server.GetDuration(this.Message);
+                        msg = this.Message;
+                        length = server.GetDuration(msg);
                     }
                     catch(VMOLibrary.Exceptions.VMOAudioNotAvailable ex)
                     {
@@ -1710,6 +1716,13 @@ namespace VMOLibrary.TaskPanes
 
                         LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
+                    }
+                    finally
+                    {
+                        if (msg != null)
+                        {
+                            ComUtil.ReleaseComObject(msg);
+                        }
                     }
                 }
 
@@ -2042,8 +2055,8 @@ namespace VMOLibrary.TaskPanes
         #region Speed Variables and Events
 
         /// <summary>
-        /// Plays at the current volume and speed. A reportable failure re-enables play so the user
-        /// can retry.
+        /// Plays at the current volume and speed. A failure re-enables play so the user can retry;
+        /// only a reportable one is shown.
         /// </summary>
         private void PlayMessage()
         {
@@ -2062,6 +2075,9 @@ namespace VMOLibrary.TaskPanes
             catch (Exception ex)
             {
                 logger.Error("Exception caught: {0}\n{1}", ex.Message, ex.StackTrace);
+
+                playBox.Enabled = true;
+                playBox.Image = Resources.play_default;
             }
         }
 
