@@ -10,41 +10,11 @@ using VMOLibrary.MAPIHelper;
 namespace OutlookMapi
 {
     /// <summary>
-    /// IMessage with MAPI's own vtable (IUnknown, the IMAPIProp slots, then IMessage's). A COM callable
-    /// wrapper of the project's IMessage holds only IMessage's own slots (COM interop does not lay out
-    /// inherited members), so MapiObject lists this interface first: a native QueryInterface for IID_IMessage
-    /// then gets this layout, the one VmoLib calls.
-    /// </summary>
-    [ComImport, Guid("00020307-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    interface IMessageVtbl
-    {
-        [PreserveSig] int GetLastError(int hResult, uint ulFlags, out IntPtr lppMAPIError);
-        [PreserveSig] int SaveChanges(uint ulFlags);
-        [PreserveSig] int GetProps(IntPtr lpPropTagArray, uint ulFlags, out uint lpcValues, out IntPtr lppPropArray);
-        [PreserveSig] int GetPropList(uint ulFlags, out IntPtr lppPropTagArray);
-        [PreserveSig] int OpenProperty(uint ulPropTag, ref Guid lpiid, uint ulInterfaceOptions, uint ulFlags, out IntPtr lppUnk);
-        [PreserveSig] int SetProps(uint cValues, IntPtr lpPropArray, out IntPtr lppProblems);
-        [PreserveSig] int DeleteProps(IntPtr lpPropTagArray, out IntPtr lppProblems);
-        [PreserveSig] int CopyTo(uint ciidExclude, ref Guid rgiidExclude, IntPtr lpExcludeProps, uint ulUIParam, IntPtr lpProgress, ref Guid lpInterface, IntPtr lpDestObj, uint ulFlags, out IntPtr lppProblems);
-        [PreserveSig] int CopyProps(IntPtr lpIncludeProps, uint ulUIParam, IntPtr lpProgress, ref Guid lpInterface, IntPtr lpDestObj, uint ulFlags, out IntPtr lppProblems);
-        [PreserveSig] int GetNamesFromIDs(out IntPtr lppPropTags, ref Guid lpPropSetGuid, uint ulFlags, out uint lpcPropNames, out IntPtr lpppPropNames);
-        [PreserveSig] int GetIDsFromNames(uint cPropNames, ref IntPtr lppPropNames, uint ulFlags, out IntPtr lppPropTags);
-        [PreserveSig] int GetAttachmentTable(uint ulFlags, ref IntPtr lppTable);
-        [PreserveSig] int OpenAttach(uint ulAttachmentNum, ref Guid lpInterface, uint ulFlags, out IntPtr lppAttach);
-        [PreserveSig] int CreateAttach(ref Guid lpInterface, uint ulFlags, out uint lulAttachmentNumb, out IntPtr lppAttach);
-        [PreserveSig] int DeleteAttach(uint ulAttachmentNum, uint ulUIParam, IntPtr lpProgress, uint ulFlags);
-        [PreserveSig] int GetRecipientTable(uint ulFlags, out IntPtr lppTable);
-        [PreserveSig] int ModifyRecipients(uint ulFlags, IntPtr lpMods);
-        [PreserveSig] int SubmitMessage(uint ulFlags);
-        [PreserveSig] int SetReadFlag(uint ulFlags);
-    }
-
-    /// <summary>
     /// Answers the MAPI property calls on one PropertyStore. Results (SPropValue arrays of 24-byte
     /// entries, SPropTagArrays) are allocated with the mapi32 stand-in's MAPIAllocateBuffer/More, so one
     /// MAPIFreeBuffer releases each. Named properties get ids from 0x8000 up, the same for every object.
     /// </summary>
-    public class MapiObject : IMessageVtbl, IMessage, IAttach
+    public class MapiObject : IMessage, IAttach
     {
         const int S_OK = 0, MAPI_W_ERRORS_RETURNED = 0x00040380;
         const int MAPI_E_NO_SUPPORT = unchecked((int)0x80040102), MAPI_E_NOT_FOUND = unchecked((int)0x8004010F);

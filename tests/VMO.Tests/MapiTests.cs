@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using OutlookStandIn;
 using VMOLibrary.MAPIHelper;
 using Xunit;
@@ -41,6 +42,13 @@ namespace VMO.Tests
             MAPIHelper.SetMAPINamedProp(item, "X-Long", value);
 
             Assert.Equal(value, MAPIHelper.GetMAPINamedProp(item, "X-Long"));
+        }
+
+        [Fact]
+        public void MessageSlotsFollowIUnknownAndIMAPIProp()
+        {
+            // VmoLib calls an IMessage by MAPI's slots: IUnknown's 3, IMAPIProp's 11, then IMessage's own.
+            Assert.Equal(3 + 11 + 1, Marshal.GetComSlotForMethodInfo(typeof(IMessage).GetMethod("OpenAttach")));
         }
     }
 }

@@ -35,6 +35,7 @@ namespace VMOLibrary.Logger
             // A missing value counts as "Error" and, unlike NLogger, is not written back. Only
             // exactly "Debug" returns true.
             string storedLogLevel = regKey.GetValue("LogLevel", "Error").ToString();
+            regKey.Close();
             if (storedLogLevel.Equals("Debug"))
             {
                 return true;
@@ -94,9 +95,9 @@ namespace VMOLibrary.Logger
                 XmlNodeList nodes = doc.GetElementsByTagName("loaderSettings");
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    // The switch is assumed to be the first attribute of loaderSettings, since the
-                    // write goes to Attributes[0].
-                    nodes[0].Attributes[0].InnerText = adxLoggingStatus;
+                    // The switch is assumed to be the first attribute of each loaderSettings, since
+                    // the write goes to Attributes[0].
+                    nodes[i].Attributes[0].InnerText = adxLoggingStatus;
                 }
 
 

@@ -166,6 +166,7 @@ namespace VMOLibrary.Logger
                         break;
                 }
             }
+            regKey.Close();
         }
 
         /// <summary>
@@ -176,6 +177,7 @@ namespace VMOLibrary.Logger
             Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Logging");
             // Save the user selected log level value to the registry.
             regKey.SetValue("LogLevel", logLevel.Name);
+            regKey.Close();
         }
 
         /// <summary>

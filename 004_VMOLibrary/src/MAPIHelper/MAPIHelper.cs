@@ -74,7 +74,7 @@ namespace VMOLibrary.MAPIHelper
         /// Calranex Unified MeetingPlace uses the @ symbol to identify and match patterns. Wildcards can be specified with the Calranex Unified MeetingPlace pattern match language.
         /// Any character within a pattern can be an ASCII character or Unicode character in the range U+0080 to U+FFFF.
         /// </summary>
-        public static string Pattern = @"^([0-9#+*,]*|(([!@#$%^&*()+=`~|\\{}\[\];:'""<>,./?A-Za-z0-9 _-])|(%[2-7][0-9A-F])){1,47}@([a-zA-Z0-9](-*[a-zA-Z0-9])*\.?|[a-zA-Z0-9](-*[a-zA-z0-9])*(\.[a-zA-Z0-9](-*[a-zA-Z0-9])*)" +
+        public static string Pattern = @"^([0-9#+*,]*|(([!@#$%^&*()+=`~|\\{}\[\];:'""<>,./?A-Za-z0-9 _-])|(%[2-7][0-9A-F])){1,47}@([a-zA-Z0-9](-*[a-zA-Z0-9])*\.?|[a-zA-Z0-9](-*[a-zA-Z0-9])*(\.[a-zA-Z0-9](-*[a-zA-Z0-9])*)" +
        @"*\.[a-zA-Z](-*[a-zA-Z0-9])*\.?|(([1-9]?[0-9]|1[0-9]{2,2}|2[0-4][0-9]|25[0-5])(\.([1-9]?[0-9]|1[0-9]{2,2}|2[0-4][0-9]|25[0-5])){3})))$";
 
         /// <summary>
@@ -731,11 +731,11 @@ namespace VMOLibrary.MAPIHelper
                     }
                     if (guid != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(guid, typeof(Guid));
+                        Marshal.FreeHGlobal(guid);
                     }
                     if (namePtr != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(namePtr, typeof(MAPINAMEID));
+                        Marshal.FreeHGlobal(namePtr);
                     }
                 }
             }
@@ -831,7 +831,7 @@ namespace VMOLibrary.MAPIHelper
 
                     if (lpptrProperty != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(lpptrProperty, typeof(SPropValue));
+                        Marshal.FreeHGlobal(lpptrProperty);
                     }
 
                     if (propArray != IntPtr.Zero)
@@ -841,7 +841,7 @@ namespace VMOLibrary.MAPIHelper
 
                     if (guid2 != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(guid2, typeof(Guid));
+                        Marshal.FreeHGlobal(guid2);
                     }
                     if (guid != IntPtr.Zero)
                     {
@@ -849,7 +849,7 @@ namespace VMOLibrary.MAPIHelper
                     }
                     if (namedIdsPtr != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(namedIdsPtr, typeof(MAPINAMEID));
+                        Marshal.FreeHGlobal(namedIdsPtr);
                     }
                 }
             }
@@ -921,7 +921,7 @@ namespace VMOLibrary.MAPIHelper
                 {
                     if (lpptrProperty != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(lpptrProperty, typeof(SPropValue));
+                        Marshal.FreeHGlobal(lpptrProperty);
                     }
 
                     if (propArray != IntPtr.Zero)
@@ -931,7 +931,7 @@ namespace VMOLibrary.MAPIHelper
 
                     if (guid2 != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(guid2, typeof(Guid));
+                        Marshal.FreeHGlobal(guid2);
                     }
                     if (guid != IntPtr.Zero)
                     {
@@ -939,7 +939,7 @@ namespace VMOLibrary.MAPIHelper
                     }
                     if (namedIdsPtr != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(namedIdsPtr, typeof(MAPINAMEID));
+                        Marshal.FreeHGlobal(namedIdsPtr);
                     }
                 }
             }

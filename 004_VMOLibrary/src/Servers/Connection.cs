@@ -599,10 +599,8 @@ namespace VMOLibrary.Servers
                             //No MAPI Error, so we either found a wave file or an embedded message.
                             if (!MessageIsDraft) //Drafts don't have embedded messages w/ attachments, so skip the embedded search.
                             {
-                                // Each embedded message found replaces embeddedWaves, so when a
-                                // message holds several embedded messages only the last one's
-                                // audio is kept.
-                                embeddedWaves = RecursiveGetAudio(emsg, false);
+                                // The audio of each embedded message found is added in order.
+                                embeddedWaves.AddRange(RecursiveGetAudio(emsg, false));
                             }
                         }
                         else if (hrReturn == -2)
@@ -1249,6 +1247,7 @@ namespace VMOLibrary.Servers
                 string filePath = folderPath + @"\" + m_VoiceMessageFileName;
 
                 Stream s = new FileStream(filePath, FileMode.Create);
+                bool bWritten = false;
                 try
                 {
                     //write the MemoryStream to the file so it can be attached
@@ -1256,6 +1255,7 @@ namespace VMOLibrary.Servers
                     int len = (int)stream.Length;
 
                     s.Write(stream.ToArray(), 0, (int)stream.Length);
+                    bWritten = true;
                 }
                 catch (Exception e)
                 {
@@ -1271,7 +1271,8 @@ namespace VMOLibrary.Servers
                     Outlook.Attachments ch = msg.Attachments;
                     try
                     {
-                        if (ch != null)
+                        // A recording that could not be written in full is not attached.
+                        if (ch != null && bWritten)
                         {
                                 //add the vm file to the current Outlook.MailItem
                                 ch.Add(filePath, // the Source of the attached file

@@ -304,6 +304,10 @@ namespace VMOLibrary.Servers
                         LanguageUtils.Show(sbAccountFailures.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                 }
+
+                // Each server keeps its own account key; the Servers key is not needed any more.
+                if (regkeyServers != null)
+                    regkeyServers.Close();
             }
             catch (Exception e)
             {
@@ -693,8 +697,7 @@ namespace VMOLibrary.Servers
         /// </summary>
         public bool SetDefaultServer(BaseServer server, SetDefaultServerType type)
         {
-            // This method always returns false, whatever the type; the helpers' own results are
-            // not passed back.
+            // The result is the helper's own; None changes nothing and returns false.
             bool ret = false;
 
             if (server == null)
@@ -715,15 +718,15 @@ namespace VMOLibrary.Servers
                         break;
 
                     case SetDefaultServerType.AddingServer:
-                        SetDefaultServerAddingServer(server);
+                        ret = SetDefaultServerAddingServer(server);
                         break;
 
                     case SetDefaultServerType.ForceDefault:
-                        SetDefaultServerForce(server); 
+                        ret = SetDefaultServerForce(server);
                         break;
 
                     case SetDefaultServerType.InitializationWizard:
-                        SetDefaultServerFromInitializationWizard(server);
+                        ret = SetDefaultServerFromInitializationWizard(server);
                         break;
                 }
             }
@@ -801,17 +804,19 @@ namespace VMOLibrary.Servers
             bool ret = false;
             try
             {
-                RegistryKey SrvKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + m_currentProfileName + "\\Servers");
-                if (SrvKey != null)
+                using (RegistryKey SrvKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + m_currentProfileName + "\\Servers"))
                 {
-                    // DeleteValue throws when DefaultServer is absent; the catch below turns that
-                    // into a false result.
-                    if (m_Default == null)
-                        SrvKey.DeleteValue("DefaultServer");
-                    else
-                        SrvKey.SetValue("DefaultServer", m_Default.AccountName);
+                    if (SrvKey != null)
+                    {
+                        // DeleteValue throws when DefaultServer is absent; the catch below turns that
+                        // into a false result.
+                        if (m_Default == null)
+                            SrvKey.DeleteValue("DefaultServer");
+                        else
+                            SrvKey.SetValue("DefaultServer", m_Default.AccountName);
 
-                    ret = true;
+                        ret = true;
+                    }
                 }
             }
             catch (Exception e)

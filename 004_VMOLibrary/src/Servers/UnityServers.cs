@@ -112,15 +112,15 @@ namespace VMOLibrary.Servers
                                     }
                                     finally
                                     {
-                                        // newItem and obj are the same COM object, so it is
-                                        // released in both finally blocks.
+                                        // newItem and obj are the same COM object, so the finally
+                                        // below releases obj only when it is not a mail item.
                                         ComUtil.ReleaseComObject(newItem);
                                     }
                                 }
                             }
                             finally
                             {
-                                if (obj != null)
+                                if (obj != null && !(obj is MailItem))
                                     ComUtil.ReleaseComObject(obj);
                             }
                         }

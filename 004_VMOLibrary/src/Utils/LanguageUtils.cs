@@ -84,10 +84,10 @@ namespace VMOLibrary.Utils
         public static void SetSelectedLanguageInRegistry(string language)
         {
             RegistryKey registryCurrentUser = Registry.CurrentUser;
+            string oldLanguage = GetSelectedLanguageFromRegistry();
             // CreateSubKey opens the key if it exists and creates it if not, so writing works on
             // first run too.
             RegistryKey registryCalranex = registryCurrentUser.CreateSubKey(@"SOFTWARE\Calranex Systems\ViewMail for Outlook\Language");
-            string oldLanguage = GetSelectedLanguageFromRegistry();
 
             // The culture is only reset when the stored value really changes; comparison is
             // ordinal, so "en-us" and "en-US" count as different.
@@ -96,6 +96,7 @@ namespace VMOLibrary.Utils
                 registryCalranex.SetValue("SelectedLanguage", language);
                 SetLangugeCultureInApplication();
             }
+            registryCalranex.Close();
         }
 
         public static DialogResult ShowLocalized(string msgID, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultbtn)
@@ -183,6 +184,7 @@ namespace VMOLibrary.Utils
             // An absent value gives an empty string rather than null, which callers such as the
             // Equals check in SetSelectedLanguageInRegistry depend on.
             String selectedLanguage = (String)registryCalranex.GetValue("SelectedLanguage", "");
+            registryCalranex.Close();
 
             return selectedLanguage;
         }

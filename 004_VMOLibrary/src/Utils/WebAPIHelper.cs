@@ -20,9 +20,6 @@ namespace VMOLibrary.Utils
         private static NLoggerEndPoint logger = NLogger.GetLoggerModule("WebAPIHelper");
         private static List<WebAPIHelper> m_Helpers = new List<WebAPIHelper>();
         private static string ServiceUnavailble = "ServiceTempUnavailable";
-        private static string time_out = "The operation has timed out";
-
-        private static string Connection_unavailble = "Unable to connect to the remote server";
 
         #endregion
 
@@ -122,7 +119,7 @@ namespace VMOLibrary.Utils
         /// <returns>true if no network error, false otherwise</returns>
         public static bool IsConnectionaAvailable(WebException e, ServerError se)
         {
-            if (e.Message.Equals(time_out, StringComparison.OrdinalIgnoreCase) || se.ToString().Equals(ServiceUnavailble, StringComparison.OrdinalIgnoreCase) || e.Message.Equals(Connection_unavailble, StringComparison.OrdinalIgnoreCase))
+            if (e.Status == WebExceptionStatus.Timeout || se.ToString().Equals(ServiceUnavailble, StringComparison.OrdinalIgnoreCase) || e.Status == WebExceptionStatus.ConnectFailure)
             {
                 return false;
             }
