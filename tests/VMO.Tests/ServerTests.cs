@@ -108,6 +108,29 @@ namespace VMO.Tests
             Assert.Equal(ServerError.ServiceNotAvailable, SendSecure(SecureMessage(), "0:999", out action));
             Assert.Equal(MessageAction.DontSend, action);
         }
+
+        [Fact]
+        public void SingleInboxFailoverWritesTheNewHostToItsOwnAccount()
+        {
+            // Alice's mailbox names the single-inbox server now serving her.
+            var store = new OutlookStandIn.PropertyStore();
+            store.Set(OutlookStandIn.PropertyStore.StringPrefix + "{00020329-0000-0000-C000-000000000046}/SIBServer", "failover.example.com");
+            OutlookMapi.MapiStandIn.RegisterProfileStore(VMOLibrary.Utils.AccountUtil.ProfileName, store);
+            try
+            {
+                BaseServer sib = ServerSetup.Configure("old.example.com", Servers.SERVER_TYPE_CONNECTION_8_5_SIB, "Alice Exchange");
+                ServerSetup.Configure(m_Fixture.Host);
+
+                // Not connected yet, so the server fails over to the mailbox's server.
+                Assert.False(sib.CheckForBadConnectionState(true));
+                Assert.Equal("failover.example.com", ServerSetup.Saved("Host", "Alice Exchange"));
+                Assert.Equal(m_Fixture.Host, ServerSetup.Saved("Host", ServerSetup.Account));
+            }
+            finally
+            {
+                OutlookMapi.MapiStandIn.RegisterProfileStore(VMOLibrary.Utils.AccountUtil.ProfileName, null);
+            }
+        }
     }
 
     /// <summary>A Connection7 account: TRaP over https with a valid certificate.</summary>
