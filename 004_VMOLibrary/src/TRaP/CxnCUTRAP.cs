@@ -111,6 +111,16 @@ namespace VMOLibrary.TRaP
 		}
 
 		/// <summary>
+		/// The login request: the credentials go as a form in its body, not in the URL.
+		/// </summary>
+		/// <param name="Password">Already URL-encoded</param>
+		protected HttpWebRequest BuildLoginRequest( String UserName, String Password )
+		{
+			return BuildRequest( "cutrap/j_security_check", new MemoryStream( Encoding.UTF8.GetBytes( String.Format( CultureInfo.InvariantCulture,
+				"j_username={0}&j_password={1}", HttpUtility.UrlEncode( UserName ), Password ) ) ) );
+		}
+
+		/// <summary>
 		/// Internal struct to represent a server response
 		/// </summary>
 		protected class ServerResponse
@@ -325,9 +335,7 @@ namespace VMOLibrary.TRaP
                 // done with a second request.  This hands along a new session header and relies
                 // on the session being exactly the same for all requests.  If it is unsure it will
                 // always default to requiring SSL with a self signed certificate.
-                HttpWebRequest request2 = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture,
-                    "j_username={0}&j_password={1}",
-                    HttpUtility.UrlEncode(UserName), Password))));
+                HttpWebRequest request2 = BuildLoginRequest(UserName, Password);
                 ServerResponse result2 = SendSynchRequest(request2, ResponseType.TRaPResponse);
                 if (!result2.IsSuccess())
                 {
@@ -401,9 +409,7 @@ namespace VMOLibrary.TRaP
 					// always default to requiring SSL with a self signed certificate.
 					//
 					String Password = HttpUtility.UrlEncode(m_Server.Password);
-					HttpWebRequest request2 = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(String.Format(CultureInfo.InvariantCulture,
-						"j_username={0}&j_password={1}",
-						HttpUtility.UrlEncode(m_Server.UserName), Password))));
+					HttpWebRequest request2 = BuildLoginRequest(m_Server.UserName, Password);
 					ServerResponse result2 = SendSynchRequest( request2, ResponseType.TRaPResponse );
 					if( false == result2.IsSuccess() )
 					{
@@ -488,9 +494,7 @@ namespace VMOLibrary.TRaP
 								// always default to requiring SSL with a self signed certificate.
 								//
 								String   Password = HttpUtility.UrlEncode(m_Server.Password);
-								HttpWebRequest authrequest = BuildRequest("cutrap/j_security_check", new MemoryStream(Encoding.UTF8.GetBytes(String.Format(CultureInfo.InvariantCulture,
-									"j_username={0}&j_password={1}",
-									HttpUtility.UrlEncode(m_Server.UserName), Password))));
+								HttpWebRequest authrequest = BuildLoginRequest(m_Server.UserName, Password);
 								ServerResponse resultAuth = SendSynchRequest( authrequest, ResponseType.TRaPResponse );
 								if( false == resultAuth.IsSuccess() )
 								{
