@@ -1216,6 +1216,11 @@ namespace VMOAddIn
                 
                 try
                 {
+                    // Every send from this window starts clean: a secure send that the user
+                    // cancelled can still finish later and leave its result and CancelMessage behind.
+                    m_MsgAction = MessageAction.DoNothing;
+                    b_CancelRequested = false;
+                    b_CancelMessage = false;
 
                     if ((msg != null) && (m_Server != null))
                     {
@@ -1529,11 +1534,6 @@ namespace VMOAddIn
                                 // Senarios
                                 // 1. When server answers a send failure message (WSMessageStatus == MessageAction.DontSend)
                                 cancel = true;
-                                // Reset all three so the next send attempt from this window starts
-                                // clean. Otherwise a stale CancelMessage would cancel it at once.
-                                m_MsgAction = MessageAction.DoNothing;
-                                b_CancelRequested = false;
-                                b_CancelMessage = false;
                                 
                                 //Show mailbox size limit exceeded message bos to notify the end user
                                 if (serverError == ServerError.MailboxSendQuotaExceeded)

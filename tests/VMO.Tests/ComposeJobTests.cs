@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using AddinExpress.MSO;
+using VMOLibrary.MAPIHelper;
 using VMOLibrary.Servers;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -237,7 +238,7 @@ namespace VMO.Tests
         }
 
         [Fact]
-        public void MessageWhoseSecureSendFailedCanBeSentAgain()
+        public void MessageWhoseSecureSendFailedOrWasCancelledCanBeSentAgain()
         {
             string users = Path.Combine(m_ServerMailbox, "server", "users.txt");
             string sample = File.ReadAllText(users);
@@ -256,9 +257,22 @@ namespace VMO.Tests
                 {
                     string failed = ComposeSetup.Text("FailedToSendSecureMessage").Split('{')[0];
                     HostSetup.Act(host, "send", HostSetup.Until(() => host.Execute("show").Contains(failed)), "press OK");
+                    Assert.False(item.Sent);
+
+                    // Sent again, the user cancels while the server still takes the message: it
+                    // waits for users.txt, a pipe here, and takes the message once the pipe is filled.
+                    Func<FileStream> pipe = VoicemailServerFixture.Pipe(users);
+                    string sending = ComposeSetup.Text("SendingSecureMessageInProcess");
+                    HostSetup.Act(host, "send", HostSetup.Until(() => pipe() != null && host.Execute("show").Contains(sending)), "press Cancel");
+                    File.Delete(users);
+                    File.WriteAllText(users, sample);
+                    using (var writer = new StreamWriter(pipe()))
+                        writer.Write(sample);
+                    Assert.True(UiThread.PumpUntil(() => MAPIHelper.GetMAPINamedProp(item, "X-CalranexUnity-VMO-Sent-By-Api") == "true"));
                 }
                 finally
                 {
+                    File.Delete(users);
                     File.WriteAllText(users, sample);
                 }
                 Assert.False(item.Sent);

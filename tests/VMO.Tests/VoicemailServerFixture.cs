@@ -102,6 +102,19 @@ namespace VMO.Tests
             return port;
         }
 
+        /// <summary>
+        /// Makes the server's file a pipe: a request that reads it waits until the test writes to
+        /// the pipe's stream, which the returned function gives once the server has opened it.
+        /// </summary>
+        public static Func<FileStream> Pipe(string file)
+        {
+            File.Delete(file);
+            Process.Start("mkfifo", "\"" + file + "\"").WaitForExit();
+            FileStream pipe = null;
+            new Thread(() => pipe = new FileStream(file, FileMode.Open, FileAccess.Write)) { IsBackground = true }.Start();
+            return () => pipe;
+        }
+
         public static void CopyFolder(string from, string to)
         {
             Directory.CreateDirectory(to);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using VMOLibrary.Servers;
+using VMOLibrary.TaskPanes;
 using VMOLibrary.Utils;
 using Xunit;
 
@@ -87,6 +90,51 @@ namespace VMO.Tests
                 Assert.Contains("text: " + LanguageUtils.GetSafeLocalizedString("InvalidExtension"), said);
                 Assert.Contains("text: " + ServerErrorUtils.GetLocalizedServerErrorString(ServerError.Unauthorized), said);
                 Assert.Contains(said, s => s.Contains("textUserPhone: 1002"));
+                Assert.Null(ServerSetup.Saved("Type", Bob));
+                Assert.Null(Servers.Instance.GetServerByAccount(Bob));
+            });
+        }
+
+        [Fact]
+        public void NextAfterACancelledTestOfTheSettingsTestsAndRemovesItsOwnServer()
+        {
+            string users = Path.Combine(m_Server.Mailbox, "server", "users.txt");
+            string sample = File.ReadAllText(users);
+            Run(host =>
+            {
+                // The test of the settings waits at the server for users.txt, a pipe here, until
+                // the refusal of the next page's own test is shown.
+                Func<FileStream> pipe = null;
+                ProcessingWindow wait = null;
+                Func<bool> slowServer = () => (pipe = VoicemailServerFixture.Pipe(users)) != null;
+                Func<bool> restored = () =>
+                {
+                    File.Delete(users);
+                    File.WriteAllText(users, sample);
+                    return true;
+                };
+                Func<bool> answered = () =>
+                {
+                    using (var writer = new StreamWriter(pipe()))
+                        writer.Write(sample);
+                    return true;
+                };
+                string refusal = ServerErrorUtils.GetLocalizedServerErrorString(ServerError.Unauthorized);
+                string valid = LanguageUtils.GetSafeLocalizedString("AccountSettingAreValid");
+                List<string> said;
+                try
+                {
+                    said = OnUserPage(host, "set textUserPassword hunter2", "set textUserPhone 1002", HostSetup.Until(slowServer), "press Test Settings",
+                        HostSetup.Until(() => pipe() != null && (wait = Application.OpenForms.OfType<ProcessingWindow>().FirstOrDefault()) != null), "press Cancel",
+                        HostSetup.Until(restored), "set textUserPassword wrong", "press Next >", HostSetup.Until(() => host.Execute("show").Contains(refusal)),
+                        HostSetup.Until(answered), HostSetup.Until(() => wait.Controls.Cast<Control>().Any(c => c.Text == valid)), "press OK", "press Cancel");
+                }
+                finally
+                {
+                    restored();
+                }
+
+                Assert.DoesNotContain(said, s => s.StartsWith("failed"));
                 Assert.Null(ServerSetup.Saved("Type", Bob));
                 Assert.Null(Servers.Instance.GetServerByAccount(Bob));
             });

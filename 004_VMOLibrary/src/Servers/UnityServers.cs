@@ -96,9 +96,9 @@ namespace VMOLibrary.Servers
                         for (int i = 1; i <= items.Count; i++)
                         {
                             object obj = items[i];
+                            MailItem newItem = obj as MailItem;
                             try
                             {
-                                MailItem newItem = obj as MailItem;
                                 if (newItem != null)
                                 {
                                     try
@@ -120,7 +120,7 @@ namespace VMOLibrary.Servers
                             }
                             finally
                             {
-                                if (obj != null && !(obj is MailItem))
+                                if (newItem == null)
                                     ComUtil.ReleaseComObject(obj);
                             }
                         }

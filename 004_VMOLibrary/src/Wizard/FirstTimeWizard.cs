@@ -465,14 +465,20 @@ namespace VMOLibrary.Wizard
 
                 if (!bTestOnly)
                 {
-                    ValidateExecute(null);
+                    serverError = ValidateExecute(m_server);
                     return;
                 }
 
-                AsynchBase.CreateAndStart(new AsynchOnWork(ValidateExecute),
-                             new AsynchOnDone(ValidateDone), null);
-
+                // The background test keeps its own server, result and wait window: it may still run
+                // after the user closed the window with Cancel, while a save or another test makes
+                // and tests another server.
+                BaseServer testServer = m_server;
+                ServerError testError = VMOLibrary.Servers.ServerError.Other;
                 pleaseWait = new VMOLibrary.TaskPanes.ProcessingWindow();
+                VMOLibrary.TaskPanes.ProcessingWindow testWait = pleaseWait;
+                AsynchBase.CreateAndStart(asynch => testError = ValidateExecute(testServer),
+                             (asynch, e) => ValidateDone(testWait, testError, e), null);
+
                 pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
                 pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
                 pleaseWait.ShowDialog(this);
@@ -512,45 +518,44 @@ namespace VMOLibrary.Wizard
         }
 
         /// <summary>
-        /// Runs on the background worker for a test only, then ValidateDone reads serverError;
+        /// Runs on the background worker for a test only, then ValidateDone shows its result;
         /// before a save it runs on the calling thread.
         /// </summary>
-        void ValidateExecute(AsynchBase asynch)
+        ServerError ValidateExecute(BaseServer server)
         {
-            serverError = m_server.TestAccountSettings();
+            ServerError error = server.TestAccountSettings();
 
             // To retrive all the account information on the Exchange server, once it answers
-            if (serverError == VMOLibrary.Servers.ServerError.None)
+            if (error == VMOLibrary.Servers.ServerError.None)
             {
-                m_server.GetSettingsFromMailServer();
+                server.GetSettingsFromMailServer();
             }
+            return error;
         }
 
         /// <summary>
         /// Turns the wait window into a result box: a message, an OK button and no progress bar.
         /// </summary>
-        void ValidateDone(AsynchBase asynch, Exception e)
+        void ValidateDone(VMOLibrary.TaskPanes.ProcessingWindow wait, ServerError testError, Exception e)
         {
-            // An exception on the worker fails the test, whatever serverError held then.
+            // An exception on the worker fails the test, whatever testError held then.
             if (e != null)
             {
-                serverError = VMOLibrary.Servers.ServerError.Other;
+                testError = VMOLibrary.Servers.ServerError.Other;
             }
 
-            if (serverError != VMOLibrary.Servers.ServerError.None)
+            if (testError != VMOLibrary.Servers.ServerError.None)
             {
-                pleaseWait.SetTextToDisplay(ServerErrorUtils.GetLocalizedServerErrorString(serverError));
+                wait.SetTextToDisplay(ServerErrorUtils.GetLocalizedServerErrorString(testError));
             }
             else
             {
-                pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("AccountSettingAreValid"));
+                wait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("AccountSettingAreValid"));
 
             }
 
-            pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("OK"));
-            pleaseWait.HideProgressBar(true);
-
-            m_server = null;
+            wait.SetButtonText(LanguageUtils.GetSafeLocalizedString("OK"));
+            wait.HideProgressBar(true);
 
         }
 
