@@ -67,6 +67,9 @@ namespace VMO.Tests
         {
             string mailbox = HostSetup.SampleMailbox();
             File.WriteAllText(Path.Combine(mailbox, "accounts.txt"), "Carol POP|POP3|pop.example.com|carol|carol@example.com\n");
+            // Mono's X11 driver may warn of the X locale when the process makes its first window:
+            // that window is made before the add-in's start is read.
+            UiThread.Run(() => new Control().CreateControl());
             TextWriter console = Console.Error;
             var errors = new StringWriter();
             Console.SetError(errors);

@@ -83,9 +83,15 @@ namespace VMO.Tests
                 {
                     var request = (HttpWebRequest)WebRequest.Create("http://[::1]:" + Port + "/vmrest/version");
                     using (request.GetResponse())
-                        return;
+                    {
+                    }
+                    // The https port is bound after the http one, up to a second later.
+                    if (m_HttpsPort != 0)
+                        using (var client = new TcpClient(AddressFamily.InterNetworkV6))
+                            client.Connect(IPAddress.IPv6Loopback, m_HttpsPort);
+                    return;
                 }
-                catch (WebException)
+                catch (Exception e) when (e is WebException || e is SocketException)
                 {
                     Thread.Sleep(100);
                 }
