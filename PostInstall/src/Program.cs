@@ -40,15 +40,15 @@ namespace PostInstall
                 if (IntPtr.Size == 8) // 64-bit
                     RegistryPath = @"SOFTWARE\Wow6432Node\Calranex Systems\ViewMail for Outlook";
 
-                RegistryKey regPath = Registry.LocalMachine.OpenSubKey(RegistryPath);
+                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(RegistryPath);
 
-                if (regPath != null)
+                if (regKey != null)
                 {
                     Console.WriteLine("VMO registry key exists");
 
                     // A missing value yields the empty default, so no copy happens and nothing is
                     // reported.
-                    string installDirectory = regPath.GetValue("InstallDirectory", "").ToString();
+                    string installDirectory = regKey.GetValue("InstallDirectory", "").ToString();
 
                     if (!String.IsNullOrEmpty(installDirectory))
                     {
@@ -75,10 +75,10 @@ namespace PostInstall
                 Console.WriteLine("Found language pack directory");
 
                 // Only .msi files directly in LanguagePacks are taken; subfolders are ignored.
-                List<string> dirs = new List<string>(Directory.GetFiles(languagePackPath, "*.msi", 
+                List<string> languagePacks = new List<string>(Directory.GetFiles(languagePackPath, "*.msi", 
                                                     System.IO.SearchOption.TopDirectoryOnly));
 
-                foreach (string msiPath in dirs)
+                foreach (string msiPath in languagePacks)
                 {
                     Console.WriteLine("Found language pack: " + msiPath);
 
