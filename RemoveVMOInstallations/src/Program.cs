@@ -31,8 +31,7 @@ namespace RemoveVMOInstallations
                                      };
 
             Console.WriteLine("Check all VMO installed");
-            // The bound 3 must match the row count of UpgradeCodes.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < UpgradeCodes.GetLength(0); i++)
             {
                 string upgradeCode = UpgradeCodes[i, 0];
                 string upgradeCodeAlias = UpgradeCodes[i, 1];
@@ -44,8 +43,7 @@ namespace RemoveVMOInstallations
                 // terminating null.
                 StringBuilder productCode = new StringBuilder(40);
 
-                uint lastResult = 0;
-                lastResult = MsiEnumRelatedProducts(upgradeCode, 0, index, productCode);
+                uint lastResult = MsiEnumRelatedProducts(upgradeCode, 0, index, productCode);
 
                 Console.WriteLine("WMsiEnumRelatedProducts({0}, {1}) return {2}", upgradeCodeAlias, index, lastResult);
 
@@ -81,7 +79,7 @@ namespace RemoveVMOInstallations
                         proc.Close();
                     }
 
-                    if (exitCode == 0)
+                    if (exitCode == ERROR_SUCCESS)
                     {
                         Console.WriteLine("VMO with ProductCode {0} was uninstalled successfully", productCode.ToString());
                     }
@@ -94,7 +92,7 @@ namespace RemoveVMOInstallations
                     // A removed product leaves the list and the next one slides to its index, so
                     // the index only advances past a product that stays installed; any return
                     // other than ERROR_NO_MORE_ITEMS, including errors, keeps the loop going.
-                    if (exitCode != 0)
+                    if (exitCode != ERROR_SUCCESS)
                         ++index;
                     lastResult = MsiEnumRelatedProducts(upgradeCode, 0, index, productCode);
                     Console.WriteLine("WMsiEnumRelatedProducts({0}, {1}) returned {2}", upgradeCodeAlias, index, lastResult);
