@@ -68,7 +68,7 @@ namespace VMOLibrary.CnxRestSvc
         /// <summary>
         /// Access to mailbox related info.
         /// </summary>
-        private static string Mailbox = "/vmrest/mailbox";
+        private static string MailboxPath = "/vmrest/mailbox";
 
         /// <summary>
         /// Access to user COS.
@@ -194,8 +194,7 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            ServerError error;
-                            error = HandleErrorDetails(errorResponse);
+                            ServerError error = HandleErrorDetails(errorResponse);
                             // The fallback below runs only when the helper judges the primary
                             // unreachable from this exception and the mapped error. Any other
                             // failure ends here with the method's default result.
@@ -301,9 +300,7 @@ namespace VMOLibrary.CnxRestSvc
                 }
 
                 // A found path P becomes "P?details=true"; a message in neither folder has no URI.
-                string result = string.IsNullOrEmpty(resultPath) ? resultPath : string.Format(CultureInfo.InvariantCulture, "{0}{1}", resultPath, MessagesAccessDetailsTrue);
-
-                return result;
+                return string.IsNullOrEmpty(resultPath) ? resultPath : string.Format(CultureInfo.InvariantCulture, "{0}{1}", resultPath, MessagesAccessDetailsTrue);
             }
         }
 
@@ -422,7 +419,7 @@ namespace VMOLibrary.CnxRestSvc
                                         }
                                         catch (Exception e)
                                         {
-                                            logger.Info("exception while making requesting to sub", e.Message.ToString());
+                                            logger.Info("exception while making requesting to sub", e.Message);
                                         }
                                         finally
                                         {
@@ -766,12 +763,12 @@ namespace VMOLibrary.CnxRestSvc
                     // only upper-case entries can ever match. An attachment is kept only when some
                     // entry from each list is found in it. An empty list matches nothing, so the
                     // result is then empty.
-                    bool contentTypeCheck = voiceMessageFileNames.Count(x => attach.contentType.ToUpperInvariant().Contains(x)) > 0;
-                    bool contentNameCheck = voiceMessageTypeNames.Count(x => attach.contentType.ToUpperInvariant().Contains(x)) > 0;
+                    bool fileNameCheck = voiceMessageFileNames.Count(x => attach.contentType.ToUpperInvariant().Contains(x)) > 0;
+                    bool typeNameCheck = voiceMessageTypeNames.Count(x => attach.contentType.ToUpperInvariant().Contains(x)) > 0;
 
-                    if (contentTypeCheck)
+                    if (fileNameCheck)
                     {
-                        if (contentNameCheck)
+                        if (typeNameCheck)
                         {
                             wavAttach.Add(attach.URI);
                         }
@@ -793,10 +790,10 @@ namespace VMOLibrary.CnxRestSvc
             // content id must contain "STT.".
             using (endLogger.LogMethod())
             {
-                ReadOnlyCollection<Attachment> result = GetMessageAttachmentList(messageAccessPath, ref serverError);
+                ReadOnlyCollection<Attachment> attachments = GetMessageAttachmentList(messageAccessPath, ref serverError);
                 List<string> transcriptionAttachURIList = new List<string>();
 
-                foreach (Attachment attach in result)
+                foreach (Attachment attach in attachments)
                 {
                     if (attach.contentType.Contains("text/plain") && attach.contentID.Contains("STT."))
                     {
@@ -809,26 +806,26 @@ namespace VMOLibrary.CnxRestSvc
         }
 
         /// <summary>
-        /// Read from a network stream until EOF. The initial bucket size is given by msgDuration if it is > 0
+        /// Read from a network stream until EOF. The initial bucket size is given by initialSize if it is > 0
         /// </summary>
         /// <param name="stream">Readable stream.</param>
-        /// <param name="msgDuration">message duration</param>
+        /// <param name="initialSize">initial bucket size in bytes</param>
         /// <returns>Read out data.</returns>
-        public static byte[] ReadByteFromNetworkStream(Stream stream, int msgDuration)
+        public static byte[] ReadByteFromNetworkStream(Stream stream, int initialSize)
         {
             using (endLogger.LogMethod())
             {
-                // Initial capacity in bytes. msgDuration is used directly as the byte count, and
-                // any value below 1 falls back to READ_BYTE_CHUNK_SIZE (1024).
+                // Initial capacity in bytes. Any value below 1 falls back to
+                // READ_BYTE_CHUNK_SIZE (1024).
                 int size = 0;
-                // Validate the message duration 
-                if (msgDuration < 1)
+                // Validate the initial size
+                if (initialSize < 1)
                 {
                     size = READ_BYTE_CHUNK_SIZE;
                 }
                 else
                 {
-                    size = msgDuration;
+                    size = initialSize;
                 }
                 byte[] buffer = new byte[size];  //init
                 int position = 0;
@@ -881,9 +878,6 @@ namespace VMOLibrary.CnxRestSvc
         {
             using (endLogger.LogMethod())
             {
-                // return result string.
-                ServerError result;
-
                 // Check if it is a forwarded message
                 string origMsgId;
                 // Forwards are routed to ForwardSecureVoiceMessage, which puts the original
@@ -894,17 +888,14 @@ namespace VMOLibrary.CnxRestSvc
                     // body.
                     origMsgId = MAPIHelper.MAPIHelper.GetMAPINamedProp(item, "X-CalranexUnity-Secure-Forward-OrigMsgId");
 
-                    result = ForwardSecureVoiceMessage(item, audioMgr, origMsgId);
-                    return result;
+                    return ForwardSecureVoiceMessage(item, audioMgr, origMsgId);
                 }
 
 
                 // send the Uri
                 string sendUri = CxnRestSvcHelper.BuildUri(MessagesPath, m_Server);
 
-                result = SendSecureMessage(item, audioMgr, sendUri);
-
-                return result;
+                return SendSecureMessage(item, audioMgr, sendUri);
             }
         }
 
@@ -985,11 +976,10 @@ namespace VMOLibrary.CnxRestSvc
                     // Handle the response
                     if (hwResponse != null)
                     {
-                        StringBuilder response = new StringBuilder();
                         StreamReader strReader = new StreamReader(hwResponse.GetResponseStream());
                         // The body is read to the end and then discarded. Only the status code
                         // decides the result.
-                        response.Append(strReader.ReadToEnd());
+                        strReader.ReadToEnd();
 
                         if (hwResponse.StatusCode.Equals(HttpStatusCode.OK) || hwResponse.StatusCode.Equals(HttpStatusCode.Accepted))
                         {
@@ -1010,8 +1000,8 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            var errorCheck = result = HandleErrorDetails(errorResponse);
-                            if (!WebAPIHelper.IsConnectionaAvailable(ex, errorCheck))
+                            result = HandleErrorDetails(errorResponse);
+                            if (!WebAPIHelper.IsConnectionaAvailable(ex, result))
                             {
                                 HttpWebResponse responseNew = null;
                                 string hostnameNew = null;
@@ -1042,9 +1032,8 @@ namespace VMOLibrary.CnxRestSvc
                                             // Handle the response
                                             if (responseNew != null)
                                             {
-                                                StringBuilder response = new StringBuilder();
                                                 StreamReader strReader = new StreamReader(responseNew.GetResponseStream());
-                                                response.Append(strReader.ReadToEnd());
+                                                strReader.ReadToEnd();
 
                                                 if (responseNew.StatusCode.Equals(HttpStatusCode.OK) || responseNew.StatusCode.Equals(HttpStatusCode.Accepted))
                                                 {
@@ -1105,9 +1094,8 @@ namespace VMOLibrary.CnxRestSvc
                     // Handle the response
                     if (hwResponse != null)
                     {
-                        StringBuilder response = new StringBuilder();
                         StreamReader strReader = new StreamReader(hwResponse.GetResponseStream());
-                        response.Append(strReader.ReadToEnd());
+                        strReader.ReadToEnd();
 
                         if (hwResponse.StatusCode.Equals(HttpStatusCode.OK) || hwResponse.StatusCode.Equals(HttpStatusCode.Accepted))
                         {
@@ -1126,8 +1114,8 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            var errorCheck = result = HandleErrorDetails(errorResponse);
-                            if (!WebAPIHelper.IsConnectionaAvailable(ex, errorCheck))
+                            result = HandleErrorDetails(errorResponse);
+                            if (!WebAPIHelper.IsConnectionaAvailable(ex, result))
                             {
                                 HttpWebResponse responseNew = null;
                                 string hostnameNew;
@@ -1159,9 +1147,8 @@ namespace VMOLibrary.CnxRestSvc
                                             // Handle the response
                                             if (responseNew != null)
                                             {
-                                                StringBuilder response = new StringBuilder();
                                                 StreamReader strReader = new StreamReader(responseNew.GetResponseStream());
-                                                response.Append(strReader.ReadToEnd());
+                                                strReader.ReadToEnd();
 
                                                 if (responseNew.StatusCode.Equals(HttpStatusCode.OK) || responseNew.StatusCode.Equals(HttpStatusCode.Accepted))
                                                 {
@@ -1253,13 +1240,12 @@ namespace VMOLibrary.CnxRestSvc
                     // UTF-8 of an empty string is zero bytes, so the POST carries Content-Type
                     // application/xml and no body.
                     byte[] formData = Encoding.UTF8.GetBytes(string.Empty);
-                    response = CxnRestSvcHelper.HttpPostMultiForm(fullpath, m_Server, "application/xml", formData);
+                    response = CxnRestSvcHelper.HttpPost(fullpath, m_Server, "application/xml", formData);
                     // Process the response.
                     if (response != null)
                     {
-                        StringBuilder stb = new StringBuilder();
                         StreamReader sr = new StreamReader(response.GetResponseStream());
-                        stb.Append(sr.ReadToEnd());
+                        sr.ReadToEnd();
 
                         // Any status other than 200 is passed to HandleErrorDetails only for
                         // logging, and its result is ignored.
@@ -1307,14 +1293,13 @@ namespace VMOLibrary.CnxRestSvc
                                             string fullPathNew = CxnRestSvcHelper.BuildUri(MailboxSyncPath, m_Server);
 
                                             byte[] formData = Encoding.UTF8.GetBytes(string.Empty);
-                                            responseNew = CxnRestSvcHelper.HttpPostMultiForm(fullPathNew, m_Server, "application/xml", formData);
+                                            responseNew = CxnRestSvcHelper.HttpPost(fullPathNew, m_Server, "application/xml", formData);
 
                                             // Handle the response
                                             if (responseNew != null)
                                             {
-                                                StringBuilder stbNew = new StringBuilder();
                                                 StreamReader strReader = new StreamReader(responseNew.GetResponseStream());
-                                                stbNew.Append(strReader.ReadToEnd());
+                                                strReader.ReadToEnd();
 
                                                 if (!(responseNew.StatusCode.Equals(HttpStatusCode.OK)))
                                                 {
@@ -1440,10 +1425,10 @@ namespace VMOLibrary.CnxRestSvc
                         {
                             ErrorDetailsErrors[] errors = errorDetails.errors;
 
-                            foreach (ErrorDetailsErrors error1 in errors)
+                            foreach (ErrorDetailsErrors errorEntry in errors)
                             {
-                                logger.Error("Server returns error: code={0}, message={1}", error1.code, error1.message);
-                                if (ErrorCode.MAILBOX_SEND_QUOTA_EXCEEDED == error1.code)
+                                logger.Error("Server returns error: code={0}, message={1}", errorEntry.code, errorEntry.message);
+                                if (ErrorCode.MAILBOX_SEND_QUOTA_EXCEEDED == errorEntry.code)
                                 {
                                     error = ServerError.MailboxSendQuotaExceeded;
                                     break;
@@ -1518,10 +1503,10 @@ namespace VMOLibrary.CnxRestSvc
                     {
                         // The offset (int)seekPont is always 0 here. Reading leaves the
                         // recording's position at its end.
-                        var i = audioStream.Read(buffer, (int)seekPont, (int)(audioStream.Length - seekPont));
+                        var bytesRead = audioStream.Read(buffer, (int)seekPont, (int)(audioStream.Length - seekPont));
 
                         // A zero-length recording reads 0 bytes, so no audio part is added.
-                        if (i > 0)
+                        if (bytesRead > 0)
                         {
                             // Add stream into form data
                             result.Add(new FormData
@@ -1551,7 +1536,7 @@ namespace VMOLibrary.CnxRestSvc
                     }
                 }
 
-                return result; ;
+                return result;
             }
         }
 
@@ -1612,7 +1597,7 @@ namespace VMOLibrary.CnxRestSvc
                     logger.WarnException("Exception while getting audio from attachments", ex);
                 }
 
-                return result; ;
+                return result;
             }
         }
 
@@ -1965,7 +1950,7 @@ namespace VMOLibrary.CnxRestSvc
                 HttpWebResponse response = null;
                 try
                 {
-                    string fullpath = CxnRestSvcHelper.BuildUri(Mailbox, m_Server);
+                    string fullpath = CxnRestSvcHelper.BuildUri(MailboxPath, m_Server);
                     response = CxnRestSvcHelper.HttpGetXml(fullpath, m_Server);
                     if (response != null)
                     {
@@ -2012,7 +1997,7 @@ namespace VMOLibrary.CnxRestSvc
 
                                             // Save the latest data.
                                             m_Server.RegistryKey.SetValue("Host", hostnameNew);
-                                            string pathNameNew = CxnRestSvcHelper.BuildUri(Mailbox, m_Server);
+                                            string pathNameNew = CxnRestSvcHelper.BuildUri(MailboxPath, m_Server);
                                             logger.Info("pathname new:" + pathNameNew);
                                             responseNew = CxnRestSvcHelper.HttpGetXml(pathNameNew, m_Server);
                                             if (responseNew != null)
@@ -2396,12 +2381,12 @@ namespace VMOLibrary.CnxRestSvc
                 {
                     if (msgURI != null && msgURI.Length > 0)
                     {
-                        var wavAttachURIs = GetMessageTranscriptionTextAttachmentURI(msgURI, ref serverError);
+                        var textAttachURIs = GetMessageTranscriptionTextAttachmentURI(msgURI, ref serverError);
 
-                        if (wavAttachURIs != null && serverError == ServerError.None)
-                            foreach (string wavAttachURI in wavAttachURIs)
+                        if (textAttachURIs != null && serverError == ServerError.None)
+                            foreach (string textAttachURI in textAttachURIs)
                             {
-                                StringBuilder sbTranscriptionTextAtach = GetTextAttachment(wavAttachURI, ref serverError);
+                                StringBuilder sbTranscriptionTextAtach = GetTextAttachment(textAttachURI, ref serverError);
 
                                 // serverError is shared across the loop, so its value at this
                                 // point reflects every fetch made so far.
@@ -2452,8 +2437,7 @@ namespace VMOLibrary.CnxRestSvc
                         // Handle error with correct response
                         using (HttpWebResponse errorResponse = (HttpWebResponse)ex.Response)
                         {
-                            ServerError error = ServerError.None;
-                            error = HandleErrorDetails(errorResponse);
+                            ServerError error = HandleErrorDetails(errorResponse);
                             if (!WebAPIHelper.IsConnectionaAvailable(ex, error))
                             {
                                 HttpWebResponse responseNew = null;

@@ -68,7 +68,7 @@ namespace VMOLibrary.CnxRestSvc
         /// <summary>
         /// POST of one body of the given content type (e.g. "application/xml").
         /// </summary>
-        public static HttpWebResponse HttpPostMultiForm(string uri, BaseServer server, string contentType, byte[] data)
+        public static HttpWebResponse HttpPost(string uri, BaseServer server, string contentType, byte[] data)
         {
             return Send("POST", uri, server, contentType, data, true, 0);
         }
@@ -238,10 +238,9 @@ namespace VMOLibrary.CnxRestSvc
             for (int i = 1; i <= recipients.Count; i++)
             {
                 Outlook.Recipient recipient = recipients.Item(i);
-                // Outlook's recipient types: 1 To, 2 CC, 3 BCC.
                 list.Add(new MessageRecipient
                 {
-                    Type = (recipient.Type == 2) ? "CC" : (recipient.Type == 3) ? "BCC" : "TO",
+                    Type = (recipient.Type == (int)Outlook.OlMailRecipientType.olCC) ? "CC" : (recipient.Type == (int)Outlook.OlMailRecipientType.olBCC) ? "BCC" : "TO",
                     DisplayName = recipient.Name,
                     SmtpAddress = recipient.Address
                 });

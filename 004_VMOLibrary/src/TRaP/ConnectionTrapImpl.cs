@@ -134,15 +134,15 @@ namespace VMOLibrary.TRaP
             MemoryStream mstr = new MemoryStream();
             byte[] buffer = new byte[1024];
             // Starts at 1 so the loop body runs at least once.
-            int bread = 1;
-            while (bread > 0)
+            int bytesRead = 1;
+            while (bytesRead > 0)
             {
-                bread = data.Read(buffer, 0, buffer.Length);
+                bytesRead = data.Read(buffer, 0, buffer.Length);
                 // Read returns 0 only at end of stream, which ends the loop; a partial read of
                 // fewer than 1024 bytes is written as-is.
-                if (bread > 0)
+                if (bytesRead > 0)
                 {
-                    mstr.Write(buffer, 0, bread);
+                    mstr.Write(buffer, 0, bytesRead);
                 }
             }
             AsyncFile asynch = new AsyncFile(DataDirection.Upload, null, mstr);

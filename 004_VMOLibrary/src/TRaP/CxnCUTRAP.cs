@@ -239,8 +239,7 @@ namespace VMOLibrary.TRaP
 				while (ActualRead > 0)
 				{
 					ActualRead = sr.Read( chunk, 0, 256 );
-					String result2 = new String(chunk);
-					result.strResponseContent += result2.Substring(0, ActualRead);
+					result.strResponseContent += new String(chunk).Substring(0, ActualRead);
 				}
 
 				logger.Info("TRaPResponse: {0}", result.strResponseContent);
@@ -567,8 +566,6 @@ namespace VMOLibrary.TRaP
 				Hangup();
 			}
 
-			AsyncEventArgs result = new AsyncEventArgs(this, TrapEvent.CallingComplete);
-
 			try
 			{
 				GenerateEvent(new AsyncEventArgs(this, TrapEvent.CallingStarted));
@@ -624,7 +621,7 @@ namespace VMOLibrary.TRaP
 
 				// Generate a request to hang up the call
 				//
-				HttpWebRequest request = BuildRequest(String.Format("cutrap/go?op=hangup"));
+				HttpWebRequest request = BuildRequest("cutrap/go?op=hangup");
 				ServerResponse res = SendSynchRequest(request, ResponseType.TRaPResponse);
 				if (res.IsSuccess())
 				{
@@ -845,7 +842,7 @@ namespace VMOLibrary.TRaP
 				if( m_PhoneConnected && AudioInProgress() )
 				{
 					// Generate a request
-					HttpWebRequest request = BuildRequest( String.Format( CultureInfo.InvariantCulture, "cutrap/go?op=stop") );
+					HttpWebRequest request = BuildRequest("cutrap/go?op=stop");
 					ServerResponse res = SendSynchRequest( request, ResponseType.TRaPResponse );
 					if( res.IsSuccess() )
 					{

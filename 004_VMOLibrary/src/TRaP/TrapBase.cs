@@ -119,7 +119,6 @@ namespace VMOLibrary.TRaP
 			    is_disposed = true;
 			    if (disposing == true) { Dispose(); }
 		    }
-		    is_disposed = true;
         }
 
         protected bool AudioInProgress()
