@@ -49,11 +49,7 @@ namespace VMOLibrary.Asynch
                     return false;
                 }
 
-                String EntryID = "";
-                if (null != item)
-                {
-                    EntryID = item.EntryID;
-                }
+                String EntryID = item.EntryID;
                 
                 bool sameItem = false;
 

@@ -23,7 +23,7 @@ namespace VMOLibrary.Servers
 {
     public abstract class BaseServer
     {
-        protected VMOLibrary.Utils.AccountDataWrapper ao;
+        protected VMOLibrary.Utils.AccountDataWrapper m_AccountData;
         protected AudioMode m_AudioMode;
         protected VMOAudioDevice m_DevicePlayback;
         protected VMOAudioDevice m_DeviceRecord;
@@ -64,7 +64,7 @@ namespace VMOLibrary.Servers
         private string m_CryptSalt = System.Security.Principal.WindowsIdentity.GetCurrent().Name.ToLower();
         private string m_CryptVector = "CalranexSystemsInc.";
         private string m_CryptHash = "SHA1";
-        protected int m_RecordingCodec = 1;
+        protected int m_RecordingCodec = (int)WaveFmt.PCM;
         public static bool m_forward_or_reply = false;
         internal string m_SmtpAddress = "";
         protected string m_SIBToken = "";
@@ -82,7 +82,7 @@ namespace VMOLibrary.Servers
         public BaseServer(Object AccountObject, AccountDataWrapper account, RegistryKey regkey, bool bTestOnly)
         {
             bool bReg_value_exist = false;
-            ao = account;
+            m_AccountData = account;
             m_AccountObject = AccountObject;
             m_AccountName = account.AccountName;
             m_SmtpAddress = m_AccountName;
@@ -116,7 +116,7 @@ namespace VMOLibrary.Servers
                 m_SIBServer= m_HostName;
                 m_UserName = m_RegistryKey.GetValue("UserName", "").ToString();
                 m_PhoneNumber = m_RegistryKey.GetValue("Phone", "").ToString();
-                m_RecordingCodec = (int)m_RegistryKey.GetValue("RecordingCodec", 1);
+                m_RecordingCodec = (int)m_RegistryKey.GetValue("RecordingCodec", (int)WaveFmt.PCM);
 
                 // first see if we have a PasswordEnc key
                 if (m_RegistryKey.GetValue("PasswordEnc") == null)
@@ -193,23 +193,23 @@ namespace VMOLibrary.Servers
                 // creating the key if it is missing. Failures are only logged.
                 try
                 {
-                    RegistryKey hkRoot;
-                    hkRoot = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Classes\\.wav", true);
-                    if (hkRoot != null)
+                    RegistryKey wavKey;
+                    wavKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Classes\\.wav", true);
+                    if (wavKey != null)
                     {
-                        if (hkRoot.GetValue("Content Type") == null)
+                        if (wavKey.GetValue("Content Type") == null)
                         {
-                            hkRoot.SetValue("Content Type", "audio/wav");
+                            wavKey.SetValue("Content Type", "audio/wav");
                             logger.Debug("Set Content Type .wav");
                         }
                     }
                     else
                     {
-                        hkRoot = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Classes\\.wav");
-                        hkRoot.SetValue("Content Type", "audio/wav");
+                        wavKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Classes\\.wav");
+                        wavKey.SetValue("Content Type", "audio/wav");
                         logger.Debug("Set Content Type .wav");
                     }
-                    hkRoot.Close();
+                    wavKey.Close();
                 }
                 catch (Exception ex)
                 {
@@ -220,12 +220,12 @@ namespace VMOLibrary.Servers
                 // check for icon notification setting
                 try
                 {
-                    RegistryKey showOrIconnotification = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailIcon_Notification");
-                    if (showOrIconnotification != null)
+                    RegistryKey iconNotificationKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailIcon_Notification");
+                    if (iconNotificationKey != null)
                     {
                         // When the value is missing it is created as 0. Only a stored 1 turns the
                         // notification on.
-                        Object value = showOrIconnotification.GetValue("VoiceMailIcon_Notification");
+                        Object value = iconNotificationKey.GetValue("VoiceMailIcon_Notification");
                         if (value != null)
                         {
                             if ((int)value == 1)
@@ -235,9 +235,9 @@ namespace VMOLibrary.Servers
                         }
                         else
                         {
-                            showOrIconnotification.SetValue("VoiceMailIcon_Notification", 0, RegistryValueKind.DWord);
+                            iconNotificationKey.SetValue("VoiceMailIcon_Notification", 0, RegistryValueKind.DWord);
                         }
-                        showOrIconnotification.Close();
+                        iconNotificationKey.Close();
                     }
                     else
                     {
@@ -299,10 +299,10 @@ namespace VMOLibrary.Servers
         /// The IV is the ASCII bytes of m_CryptVector, so the same input always gives the same
         /// ciphertext.
         /// </summary>
-        public string StringDecrypt(string EncryptedString, string m_cryptsalt)
+        public string StringDecrypt(string EncryptedString, string salt)
         {
             byte[] ivBytes = Encoding.ASCII.GetBytes(m_CryptVector);
-            byte[] saltBytes = Encoding.ASCII.GetBytes(m_cryptsalt);
+            byte[] saltBytes = Encoding.ASCII.GetBytes(salt);
             // Input that is not Base64 throws FormatException here, which the constructor's
             // CryptographicException handlers do not catch.
             byte[] cipherBytes = Convert.FromBase64String(EncryptedString);
@@ -535,13 +535,13 @@ namespace VMOLibrary.Servers
             GetRecordingFormat();
             UpdateSTTSecureMesageEnabled();
 
-            string sCurrentMinorVersion = string.Empty;
+            string sServerVersion = string.Empty;
             using (var cxnAccessor = new CxnMessageAccessor(this))
             {
-                sCurrentMinorVersion = cxnAccessor.GetUCXnVersion();
-                logger.Info("Unity connection version fetch from API is : " + sCurrentMinorVersion);
+                sServerVersion = cxnAccessor.GetUCXnVersion();
+                logger.Info("Unity connection version fetch from API is : " + sServerVersion);
 
-                m_seticon = GetVMOIconInfo(sCurrentMinorVersion);
+                m_seticon = GetVMOIconInfo(sServerVersion);
             }
         }
 
@@ -594,14 +594,14 @@ namespace VMOLibrary.Servers
         {
             bool bret = false;
 
-            string regkey = "SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + Servers.Instance.ProfileName + "\\" + "Servers" + @"\" + m_AccountName;
+            string profileKeyPath = "SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + Servers.Instance.ProfileName + "\\" + "Servers" + @"\" + m_AccountName;
 
             // m_RegistryKey must be set here. A null key throws before the try block.
             m_RegistryKey.Close();
 
             try
             {
-                m_RegistryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regkey);
+                m_RegistryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(profileKeyPath);
                 if (m_RegistryKey != null)
                 {
                     m_RegistryKey.SetValue("Type", m_Type);
@@ -627,7 +627,7 @@ namespace VMOLibrary.Servers
             catch (Exception ex)
             {
                 bret = false;
-                logger.ErrorException("VMO was unable to write to the registry at {0}", regkey, ex);
+                logger.ErrorException("VMO was unable to write to the registry at {0}", profileKeyPath, ex);
             }
 
             return bret;
@@ -699,9 +699,7 @@ namespace VMOLibrary.Servers
         /// </summary>
         public virtual Outlook.MailItem CreateNewVoiceMessage(Outlook._Application app)
         {
-            Outlook.MailItem newMsg = null;
-
-            newMsg = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
+            Outlook.MailItem newMsg = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
             Servers.Instance.SetPendingVoiceMessage(newMsg, this);
             SetSendUsingAccount(newMsg);
 
@@ -916,7 +914,7 @@ namespace VMOLibrary.Servers
         {
             get
             {
-                return this.ao;
+                return this.m_AccountData;
             }
         }
 
@@ -1116,8 +1114,8 @@ namespace VMOLibrary.Servers
             try
             {
                 string ProfileName = Servers.Instance.ProfileName;
-                string regkey = "SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + ProfileName + "\\" + "Servers" + @"\" + m_AccountName;
-                regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regkey);
+                string profileKeyPath = "SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\Profiles\\" + ProfileName + "\\" + "Servers" + @"\" + m_AccountName;
+                regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(profileKeyPath);
 
                 if (regKey != null)
                 {
@@ -1181,26 +1179,26 @@ namespace VMOLibrary.Servers
         /// and "9.0.1ES2" splits into "9.0.1" and "2", so major 9, minor 0, ES 2 gives true.
         /// "9.0.1ES1" gives false.
         /// </summary>
-        public bool GetVMOIconInfo(string szviewmailcategory)
+        public bool GetVMOIconInfo(string serverVersion)
         {
             bool bMatch = false;
-            if (string.IsNullOrEmpty(szviewmailcategory))
+            if (string.IsNullOrEmpty(serverVersion))
             {
                 logger.Debug("Connecton version return from API is empty");
                 return bMatch;
             }
-            string[] sversion = szviewmailcategory.Split(new string[] { "ES" }, StringSplitOptions.None);
+            string[] sversion = serverVersion.Split(new string[] { "ES" }, StringSplitOptions.None);
             if (sversion.Length > 0)
             {
-                string[] majornumber = sversion[0].Split('.');
-                if (majornumber != null && majornumber.Length > 0)
+                string[] versionNumbers = sversion[0].Split('.');
+                if (versionNumbers != null && versionNumbers.Length > 0)
                 {
                     try
                     {
                         // A version with no '.' or no "ES" part makes an index or parse call
                         // throw. The catch below then leaves the result false.
-                        var mj = int.Parse(majornumber[0]);
-                        var mr = int.Parse(majornumber[1]);
+                        var mj = int.Parse(versionNumbers[0]);
+                        var mr = int.Parse(versionNumbers[1]);
 
                         if (mj > 9)
                         {

@@ -140,11 +140,11 @@ namespace VMOLibrary.Servers
                 // recipient into the same slot. All matches are removed.
                 while (iIndex <= recipients.Count)
                 {
-                    Outlook.Recipient afterrecipient = recipients.Item(iIndex);
+                    Outlook.Recipient recipient = recipients.Item(iIndex);
                     try
                     {
                         // The compare ignores case because both sides are lower-cased.
-                        if (afterrecipient.AddressEntry.Address.ToLower() == AddressToRemove)
+                        if (recipient.AddressEntry.Address.ToLower() == AddressToRemove)
                         {
                             msg.Recipients.Remove(iIndex);
                         }
@@ -155,7 +155,7 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        ComUtil.ReleaseComObject(afterrecipient);
+                        ComUtil.ReleaseComObject(recipient);
                     }
                 }
             }
@@ -215,7 +215,7 @@ namespace VMOLibrary.Servers
                 int VoiceMessageIndex = 0;
                 for (int i = 1; i <= attachments.Count; i++)
                 {
-                    Outlook.Attachment attachment = (Outlook.Attachment)attachments.Item(i);
+                    Outlook.Attachment attachment = attachments.Item(i);
                     try
                     {
                         // Only the first embedded item and the first exact-name voice message are
@@ -245,8 +245,8 @@ namespace VMOLibrary.Servers
                 // the embedded item now sit before both.
                 if ((VoiceMessageIndex > 0) && (EmbeddedItemIndex > 0) && VoiceMessageIndex > EmbeddedItemIndex)
                 {
-                    Outlook.Attachment voiceMsgAttachment = (Outlook.Attachment)attachments.Item(VoiceMessageIndex);
-                    Outlook.Attachment embeddedMsgAttachment = (Outlook.Attachment)attachments.Item(EmbeddedItemIndex);
+                    Outlook.Attachment voiceMsgAttachment = attachments.Item(VoiceMessageIndex);
+                    Outlook.Attachment embeddedMsgAttachment = attachments.Item(EmbeddedItemIndex);
                     try
                     {
                         string msgPath = System.IO.Path.GetTempPath() + @"\" + System.IO.Path.GetFileName(embeddedMsgAttachment.FileName);
@@ -260,12 +260,12 @@ namespace VMOLibrary.Servers
                         voiceMsgAttachment.Delete();
                         mailItem.Save();
                         // This Add passes no display name.
-                        attachments.Add(voiceMsgPath, (Outlook.OlAttachmentType)Outlook.OlAttachmentType.olByValue, attachments.Count + 1, null);
+                        attachments.Add(voiceMsgPath, Outlook.OlAttachmentType.olByValue, attachments.Count + 1, null);
                         mailItem.Save();
 
                         embeddedMsgAttachment.Delete();
                         mailItem.Save();
-                        attachments.Add(msgPath, (Outlook.OlAttachmentType)Outlook.OlAttachmentType.olEmbeddeditem, attachments.Count + 1, null);
+                        attachments.Add(msgPath, Outlook.OlAttachmentType.olEmbeddeditem, attachments.Count + 1, null);
                         mailItem.Save();
 
                         File.Delete(msgPath);
@@ -294,7 +294,7 @@ namespace VMOLibrary.Servers
                 List<int> nonVMfileIndex = new List<int>();
                 for (int i = 1; i <= attachments.Count; i++)
                 {
-                    Outlook.Attachment attachment = (Outlook.Attachment)attachments.Item(i);
+                    Outlook.Attachment attachment = attachments.Item(i);
                     try
                     {
                         if (attachment != null)
@@ -349,7 +349,7 @@ namespace VMOLibrary.Servers
                     // shifts the indexes.
                     foreach (int attachmentIndex in nonVMfileIndex)
                     {
-                        Outlook.Attachment attachment = (Outlook.Attachment)attachments.Item(attachmentIndex);
+                        Outlook.Attachment attachment = attachments.Item(attachmentIndex);
                         string AttachmentPath = System.IO.Path.GetTempPath() + @"\" + System.IO.Path.GetFileName(attachment.FileName);
                         attachment.SaveAsFile(AttachmentPath);
                         NonVMFilePaths.Add(AttachmentPath);
@@ -377,7 +377,7 @@ namespace VMOLibrary.Servers
                     {
                         // Re-added at the end, in their original relative order, so every other
                         // wav now follows the voice message.
-                        attachments.Add(attachmentPathText, (Outlook.OlAttachmentType)Outlook.OlAttachmentType.olByValue, attachments.Count + 1, null);
+                        attachments.Add(attachmentPathText, Outlook.OlAttachmentType.olByValue, attachments.Count + 1, null);
                         mailItem.Save();
                     }
                     foreach (string attachmentPathText in NonVMFilePaths)
@@ -426,8 +426,7 @@ namespace VMOLibrary.Servers
                     MarkVoiceMessageSecure(newMsg, true, null);
                 }
 
-                string senderAddress = null;
-                senderAddress = MAPIHelper.MAPIHelper.GetMAPINamedProp(originalMsg, "X-CalranexUnity-ReplyPrivate-Sender");
+                string senderAddress = MAPIHelper.MAPIHelper.GetMAPINamedProp(originalMsg, "X-CalranexUnity-ReplyPrivate-Sender");
                 // An empty or missing stored sender falls back to the original's sender address,
                 // so replying to a reply keeps the first private sender.
                 if (senderAddress == null || senderAddress.Equals(""))
@@ -448,8 +447,7 @@ namespace VMOLibrary.Servers
                     MarkVoiceMessageSecure(newMsg, true, null);
                 }
 
-                string recipientList = null;
-                recipientList = MAPIHelper.MAPIHelper.GetMAPINamedProp(originalMsg, "X-CalranexUnity-ReplyPrivate-Recipients");
+                string recipientList = MAPIHelper.MAPIHelper.GetMAPINamedProp(originalMsg, "X-CalranexUnity-ReplyPrivate-Recipients");
                 if (recipientList == null || recipientList.Equals(""))
                 {
                     // The fallback list is built from the new reply's own recipients, each
@@ -487,7 +485,7 @@ namespace VMOLibrary.Servers
                 {
                     // A codec of 0 from the server is ignored, and the registry is written only
                     // when the value changes.
-                    if (this.RecordingCodec != (int)newFmt && (int)newFmt != 0)
+                    if (this.RecordingCodec != (int)newFmt && newFmt != WaveFmt.UNKNOWN)
                     {
                         this.m_RecordingCodec = (int)newFmt;
                         this.m_RegistryKey.SetValue("RecordingCodec", m_RecordingCodec);
@@ -558,11 +556,11 @@ namespace VMOLibrary.Servers
             List<byte[]> lstwav = new List<byte[]>();
             List<byte[]> embeddedWaves = new List<byte[]>();
             bool bEnd = false;
-            int iMsgRecipientIndex = -1;
+            int attachmentIndex = -1;
 
             while (!bEnd)
             {
-                iMsgRecipientIndex++;
+                attachmentIndex++;
                 IntPtr ip = Marshal.GetIUnknownForObject(msg);
                 try
                 {
@@ -577,7 +575,7 @@ namespace VMOLibrary.Servers
                     {
                         // Index 0 is tried first and it rises by one each pass, so attachments are
                         // visited in order until the native call returns -2.
-                        hrReturn = MAPIHelper.NativeMethods._ExtractIMessageAttachment(ip, iMsgRecipientIndex, out msgptr, out attptr);
+                        hrReturn = MAPIHelper.NativeMethods._ExtractIMessageAttachment(ip, attachmentIndex, out msgptr, out attptr);
                     }
                     catch (Exception e)
                     {
@@ -1124,7 +1122,7 @@ namespace VMOLibrary.Servers
 
         public override bool HasEmailAttachments(Outlook.MailItem msg)
         {
-            bool candownload = false;
+            bool hasEmailAttachments = false;
             Outlook.Attachments atts = msg.Attachments;
             try
             {
@@ -1149,20 +1147,20 @@ namespace VMOLibrary.Servers
                         if (bIsSecureMessage)
                         {
                             if (attCount > 1)
-                                candownload = true;
+                                hasEmailAttachments = true;
                         }
                         else if (attCount > 2)
-                            candownload = true;
+                            hasEmailAttachments = true;
                     }
                     else
                     {
                         if (bIsSecureMessage)
                         {
                             if (attCount > 0)
-                                candownload = true;
+                                hasEmailAttachments = true;
                         }
                         else if (attCount > 1)
-                            candownload = true;
+                            hasEmailAttachments = true;
                     }
                 }
             }
@@ -1176,7 +1174,7 @@ namespace VMOLibrary.Servers
                     ComUtil.ReleaseComObject(atts);
             }
 
-            return candownload;
+            return hasEmailAttachments;
         }
 
         public override bool HasAudioAttached(Outlook.MailItem msg)
@@ -1196,7 +1194,7 @@ namespace VMOLibrary.Servers
                         {
                             for (int i = 1; i <= atts.Count; i++)
                             {
-                                Outlook.Attachment att = (Outlook.Attachment)atts.Item(i);
+                                Outlook.Attachment att = atts.Item(i);
 
                                 try
                                 {
@@ -1252,8 +1250,6 @@ namespace VMOLibrary.Servers
                 {
                     //write the MemoryStream to the file so it can be attached
 
-                    int len = (int)stream.Length;
-
                     s.Write(stream.ToArray(), 0, (int)stream.Length);
                     bWritten = true;
                 }
@@ -1268,14 +1264,14 @@ namespace VMOLibrary.Servers
 
                 try
                 {
-                    Outlook.Attachments ch = msg.Attachments;
+                    Outlook.Attachments attachments = msg.Attachments;
                     try
                     {
                         // A recording that could not be written in full is not attached.
-                        if (ch != null && bWritten)
+                        if (attachments != null && bWritten)
                         {
                                 //add the vm file to the current Outlook.MailItem
-                                ch.Add(filePath, // the Source of the attached file
+                                attachments.Add(filePath, // the Source of the attached file
                                         Outlook.OlAttachmentType.olByValue,
                                         msg.Attachments.Count + 1,
                                         m_VoiceMessageFileName);
@@ -1283,8 +1279,8 @@ namespace VMOLibrary.Servers
                     }
                     finally
                     {
-                        if (ch != null)
-                            ComUtil.ReleaseComObject(ch);
+                        if (attachments != null)
+                            ComUtil.ReleaseComObject(attachments);
                     }
                 }
                 catch (Exception e)
@@ -1313,7 +1309,7 @@ namespace VMOLibrary.Servers
                         {
                             try
                             {
-                                Outlook.Attachment attachment = (Outlook.Attachment)attachments.Item(i);
+                                Outlook.Attachment attachment = attachments.Item(i);
                                 try
                                 {
                                     string FileName = "";
@@ -1604,8 +1600,6 @@ namespace VMOLibrary.Servers
             string AudioId;
             int streamCount;
 
-            this.m_SecureAudioDownloadTRAPError = TrapBase.TrapError.TRAP_S_OK;
-
             CxnCUTRAP trap = new CxnCUTRAP(this);
             trap.TRaPEvents += new EventHandler<TRaP.AsyncEventArgs>(this.SecureAudioDownloadEventHandler);
             this.m_SecureAudioDownloadTRAPError = TrapBase.TrapError.TRAP_S_OK;
@@ -1666,13 +1660,13 @@ namespace VMOLibrary.Servers
                     System.IO.Stream s = audioManager.AvailableRecording;
                     if (s != null)
                     {
-                        Outlook.Attachments ch = item.Attachments;
+                        Outlook.Attachments attachments = item.Attachments;
                         try
                         {
                             bool bAttachmentExists = false;
-                            for (int i = 1; i <= ch.Count; i++)
+                            for (int i = 1; i <= attachments.Count; i++)
                             {
-                                Outlook.Attachment att = (Outlook.Attachment)ch.Item(i);
+                                Outlook.Attachment att = attachments.Item(i);
                                 try
                                 {
                                     try
@@ -1701,7 +1695,7 @@ namespace VMOLibrary.Servers
                         }
                         finally
                         {
-                            ComUtil.ReleaseComObject(ch);
+                            ComUtil.ReleaseComObject(attachments);
                         }
 
                     }
@@ -1891,8 +1885,7 @@ namespace VMOLibrary.Servers
             {
                 // A non-numeric value makes Convert.ToInt32 throw, and this method catches
                 // nothing.
-                int iDuration = Convert.ToInt32(sDuration);
-                return iDuration;
+                return Convert.ToInt32(sDuration);
             }
             else
             {

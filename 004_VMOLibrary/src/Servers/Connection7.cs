@@ -67,12 +67,11 @@ namespace VMOLibrary.Servers
 
         protected override ServerError TestAccountSettingsInternal()
         {
-            ServerError e = ServerError.None;
             TRaP.CxnCUTRAP trap = new TRaP.CxnCUTRAP(this);
             // Reauthentication is forced only for the duration of the server check and cleared
             // before returning.
             m_reauthenticate = true;
-            e = trap.VerifyServer();
+            ServerError e = trap.VerifyServer();
             m_reauthenticate = false;
             return e;
 

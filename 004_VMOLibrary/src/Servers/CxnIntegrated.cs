@@ -157,11 +157,11 @@ namespace VMOLibrary.Servers
 
                                 // All three branches write 263 whenever the index differs; the
                                 // read state only changes which message is logged.
-                                if (mail.UnRead == true && iconIndex != 263)
+                                if (mail.UnRead == true && iconIndex != Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL)
                                 {
                                     logger.Debug("Icon set when mail is UnReaded and PR_ICON_INDEX values is not equal to new icon value i.e. 263");
 
-                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", 263);
+                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL);
 
                                     // Save persists the property. Saving an item in a watched
                                     // folder can raise ItemChange again, which re-enters
@@ -172,19 +172,19 @@ namespace VMOLibrary.Servers
 
                                 }
 
-                                else if (mail.UnRead == false && iconIndex != 263)
+                                else if (mail.UnRead == false && iconIndex != Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL)
                                 {
                                     logger.Debug("Icon set when mail is Readed and PR_ICON_INDEX values is not equal to new icon value i.e. 263");
 
-                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", 263);
+                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL);
 
                                     mail.Save();
 
                                 }
-                                else if (iconIndex != 263)
+                                else if (iconIndex != Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL)
                                 {
                                     logger.Debug("PR_ICON_INDEX values is not equal to new icon value i.e. 263");
-                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", 263);
+                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL);
 
                                     mail.Save();
 
@@ -192,7 +192,7 @@ namespace VMOLibrary.Servers
                                 else if (bSeticon == true)
                                 {
                                     logger.Debug("Icon is set on flag basis to handle few cases like bulk message read or unread operation ");
-                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", 263);
+                                    pa.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x10800003", Constants.MAPISchema.MAPI_ICON_PHONE_TO_EMAIL);
 
                                     mail.Save();
                                 }

@@ -153,7 +153,7 @@ namespace VMOLibrary.Servers
 
         private BaseServer CreateServer(object accountobj, AccountDataWrapper account, RegistryKey regkey)
         {
-            BaseServer bus = null;
+            BaseServer server = null;
 
             if (regkey != null)
             {
@@ -178,8 +178,8 @@ namespace VMOLibrary.Servers
                 {
                     // The final false is passed as the test-only flag; only servers built here are
                     // added to m_Servers, unlike those made by CreateTemporaryServer.
-                    bus = Activator.CreateInstance(si.TypeClass, accountobj, account, regkey, false) as BaseServer;
-                    m_Servers.Add(bus);
+                    server = Activator.CreateInstance(si.TypeClass, accountobj, account, regkey, false) as BaseServer;
+                    m_Servers.Add(server);
 
                     logger.Debug("{1} server created for account {0}.", accountName, si.DisplayName);
 
@@ -190,7 +190,7 @@ namespace VMOLibrary.Servers
                 }
             }
 
-            return bus;
+            return server;
         }
 
         private void LoadAllServers(Outlook.Application Application)
@@ -370,11 +370,11 @@ namespace VMOLibrary.Servers
 
         private void asynch_EstablishConnectionToServer(VMOLibrary.Asynch.AsynchBase asynch)
         {
-            VMOLibrary.Asynch.AsynchServerBased asynchMsg = asynch as VMOLibrary.Asynch.AsynchServerBased;
+            VMOLibrary.Asynch.AsynchServerBased asynchServer = asynch as VMOLibrary.Asynch.AsynchServerBased;
             
-            if(asynchMsg != null)
+            if(asynchServer != null)
             {
-                asynchMsg.Server.EstablishConnection();  // Re-establish any necessary precursors to server communication
+                asynchServer.Server.EstablishConnection();  // Re-establish any necessary precursors to server communication
             }
 
         }
@@ -751,12 +751,8 @@ namespace VMOLibrary.Servers
 
         private bool SetDefaultServerForce(BaseServer server)
         {
-            bool ret = false;
-
             m_Default = server;
-            ret = WriteDefaultServerToRegistry();
-
-            return ret;
+            return WriteDefaultServerToRegistry();
         }
 
         private bool SetDefaultServerFromInitializationWizard(BaseServer server)
@@ -938,7 +934,6 @@ namespace VMOLibrary.Servers
 
         public BaseServer GetServerByMsg(Outlook.MailItem msg)
         {
-            BaseServer AVMPServer = null;
             try
             {
                 // Sent items are matched by sending account; unsent ones only by the
@@ -957,7 +952,7 @@ namespace VMOLibrary.Servers
             logger.Info("Comexception : " + primaryexception);
         }
         // Reached only after a COMException, so the result is null.
-        return AVMPServer;
+        return null;
         }
 
         /// <summary>
@@ -983,7 +978,7 @@ namespace VMOLibrary.Servers
                 {
                     // Fallback when the send-using account name is absent or names no known
                     // server.
-                    foundSendingAccountName = MAPIHelper.MAPIHelper.GetCommonIDProperty(msg.MAPIOBJECT, 0x8580);
+                    foundSendingAccountName = MAPIHelper.MAPIHelper.GetCommonIDProperty(msg.MAPIOBJECT, Constants.MAPISchema.MAPI_MSG_INETACCOUNT_NAME);
                     if (!String.IsNullOrEmpty(foundSendingAccountName))
                         BestBet = GetServerByAccount(foundSendingAccountName);
                 }

@@ -64,12 +64,10 @@ namespace VMOLibrary.Servers
         {
             using (logger.LogMethod())
             {
-                ServerError result = ServerError.None;
                 // A separate trap instance is used here, so verification leaves the cached m_TRAP
                 // as it is.
                 Unity7TrapImpl tmpTrap = new Unity7TrapImpl(this);
-                result = tmpTrap.VerifyServer();
-                return result;
+                return tmpTrap.VerifyServer();
             }
         }
         // Fields

@@ -96,31 +96,31 @@ namespace VMOLibrary.Servers
                         for (int i = 1; i <= items.Count; i++)
                         {
                             object obj = items[i];
-                            MailItem newItem = obj as MailItem;
+                            MailItem mailItem = obj as MailItem;
                             try
                             {
-                                if (newItem != null)
+                                if (mailItem != null)
                                 {
                                     try
                                     {
-                                        long total = MAPIHelper.MAPIHelper.GetMAPIIDPropLong(newItem.MAPIOBJECT, SIDEEFFECT);
-                                        if (total != 0)
+                                        long sideEffect = MAPIHelper.MAPIHelper.GetMAPIIDPropLong(mailItem.MAPIOBJECT, SIDEEFFECT);
+                                        if (sideEffect != 0)
                                         {
-                                            MAPIHelper.MAPIHelper.SetMAPIIDPropLong(newItem.MAPIOBJECT, SIDEEFFECT, 0);
-                                            newItem.Save();
+                                            MAPIHelper.MAPIHelper.SetMAPIIDPropLong(mailItem.MAPIOBJECT, SIDEEFFECT, 0);
+                                            mailItem.Save();
                                         }
                                     }
                                     finally
                                     {
-                                        // newItem and obj are the same COM object, so the finally
+                                        // mailItem and obj are the same COM object, so the finally
                                         // below releases obj only when it is not a mail item.
-                                        ComUtil.ReleaseComObject(newItem);
+                                        ComUtil.ReleaseComObject(mailItem);
                                     }
                                 }
                             }
                             finally
                             {
-                                if (newItem == null)
+                                if (mailItem == null)
                                     ComUtil.ReleaseComObject(obj);
                             }
                         }
@@ -294,7 +294,7 @@ namespace VMOLibrary.Servers
                 l_duration = Convert.ToInt32(value, CultureInfo.InvariantCulture);
 
             }
-            return (int)l_duration;
+            return l_duration;
         }
 
         public override MessageCapability GetMessageCapabilities(MailItem msg)

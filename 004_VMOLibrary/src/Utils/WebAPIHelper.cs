@@ -19,7 +19,6 @@ namespace VMOLibrary.Utils
         #region Static Fields
         private static NLoggerEndPoint logger = NLogger.GetLoggerModule("WebAPIHelper");
         private static List<WebAPIHelper> m_Helpers = new List<WebAPIHelper>();
-        private static string ServiceUnavailble = "ServiceTempUnavailable";
 
         #endregion
 
@@ -119,7 +118,7 @@ namespace VMOLibrary.Utils
         /// <returns>true if no network error, false otherwise</returns>
         public static bool IsConnectionaAvailable(WebException e, ServerError se)
         {
-            if (e.Status == WebExceptionStatus.Timeout || se.ToString().Equals(ServiceUnavailble, StringComparison.OrdinalIgnoreCase) || e.Status == WebExceptionStatus.ConnectFailure)
+            if (e.Status == WebExceptionStatus.Timeout || se == ServerError.ServiceTempUnavailable || e.Status == WebExceptionStatus.ConnectFailure)
             {
                 return false;
             }
