@@ -254,7 +254,7 @@ int ExtractIMessageAttachment(IUnknown *pIUnknownBaseMessage, int index, IUnknow
 
 /* Size of the attachment's data, its long file name (else its 8.3 name) and MIME type. A name that does
    not fit is cut; the *Full sizes are the chars needed with the terminator. */
-int GetAttachmentInformation(IUnknown *pIUnknownAttachment, int *size, WCHAR *name, int nameBuf, int *nameFull, WCHAR *type, int typeBuf, int *typeFull)
+int GetAttachmentInformation(IUnknown *pIUnknownAttachment, int *size, WCHAR *name, int nameBufSize, int *nameFull, WCHAR *type, int typeBufSize, int *typeFull)
 {
     IMAPIProp *att;
     SPropValue *data, *v = NULL;
@@ -265,10 +265,10 @@ int GetAttachmentInformation(IUnknown *pIUnknownAttachment, int *size, WCHAR *na
         *size = (int)data->Value.bin.cb;
         mapi.FreeBuffer(data);
         if (FAILED(get_prop(att, PR_ATTACH_LONG_FILENAME_W, &v))) get_prop(att, PR_ATTACH_FILENAME_W, &v);
-        copy_out(v ? v->Value.lpszW : NULL, name, nameBuf, nameFull);
+        copy_out(v ? v->Value.lpszW : NULL, name, nameBufSize, nameFull);
         if (v) mapi.FreeBuffer(v);
         get_prop(att, PR_ATTACH_MIME_TAG_W, &v);
-        copy_out(v ? v->Value.lpszW : NULL, type, typeBuf, typeFull);
+        copy_out(v ? v->Value.lpszW : NULL, type, typeBufSize, typeFull);
         if (v) mapi.FreeBuffer(v);
     }
     att->lpVtbl->Release(att);

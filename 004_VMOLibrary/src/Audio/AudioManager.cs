@@ -1176,7 +1176,7 @@ namespace VMOLibrary.Audio
                         // Converts ticks to milliseconds, since there are 10,000 ticks per
                         // millisecond. While recording there is no speed scaling, so elapsed wall
                         // time equals recorded time.
-                        m_playPos = (int)(deltaTime / 10000);
+                        m_playPos = (int)(deltaTime / TimeSpan.TicksPerMillisecond);
                         return m_playPos;
                     }
                 }
@@ -1197,10 +1197,9 @@ namespace VMOLibrary.Audio
                     {
                         Int64 deltaTime = DateTime.Now.Ticks - m_TrapStartTime.Ticks;
                         // Converts elapsed wall time to message time by scaling with the speed
-                        // percentage, e.g. 2000 ms elapsed at speed 150 gives 3000 ms of audio;
-                        // the divisor is MAX_VOLUME only because both equal 100. The result is
-                        // clamped to the range 0 to m_TrapDuration.
-                        m_playPos = (int)(deltaTime / 10000) * (int)m_speed / MAX_VOLUME;
+                        // percentage, e.g. 2000 ms elapsed at speed 150 gives 3000 ms of audio.
+                        // The result is clamped to the range 0 to m_TrapDuration.
+                        m_playPos = (int)(deltaTime / TimeSpan.TicksPerMillisecond) * (int)m_speed / (int)Speed.NORMAL;
                         if (m_playPos>m_TrapDuration)
                         {
                             m_playPos = m_TrapDuration;
@@ -1266,7 +1265,7 @@ namespace VMOLibrary.Audio
                         // Advances the shared position by the audio time played in each 100 ms
                         // sleep at the current speed percentage, e.g. 150 ms per tick at speed
                         // 150. The value is an estimate and does not come from the device.
-                        m_playPos += 100 * (int)m_speed / MAX_VOLUME;
+                        m_playPos += 100 * (int)m_speed / (int)Speed.NORMAL;
                     }
                     logger.Info("PlayWorker() after m_LocalPlayback.IsPlaying()");
                     // A state change made by Stop or Pause on another thread ends the whole
@@ -1373,7 +1372,6 @@ namespace VMOLibrary.Audio
 
         private void LoadBeep()
         {
-            Stream beepStream;
             string exeFolder;
           
             // CodeBase is a URI, so it is converted to an unescaped local path before the
@@ -1434,10 +1432,10 @@ namespace VMOLibrary.Audio
         {
             // Only non-secure messages load their audio buffers here. These buffers are later
             // attached to m_Cuti for phone playback.
-            if (!((Connection)(object)m_Server).isSecureMessage(Msg))
+            if (!((Connection)m_Server).isSecureMessage(Msg))
             {
                 MAPIHelper.IMessage pMessage = (MAPIHelper.IMessage)(Msg.MAPIOBJECT);
-                m_AudioBuffers = ((Connection)(object)m_Server).RecursiveGetAudio(pMessage, false);
+                m_AudioBuffers = ((Connection)m_Server).RecursiveGetAudio(pMessage, false);
             }
         }
         #endregion

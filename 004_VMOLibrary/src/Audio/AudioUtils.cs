@@ -21,9 +21,8 @@ namespace VMOLibrary.Audio
             // little-endian format tag at offset 20 is returned.
             stream.Seek(16L, SeekOrigin.Begin);
 
-            ushort num1 = 0;
-            num1 = (ushort)stream.ReadByte();
-            num1 += (ushort)(stream.ReadByte() << 8);
+            ushort fmtChunkSize = (ushort)stream.ReadByte();
+            fmtChunkSize += (ushort)(stream.ReadByte() << 8);
 
             stream.Seek(20L, SeekOrigin.Begin);
             ushort format = (ushort)(stream.ReadByte() + (stream.ReadByte() << 8));

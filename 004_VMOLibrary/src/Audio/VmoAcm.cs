@@ -11,16 +11,16 @@ namespace VMOLibrary.Audio
     /// </summary>
     public class VmoAcm
     {
-        /// <summary>
-        /// Each instance passes its own id to every native call, so the id must be set before the
-        /// native library is used.
-        /// </summary>
         private static NLog.Logger logger = NLogger.GetLogger("VmoAcm");
         /// <summary>
         /// Ids start at 1 and only ever grow within a process, so no two instances share one.
         /// </summary>
         private static int currentInstanceId = 0;
         private static Object instanceCountLock = new Object();
+        /// <summary>
+        /// Each instance passes its own id to every native call, so the id must be set before the
+        /// native library is used.
+        /// </summary>
         private int instanceId;
 
         [DllImport("VmoLib.dll", EntryPoint = "InitAcm", CharSet = CharSet.Ansi, SetLastError = true)]

@@ -151,8 +151,7 @@ namespace VMOLibrary.Audio
 					    return null;
 				    }
 
-				    System.IO.Stream retStream = new MemoryStream(outBuf);
-				    return retStream;	
+				    return new MemoryStream(outBuf);
 			    }
 
                 return stream;
@@ -321,29 +320,29 @@ namespace VMOLibrary.Audio
 			switch(formatTag)
 			{
 				case WaveFmt.PCM:
-					SetAudioFormat(formatTag, 8000, (short)16, (short)1);
+					SetAudioFormat(formatTag, 8000, 16, 1);
 				break;
 
 				case WaveFmt.ALAW:
-					SetAudioFormat(formatTag, 8000, (short)16, (short)1);
+					SetAudioFormat(formatTag, 8000, 16, 1);
 				break;
 
 				case WaveFmt.MULAW:
-					SetAudioFormat(formatTag, 8000, (short)16, (short)1);
+					SetAudioFormat(formatTag, 8000, 16, 1);
 				break;
 				
 				case WaveFmt.GSM610:
-					SetAudioFormat(formatTag, 8000, (short) 16, (short)1); 
+					SetAudioFormat(formatTag, 8000, 16, 1); 
 				break;
 				
 				case WaveFmt.G729:
-					SetAudioFormat(formatTag, 8000, (short) 16, (short)1);
+					SetAudioFormat(formatTag, 8000, 16, 1);
 				break;
 
 				default:
 				
 					logger.Error("Unrecognized recording codec: {0}, defaulting to PCM", formatTag);
-					SetAudioFormat(WaveFmt.PCM, 8000, (short) 16, (short)1);											
+					SetAudioFormat(WaveFmt.PCM, 8000, 16, 1);											
 				break;
 			}
 			logger.Info("SetAudioFormat() Exit");
@@ -638,7 +637,7 @@ namespace VMOLibrary.Audio
             int play;
             int write;
             int bufSize = captureBuffer.Caps.BufferBytes;
-            byte[] data = new byte[bufSize/2];
+            byte[] data;
             growBuffer = new ArrayList();
 
             byte[] final = null;
@@ -684,7 +683,6 @@ namespace VMOLibrary.Audio
                 logger.Debug("Finished recording");
             }
 
-            final = new byte[growBuffer.Count];
             // The collected bytes get a PCM header and become the new stream, so the recording can
             // be played back right away.
             final = (byte[])growBuffer.ToArray(typeof(byte));
@@ -827,7 +825,7 @@ namespace VMOLibrary.Audio
 			// Remainder of chunk is 16 bytes
 			newStream.AddRange(ToBytes(16, 4));		
 			// Compression code: 1=PCM			
-			newStream.AddRange(ToBytes(1, 2));
+			newStream.AddRange(ToBytes((int)WaveFmt.PCM, 2));
 			// Number of channels			
 			newStream.AddRange(ToBytes(format.Channels, 2));		
 			// Samples per second			
@@ -898,7 +896,7 @@ namespace VMOLibrary.Audio
 		private void TrimSilence(ref byte[] buffer, int searchStartIndex)
 		{  
 			logger.Info("TrimSilence() Enter");
-			int lastNoneand0 = 0;
+			int silenceStart = 0;
 			// The search begins at the expected end of the audio and cuts at the first run of 64
 			// zero bytes found there.
 			for(int i = searchStartIndex; i < buffer.Length; i++)
@@ -917,7 +915,7 @@ namespace VMOLibrary.Audio
 										
 					if(foundFull == true)
 					{
-						lastNoneand0 = i;
+						silenceStart = i;
 						break;
 					}		
 				}
@@ -925,17 +923,17 @@ namespace VMOLibrary.Audio
 			}
 
             // If no run is found, or the run starts at index 0, the buffer stays at full size.
-            if (lastNoneand0 != 0)
+            if (silenceStart != 0)
             {
 
                 // An even start is made odd before the resize to index minus 1, so the new length
                 // is even and no 16-bit sample is split: a run found at 1000 gives length 1000.
-                if (lastNoneand0 % 2 == 0)
+                if (silenceStart % 2 == 0)
                 {
-                    lastNoneand0++;
+                    silenceStart++;
                 }
 
-			    Array.Resize(ref buffer, lastNoneand0 - 1);
+			    Array.Resize(ref buffer, silenceStart - 1);
             }
 			logger.Info("TrimSilence() Exit");
 		}

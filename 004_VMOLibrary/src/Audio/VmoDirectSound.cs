@@ -16,7 +16,7 @@ namespace VMOLibrary.Audio
         private static extern void DirectSoundEnumerateA(DSEnumCallback lpDSEnumCallback, IntPtr lpContext);
 
         [System.Runtime.InteropServices.DllImport("dsound.dll", EntryPoint = "DirectSoundCaptureEnumerateA", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        private static extern void DirectSoundCaptureEnumerateW(DSEnumCallback lpDSEnumCallback, System.IntPtr lpContext);
+        private static extern void DirectSoundCaptureEnumerateA(DSEnumCallback lpDSEnumCallback, System.IntPtr lpContext);
 
         /// <summary>
         /// Both enumerations share this list, and each call replaces it. The callback appends to
@@ -60,7 +60,7 @@ namespace VMOLibrary.Audio
         public static List<DirectSoundDeviceInfo> CaptureDevicesCollection()
         {
             devices = new List<DirectSoundDeviceInfo>();
-            DirectSoundCaptureEnumerateW(new DSEnumCallback(EnumCallback), IntPtr.Zero);
+            DirectSoundCaptureEnumerateA(new DSEnumCallback(EnumCallback), IntPtr.Zero);
             return devices;
         }
 

@@ -83,9 +83,9 @@ namespace VMOLibrary.Logger
                 uri = new UriBuilder(codeBase);
                 // CodeBase is a file URI with escaped characters such as %20, so it is unescaped
                 // before being used as a path.
-                string documentsPath = Uri.UnescapeDataString(uri.Path);
-                string assembly = System.IO.Path.GetDirectoryName(documentsPath);
-                string xmlPath = assembly + @"\" + "adxloader.dll.manifest";
+                string assemblyPath = Uri.UnescapeDataString(uri.Path);
+                string assemblyDir = System.IO.Path.GetDirectoryName(assemblyPath);
+                string xmlPath = assemblyDir + @"\" + "adxloader.dll.manifest";
                 doc = new XmlDocument();
                 // With no resolver, loading the manifest fetches no external DTDs or entities.
                 doc.XmlResolver = null;
@@ -134,9 +134,9 @@ namespace VMOLibrary.Logger
             {
                 string codeBase = Assembly.GetExecutingAssembly().CodeBase;
                 uri = new UriBuilder(codeBase);
-                string documentsPath = Uri.UnescapeDataString(uri.Path);
-                string assembly = System.IO.Path.GetDirectoryName(documentsPath);
-                string xmlPath = assembly + @"\" + "adxloader.dll.manifest";
+                string assemblyPath = Uri.UnescapeDataString(uri.Path);
+                string assemblyDir = System.IO.Path.GetDirectoryName(assemblyPath);
+                string xmlPath = assemblyDir + @"\" + "adxloader.dll.manifest";
                 doc = new XmlDocument();
                 doc.XmlResolver = null;
 
@@ -157,8 +157,6 @@ namespace VMOLibrary.Logger
                     }
                 }
                 
-                XmlNode root = doc.CreateNode(XmlNodeType.Element, "loaderSettings", "");
-                root = loaderSettings;
                 string textnodeData = null;
                 XmlNode loaglocation = doc.CreateElement("logFileLocation");
                 if (m_LogDir != null)
@@ -174,7 +172,7 @@ namespace VMOLibrary.Logger
                         && m_LogDir != "")
                     {
                         // The location is only appended when loaderSettings has no children.
-                        root.AppendChild(loaglocation);
+                        loaderSettings.AppendChild(loaglocation);
                     }
                     else if (m_LogDir != textnodeData
                         && loaderSettings.ChildNodes.Count == 1
@@ -182,11 +180,11 @@ namespace VMOLibrary.Logger
                     {
                         // With exactly one child, that child is replaced. With two or more, the
                         // existing children are left unchanged.
-                        root.ReplaceChild(loaglocation, root.FirstChild);
+                        loaderSettings.ReplaceChild(loaglocation, loaderSettings.FirstChild);
                     }
                 }
 
-                doc.DocumentElement.AppendChild(root);
+                doc.DocumentElement.AppendChild(loaderSettings);
 
                 // Saves the document
                 doc.Save(xmlPath);

@@ -117,9 +117,7 @@ namespace VMOLibrary.MAPIHelper
             if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
             {
                 logger.Debug("Property - IsSendRichInfo ,OLK_version - 2007/10, OOM");
-                // The "as" cast always succeeds here, because the parameter already has this type.
-                Outlook.Recipient outlookRecipient = recipient as Outlook.Recipient;
-                result = (bool)outlookRecipient.PropertyAccessor.GetProperty(PR_SEND_RICH_INFO);
+                result = (bool)recipient.PropertyAccessor.GetProperty(PR_SEND_RICH_INFO);
             }
             return result;
         }
@@ -141,7 +139,7 @@ namespace VMOLibrary.MAPIHelper
             {
                 logger.Debug("Property - GetSenderSMTPAddress ,OLK_version - 2007/10, OOM");
 
-                Outlook.MailItem mailItem = item as Outlook.MailItem;
+                Outlook.MailItem mailItem = item;
 
                 // It seems that "http://schemas.microsoft.com/mapi/proptag/0x0FFF0102" (PR_EXCHANGE_ENTRYID) is no longer set on OL client for UM cases.
                 // Workaround is to make use of "http://schemas.microsoft.com/mapi/proptag/0x00410102" (PR_SENT_REPRESENTING_ENTRYID) value. It is set to the
@@ -263,8 +261,7 @@ namespace VMOLibrary.MAPIHelper
             if (OutlookInfo.GreaterThanOrEqual(OutlookVersion.OK2007))
             {
                 logger.Debug("Property - GetSMTPAddressForRecipient ,OLK_version - 2007/10, OOM");
-                Outlook.Recipient outlookRecipient = recipient as Outlook.Recipient;
-                result = (outlookRecipient.PropertyAccessor.GetProperty(PR_SMTP_ADDRESS)).ToString();
+                result = (recipient.PropertyAccessor.GetProperty(PR_SMTP_ADDRESS)).ToString();
             }
             return result;
         }
@@ -289,10 +286,9 @@ namespace VMOLibrary.MAPIHelper
             {
                 logger.Debug("Property - GetTransportMessageHeaders ,OLK_version - 2007/10, OOM");
 
-                Outlook.MailItem mailItem = item as Outlook.MailItem;
                 try
                 {
-                    result = (String)(mailItem.PropertyAccessor.GetProperty(PR_TRANSPORT_MESSAGE_HEADERS));
+                    result = (String)(item.PropertyAccessor.GetProperty(PR_TRANSPORT_MESSAGE_HEADERS));
                 }
 
                 catch (Exception ex)
@@ -646,14 +642,12 @@ namespace VMOLibrary.MAPIHelper
         {
             // itemObj must implement IMAPIProp, for example a MailItem's MAPIOBJECT. For any other
             // object, the method returns String.Empty without making a MAPI call.
-            IMAPIProp mail = null;
+            IMAPIProp mail = itemObj as IMAPIProp;
             String propValue = String.Empty;
 
-            mail = itemObj as IMAPIProp;
             if (mail != null)
             {
                 IntPtr guid = IntPtr.Zero;
-                IntPtr ret = IntPtr.Zero, ret2 = IntPtr.Zero;
                 IntPtr propTag = IntPtr.Zero;
                 IntPtr namePtr = IntPtr.Zero;
                 IntPtr propArray = IntPtr.Zero;
@@ -662,7 +656,7 @@ namespace VMOLibrary.MAPIHelper
                 {
                     // This is PSETID_Common. The property is addressed as a numeric named property
                     // (MNID_ID) in this set, with aPropId as its ID.
-                    Guid guidMAPICommon = new Guid("{00062008-0000-0000-C000-000000000046}");
+                    Guid guidMAPICommon = new Guid(MAPISchema.MAPI_PSETID_COMMON_GUID);
                     namePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MAPICOMMONID)));
                     guid = Marshal.AllocHGlobal(Marshal.SizeOf(guidMAPICommon));
 
@@ -692,8 +686,8 @@ namespace VMOLibrary.MAPIHelper
                                 {
                                     // Obtain the property tag. The type is in the low-order word of the
                                     // property tag. Sanity checks.
-                                    int x = (int)((uint)Marshal.ReadInt32(propTag) & 0xFFFFu);
-                                    if (x == (int)MapiPropertyTypeEnum.PT_ERROR)
+                                    int propType = (int)((uint)Marshal.ReadInt32(propTag) & 0xFFFFu);
+                                    if (propType == (int)MapiPropertyTypeEnum.PT_ERROR)
                                     {
                                         logger.Info("GetCommonIDProperty Marshal.ReadInt32 returns MAPI.PT_ERROR.");
                                     }
@@ -716,14 +710,6 @@ namespace VMOLibrary.MAPIHelper
                     if (propTag != IntPtr.Zero)
                     {
                         MAPI.MAPIFreeBuffer(propTag);
-                    }
-                    if (ret2 != IntPtr.Zero)
-                    {
-                        Marshal.FreeHGlobal(ret2);
-                    }
-                    if (ret != IntPtr.Zero)
-                    {
-                        Marshal.DestroyStructure(ret, typeof(SPropValue));
                     }
                     if (propArray != IntPtr.Zero)
                     {
@@ -754,15 +740,12 @@ namespace VMOLibrary.MAPIHelper
             // Writes aPropValue as a PT_STRING8 (ANSI) value of the PSETID_Common numeric named
             // property aPropID. The method does nothing when itemObj is not an IMAPIProp, and it
             // does not save the item.
-            IMAPIProp mail = null;
-
-            mail = itemObj as IMAPIProp;
+            IMAPIProp mail = itemObj as IMAPIProp;
             if (mail != null)
             {
-                IntPtr guid2 = IntPtr.Zero;
                 IntPtr guid = IntPtr.Zero;
                 IntPtr lpptrString = IntPtr.Zero;
-                IntPtr lpPropTagArrayp = IntPtr.Zero;
+                IntPtr problems = IntPtr.Zero;
                 IntPtr lpptrProperty = IntPtr.Zero;
                 IntPtr namedIdsPtr = IntPtr.Zero;
                 IntPtr propArray = IntPtr.Zero;
@@ -770,12 +753,12 @@ namespace VMOLibrary.MAPIHelper
                 MAPICOMMONID nameIds = new MAPICOMMONID();
                 try
                 {
-                    Guid guidMAPICommon = new Guid("{00062008-0000-0000-C000-000000000046}");
+                    Guid guidMAPICommon = new Guid(MAPISchema.MAPI_PSETID_COMMON_GUID);
                     namedIdsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MAPICOMMONID)));
-                    guid2 = Marshal.AllocHGlobal(Marshal.SizeOf(guidMAPICommon));
-                    Marshal.StructureToPtr(guidMAPICommon, guid2, false);
+                    guid = Marshal.AllocHGlobal(Marshal.SizeOf(guidMAPICommon));
+                    Marshal.StructureToPtr(guidMAPICommon, guid, false);
 
-                    nameIds.lpguid = guid2;
+                    nameIds.lpguid = guid;
                     nameIds.ulKind = (uint)NameIDKind.MNID_ID;
                     nameIds.lId = aPropID;
                     Marshal.StructureToPtr(nameIds, namedIdsPtr, false);
@@ -804,7 +787,7 @@ namespace VMOLibrary.MAPIHelper
 
                             // ANSI encoding matches the PT_STRING8 type set above. Non-ANSI
                             // characters in aPropValue are lost in the conversion.
-                            lpptrString = Marshal.StringToHGlobalAnsi(aPropValue); ;
+                            lpptrString = Marshal.StringToHGlobalAnsi(aPropValue);
 
                             // The union holds the string's address, so lpptrString must stay
                             // allocated until SetProps returns. It is freed only in the finally
@@ -813,7 +796,7 @@ namespace VMOLibrary.MAPIHelper
 
                             Marshal.StructureToPtr(prop, lpptrProperty, false);
 
-                            if (mail.SetProps(1, lpptrProperty, out lpPropTagArrayp) != (int)MapiStatusCode.MAPI_E_SUCCESS)
+                            if (mail.SetProps(1, lpptrProperty, out problems) != (int)MapiStatusCode.MAPI_E_SUCCESS)
                             {
                                 logger.Error("SetMAPINamedProp mail.SetProps does not return MAPI.S_OK.");
                             }
@@ -839,10 +822,6 @@ namespace VMOLibrary.MAPIHelper
                         MAPI.MAPIFreeBuffer(propArray);
                     }
 
-                    if (guid2 != IntPtr.Zero)
-                    {
-                        Marshal.FreeHGlobal(guid2);
-                    }
                     if (guid != IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(guid);
@@ -868,14 +847,11 @@ namespace VMOLibrary.MAPIHelper
         public static void SetCommonIDProp(object itemObj, long aPropID, long aPropValue)
         {
             // Same steps as the string overload, but the value is written as PT_LONG.
-            IMAPIProp mail = null;
-
-            mail = itemObj as IMAPIProp;
+            IMAPIProp mail = itemObj as IMAPIProp;
             if (mail != null)
             {
-                IntPtr guid2 = IntPtr.Zero;
                 IntPtr guid = IntPtr.Zero;
-                IntPtr lpPropTagArrayp = IntPtr.Zero;
+                IntPtr problems = IntPtr.Zero;
                 IntPtr lpptrProperty = IntPtr.Zero;
                 IntPtr namedIdsPtr = IntPtr.Zero;
                 IntPtr propArray = IntPtr.Zero;
@@ -883,12 +859,12 @@ namespace VMOLibrary.MAPIHelper
                 MAPICOMMONID nameIds = new MAPICOMMONID();
                 try
                 {
-                    Guid guidMAPICommon = new Guid("{00062008-0000-0000-C000-000000000046}");
+                    Guid guidMAPICommon = new Guid(MAPISchema.MAPI_PSETID_COMMON_GUID);
                     namedIdsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MAPICOMMONID)));
-                    guid2 = Marshal.AllocHGlobal(Marshal.SizeOf(guidMAPICommon));
-                    Marshal.StructureToPtr(guidMAPICommon, guid2, false);
+                    guid = Marshal.AllocHGlobal(Marshal.SizeOf(guidMAPICommon));
+                    Marshal.StructureToPtr(guidMAPICommon, guid, false);
 
-                    nameIds.lpguid = guid2;
+                    nameIds.lpguid = guid;
                     nameIds.ulKind = (uint)NameIDKind.MNID_ID;
                     nameIds.lId = aPropID;
                     Marshal.StructureToPtr(nameIds, namedIdsPtr, false);
@@ -910,7 +886,7 @@ namespace VMOLibrary.MAPIHelper
                             prop.dwAlignPad = 0x0000;
                             prop.Value = aPropValue;
                             Marshal.StructureToPtr(prop, lpptrProperty, false);
-                            if (mail.SetProps(1, lpptrProperty, out lpPropTagArrayp) != (int)MapiStatusCode.MAPI_E_SUCCESS)
+                            if (mail.SetProps(1, lpptrProperty, out problems) != (int)MapiStatusCode.MAPI_E_SUCCESS)
                             {
                                 logger.Error("SetMAPINamedProp mail.SetProps does not return MAPI.S_OK.");
                             }
@@ -929,10 +905,6 @@ namespace VMOLibrary.MAPIHelper
                         MAPI.MAPIFreeBuffer(propArray);
                     }
 
-                    if (guid2 != IntPtr.Zero)
-                    {
-                        Marshal.FreeHGlobal(guid2);
-                    }
                     if (guid != IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(guid);
@@ -958,10 +930,9 @@ namespace VMOLibrary.MAPIHelper
                 // The DASL name addresses a string-named property in the
                 // {00020386-0000-0000-C000-000000000046} set, for example
                 // ".../{00020386-...}/MyProp".
-                Microsoft.Office.Interop.Outlook.MailItem mail = itemObj as Microsoft.Office.Interop.Outlook.MailItem;
+                Microsoft.Office.Interop.Outlook.MailItem mail = itemObj;
 
-                string dasl = "http://schemas.microsoft.com/mapi/string/" + "{00020386-0000-0000-C000-000000000046}" + "/";
-                string propName = dasl + aPropName;
+                string propName = MAPISchema.MAPI_STRING_NAMEDPROP + aPropName;
 
                 try
                 {
@@ -1006,14 +977,13 @@ namespace VMOLibrary.MAPIHelper
             try
             {
                 string propValue = string.Empty;
-                Microsoft.Office.Interop.Outlook.MailItem mail = mailitem as Microsoft.Office.Interop.Outlook.MailItem;
+                Microsoft.Office.Interop.Outlook.MailItem mail = mailitem;
 
 
 
                 try
                 {
-                    string dasl = "http://schemas.microsoft.com/mapi/string/" + "{00020386-0000-0000-C000-000000000046}" + "/";
-                    string propName = dasl + aPropName;
+                    string propName = MAPISchema.MAPI_STRING_NAMEDPROP + aPropName;
 
                     Microsoft.Office.Interop.Outlook.PropertyAccessor prop = mail.PropertyAccessor;
                     // ToString() throws when the property is missing or null. That exception is

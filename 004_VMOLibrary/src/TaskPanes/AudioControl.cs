@@ -103,9 +103,9 @@ namespace VMOLibrary.TaskPanes
             SetAudioToolTips();
             
             volumeSlider = new SliderWindow(this);
-            volumeSlider.MaxValue = 100;
-            volumeSlider.MinValue = 0;
-            volumeSlider.Value = 100;
+            volumeSlider.MaxValue = AudioManager.MAX_VOLUME;
+            volumeSlider.MinValue = AudioManager.MIN_VOLUME;
+            volumeSlider.Value = AudioManager.MAX_VOLUME;
             // Subscribed after the initial Value is set, so no change event reaches the audio
             // manager before Initialize has created it.
             volumeSlider.ValueChanged += new EventHandler(volumeSlider_ValueChanged);
@@ -776,7 +776,7 @@ namespace VMOLibrary.TaskPanes
                     }
 
                     // Volume and speed reset to full and normal for every message.
-                    volumeSlider.Value = 100;
+                    volumeSlider.Value = AudioManager.MAX_VOLUME;
                     speed = Speed.NORMAL;
                     btnReduceSpeed.Enabled = true;
                     btnIncreaseSpeed.Enabled = true;
@@ -786,7 +786,7 @@ namespace VMOLibrary.TaskPanes
                 {
                     this.DisableAllInputControls();
 
-                    LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
 
                 }
@@ -928,7 +928,7 @@ namespace VMOLibrary.TaskPanes
             {
                 this.DisableAllInputControls();
 
-                LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
             }
             finally
@@ -1434,7 +1434,7 @@ namespace VMOLibrary.TaskPanes
                         {
                             this.DisableAllInputControls();
 
-                            LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                            LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
 
                         }
@@ -1587,7 +1587,7 @@ namespace VMOLibrary.TaskPanes
             {
                 this.DisableAllInputControls();
 
-                LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
             }
            finally
@@ -1657,7 +1657,7 @@ namespace VMOLibrary.TaskPanes
 
         #endregion
 
-        #region WORK_HERE
+        #region Track Bar and Length Helpers
         /// <summary>
         /// Helper method to calculate the new time (in milliseconds) of the audio in time when mouse events occur on the trackAudio control.
         /// The X offset of the event is the value.
@@ -1714,7 +1714,7 @@ namespace VMOLibrary.TaskPanes
                     {
                         this.DisableAllInputControls();
 
-                        LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message.ToString()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString(ex.Message), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex);
                     }
                     finally

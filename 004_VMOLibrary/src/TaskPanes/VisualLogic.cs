@@ -192,8 +192,7 @@ namespace VMOLibrary.TaskPanes
                                 Outlook.Attachment item = attachments.Item(i);
                                 try
                                 {
-                                    string fileName = null;
-                                    fileName = item.FileName.ToString();
+                                    string fileName = item.FileName;
                                     // A file name with invalid path characters makes FileInfo
                                     // throw. The general catch logs it and the loop moves to the
                                     // next attachment.
