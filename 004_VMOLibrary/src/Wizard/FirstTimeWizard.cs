@@ -34,7 +34,6 @@ namespace VMOLibrary.Wizard
         ServerError serverError = VMOLibrary.Servers.ServerError.Other;
         bool bRequiresUsernameAndPassword = true;
         BaseServer m_server;
-        VMOLibrary.TaskPanes.ProcessingWindow pleaseWait = null;
 
         public FirstTimeWizard()
         {
@@ -166,7 +165,7 @@ namespace VMOLibrary.Wizard
             LocalizeUIComponent();
 
             XDocument doc = null;
-            bool bFoundProfile = false;
+            bool bFoundAdminConfig = false;
 
             comboEmailAccount.Items.AddRange(AccountUtil.GetNonVoiceServerAccounts().ToArray());
             // SelectedItem raises comboEmailAccount_SelectedIndexChanged, which fills the server
@@ -196,22 +195,22 @@ namespace VMOLibrary.Wizard
             // The admin config is looked for in the per-user directory, then the shared user
             // directory, then the install directory. The first file that exists and parses wins. A
             // file that fails to parse shows a warning and the search moves on.
-            if (bFoundProfile == false)
+            if (bFoundAdminConfig == false)
             {
-                bFoundProfile = TestForFile(ref doc, General.UserVMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
+                bFoundAdminConfig = TestForFile(ref doc, General.UserVMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
             }
 
-            if (bFoundProfile == false)
+            if (bFoundAdminConfig == false)
             {
-                bFoundProfile = TestForFile(ref doc, General.SharedUserVMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
+                bFoundAdminConfig = TestForFile(ref doc, General.SharedUserVMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
             }
 
-            if (bFoundProfile == false)
+            if (bFoundAdminConfig == false)
             {
-                bFoundProfile = TestForFile(ref doc, General.VMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
+                bFoundAdminConfig = TestForFile(ref doc, General.VMODirectory + "\\" + General.ADMIN_CONFIG_FILE);
             }
 
-            if (bFoundProfile)
+            if (bFoundAdminConfig)
             {
                 var root = doc.Elements("AdminConfig").FirstOrDefault();
                 if (root != null)
@@ -228,8 +227,6 @@ namespace VMOLibrary.Wizard
                         var server = servers.Elements("Configuration").FirstOrDefault();
                         if (server != null)
                         {
-                            Predicate<AccountInfo> dude = null;
-
                             string ServerType = SafeAttribute(server, "type", "");
                             string ServerName = SafeAttribute(server, "server", "");
 
@@ -248,7 +245,7 @@ namespace VMOLibrary.Wizard
                                 else
                                 {
                                     accounts.RemoveAll(x => x.AccountType != Constants.OlAccountType.IMAP);
-                                    accounts.RemoveAll(dude ?? (dude = x => !x.AccountData.IncomingServer.Equals(ServerName, StringComparison.InvariantCultureIgnoreCase)));
+                                    accounts.RemoveAll(x => !x.AccountData.IncomingServer.Equals(ServerName, StringComparison.InvariantCultureIgnoreCase));
                                     targetAccount = accounts.FirstOrDefault();
                                 }
                                 // Auto config starts only when a matching account exists.
@@ -474,10 +471,9 @@ namespace VMOLibrary.Wizard
                 // and tests another server.
                 BaseServer testServer = m_server;
                 ServerError testError = VMOLibrary.Servers.ServerError.Other;
-                pleaseWait = new VMOLibrary.TaskPanes.ProcessingWindow();
-                VMOLibrary.TaskPanes.ProcessingWindow testWait = pleaseWait;
+                VMOLibrary.TaskPanes.ProcessingWindow pleaseWait = new VMOLibrary.TaskPanes.ProcessingWindow();
                 AsynchBase.CreateAndStart(asynch => testError = ValidateExecute(testServer),
-                             (asynch, e) => ValidateDone(testWait, testError, e), null);
+                             (asynch, e) => ValidateDone(pleaseWait, testError, e), null);
 
                 pleaseWait.SetTextToDisplay(LanguageUtils.GetSafeLocalizedString("TestingAccountSettingsInProcess"));
                 pleaseWait.SetButtonText(LanguageUtils.GetSafeLocalizedString("Cancel"));
