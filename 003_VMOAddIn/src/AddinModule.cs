@@ -1337,12 +1337,12 @@ namespace VMOAddIn
 
             // A device counts as the phone only when its internal name is exactly "Telephone". The
             // server decides whether the record and playback pair is allowed.
-            if (server.CheckRecordPlaybackCombination(recordDevice == "Telephone", playbackDevice == "Telephone"))
+            if (server.CheckRecordPlaybackCombination(recordDevice == VMOMessageProperties.TELEPHONE, playbackDevice == VMOMessageProperties.TELEPHONE))
             {
                 // Even when the pair is allowed, audio recorded locally in upload mode cannot be
                 // played back through the phone. The ribbon is reverted to the last accepted
                 // index.
-                if (locallyRecorded && mode == AudioMode.FullMixAndMatch && playbackDevice == "Telephone")
+                if (locallyRecorded && mode == AudioMode.FullMixAndMatch && playbackDevice == VMOMessageProperties.TELEPHONE)
                 {
                     // If they've recorded with local audio and are trying to upload it, they can't go to Phone for playback
                     LanguageUtils.ShowLocalized("PlaybackDeviceCannotBeSetToPhoneToPlaybackLocalAudio");
@@ -1378,14 +1378,12 @@ namespace VMOAddIn
 
             string recordDevice = AudioDeviceManager.DeviceByDisplayName(recordDeviceDesc, AudioDeviceRole.Compose).Name;
 
-            string playbackDevice = ((ADXRibbonItem)adxComposePlaybackDevices.Items
+            string playbackDeviceDesc = ((ADXRibbonItem)adxComposePlaybackDevices.Items
                 [adxComposePlaybackDevices.SelectedItemIndex]).Caption;
 
-            // Despite its name this holds the internal device name, which is what the "Telephone"
-            // comparison needs.
-            string playbackDeviceDesc = AudioDeviceManager.DeviceByDisplayName(playbackDevice, AudioDeviceRole.Playback).Name;
+            string playbackDevice = AudioDeviceManager.DeviceByDisplayName(playbackDeviceDesc, AudioDeviceRole.Playback).Name;
 
-            if (server.CheckRecordPlaybackCombination(recordDevice == "Telephone", playbackDeviceDesc == "Telephone"))
+            if (server.CheckRecordPlaybackCombination(recordDevice == VMOMessageProperties.TELEPHONE, playbackDevice == VMOMessageProperties.TELEPHONE))
             {
                 SetAudioDeviceFromRibbonSelection(adxComposeRecordDevices, selectedIndex, AudioDeviceRole.Compose);
                 m_selectedComposeRecordDeviceIndex = selectedIndex;
@@ -1459,7 +1457,7 @@ namespace VMOAddIn
 
         private void adxMarkSecure_OnClick(object sender, IRibbonControl control, bool pressed)
         {
-            Outlook.Inspector insp = OutlookApp.ActiveInspector();
+            OutlookApp.ActiveInspector();
             InspectorWrapper wrapper = InspectorWrapper.ActiveInspector;
             if (wrapper != null)
             {
@@ -1469,7 +1467,7 @@ namespace VMOAddIn
 
         private void adxMarkPrivateButton_OnClick(object sender, IRibbonControl control, bool pressed)
         {
-            Outlook.Inspector insp = OutlookApp.ActiveInspector();
+            OutlookApp.ActiveInspector();
             InspectorWrapper wrapper = InspectorWrapper.ActiveInspector;
             if (wrapper != null)
                 wrapper.MarkPrivate_VoiceMessage(adxMarkPrivateButton.Pressed);
@@ -1630,7 +1628,7 @@ namespace VMOAddIn
             adxButtonWizard.Caption = LanguageUtils.GetSafeLocalizedString("WizardName");
             adxRibbonHelpAboutButton.Caption = LanguageUtils.GetSafeLocalizedString("AboutCalranexViewMail");
 
-            adxRibbonComposeDevices.Caption = LanguageUtils.GetSafeLocalizedString("ViewMail"); ;
+            adxRibbonComposeDevices.Caption = LanguageUtils.GetSafeLocalizedString("ViewMail");
             adxRibbonGroup1.Caption = LanguageUtils.GetSafeLocalizedString("AudioDevices");
             adxComposePlaybackDevices.Caption = LanguageUtils.GetSafeLocalizedString("Playback");
             adxComposeRecordDevices.Caption = LanguageUtils.GetSafeLocalizedString("Recording");
@@ -1661,7 +1659,6 @@ namespace VMOAddIn
             adxMarkSecure.Caption = LanguageUtils.GetSafeLocalizedString("MarkSecure");
             adxMarkPrivateButton.Caption = LanguageUtils.GetSafeLocalizedString("MarkPrivate");
             adxRibbonMessageOptions.Caption = LanguageUtils.GetSafeLocalizedString("Options");
-            adxMarkPrivateButton.Caption = LanguageUtils.GetSafeLocalizedString("MarkPrivate");
             adxMarkPrivateOL2003Toolbar.Caption = LanguageUtils.GetSafeLocalizedString("MarkPrivate");
             adxMarkPrivateOL2003ViewMailMenu.Caption = LanguageUtils.GetSafeLocalizedString("MarkPrivateMenu");
             adxMarkSecureOL2003Toolbar.Caption = LanguageUtils.GetSafeLocalizedString("MarkSecure");
@@ -1709,22 +1706,20 @@ namespace VMOAddIn
             this.adxMarkPrivateOL2003Toolbar.TooltipText = LanguageUtils.GetSafeLocalizedString("SelectMarkPrivate");
             this.adxMarkSecureOL2003Toolbar.TooltipText = LanguageUtils.GetSafeLocalizedString("MarkVoiceMessageSecure");
 
-            String hotKeyValue = String.Empty;
-            
-            hotKeyValue = GetVoiceMailHotKey();
+            String hotKeyValue = GetVoiceMailHotKey();
 
             this.NewVoiceMessageCommandBarButton.ShortcutText = hotKeyValue;
             this.adxNewVoiceMessageKeyboardShortcut.ShortcutText = hotKeyValue;
-            String devicelength = GetAudioDeviceLength();
-            this.adxComposePlaybackDevices.SizeString = devicelength;
-            this.adxComposeRecordDevices.SizeString = devicelength;
-            this.adxReadPlaybackDevice.SizeString = devicelength;
-            this.adxReadPlaybackDeviceNoTrap.SizeString = devicelength;
+            String longestDeviceName = GetLongestPlaybackDeviceName();
+            this.adxComposePlaybackDevices.SizeString = longestDeviceName;
+            this.adxComposeRecordDevices.SizeString = longestDeviceName;
+            this.adxReadPlaybackDevice.SizeString = longestDeviceName;
+            this.adxReadPlaybackDeviceNoTrap.SizeString = longestDeviceName;
 
-            int getoutlookversionfromreg = GetOutlookVersionfromreg();
+            int outlookMajorVersion = GetOutlookVersionfromreg();
             // For Outlook major versions 14, 15 and 16 the new-voice-message group is placed on
             // the TabMail tab.
-            if (getoutlookversionfromreg == 14 || getoutlookversionfromreg == 15 || getoutlookversionfromreg == 16)
+            if (outlookMajorVersion == 14 || outlookMajorVersion == 15 || outlookMajorVersion == 16)
             {
                 this.adxNewVoiceMessageRibbonTab.IdMso = "TabMail";
             }
@@ -1835,23 +1830,23 @@ namespace VMOAddIn
             return value.Trim();
         }
         #region "Helper Functions"
-        private String GetAudioDeviceLength()
+        private String GetLongestPlaybackDeviceName()
         {
-            String devicelength = string.Empty;
+            String longestDeviceName = string.Empty;
             // Picks the longest playback display name so every drop-down is wide enough for any
             // entry. With no devices the result is an empty string.
             foreach (VMOLibrary.Audio.VMOAudioDevice device in VMOLibrary.Audio.AudioDeviceManager.PlaybackDevices())
             {
-                if (String.IsNullOrEmpty(devicelength))
+                if (String.IsNullOrEmpty(longestDeviceName))
                 {
-                    devicelength = device.DisplayName;
+                    longestDeviceName = device.DisplayName;
                 }
-                else if (devicelength.Length < device.DisplayName.Length)
+                else if (longestDeviceName.Length < device.DisplayName.Length)
                 {
-                    devicelength = device.DisplayName;
+                    longestDeviceName = device.DisplayName;
                 }
             }
-            return devicelength;
+            return longestDeviceName;
         }
         #endregion
 

@@ -34,8 +34,8 @@ namespace VMOAddIn
         /// current message. Reassigning the same pane, or null, does nothing. Errors are logged
         /// rather than thrown, and the force flag is always reset.
         /// </summary>
-        internal AudioPane AudioPane { get { return m_AudioPane; } set { AudioPane _o = m_AudioPane; m_AudioPane = value; if (m_AudioPane != null && m_AudioPane != _o) { try { bForceInitialization = true; Explorer_SelectionChange(false); } catch (System.Exception ex) { logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex); } finally { bForceInitialization = false; } } } }
-        internal TranscriptionPane TranscriptionPane { get { return m_TranscriptionPane; } set { TranscriptionPane _o = m_TranscriptionPane; m_TranscriptionPane = value; if (m_TranscriptionPane != null && m_TranscriptionPane != _o) { try { bForceInitialization = true; Explorer_SelectionChange(false); } catch (Exception ex) { logger.InfoException("Exception caught and handled.", ex); } finally { bForceInitialization = false; } } } }
+        internal AudioPane AudioPane { get { return m_AudioPane; } set { AudioPane oldPane = m_AudioPane; m_AudioPane = value; if (m_AudioPane != null && m_AudioPane != oldPane) { try { bForceInitialization = true; Explorer_SelectionChange(false); } catch (System.Exception ex) { logger.ErrorException("Exception caught and handled. Exception message: {0}", ex.Message, ex); } finally { bForceInitialization = false; } } } }
+        internal TranscriptionPane TranscriptionPane { get { return m_TranscriptionPane; } set { TranscriptionPane oldPane = m_TranscriptionPane; m_TranscriptionPane = value; if (m_TranscriptionPane != null && m_TranscriptionPane != oldPane) { try { bForceInitialization = true; Explorer_SelectionChange(false); } catch (Exception ex) { logger.InfoException("Exception caught and handled.", ex); } finally { bForceInitialization = false; } } } }
 
         /// <summary>
         /// ExplorerWrapper constructor
@@ -303,7 +303,7 @@ namespace VMOAddIn
                 }
                 // Set when the same message is seen again without forced initialization, which
                 // suppresses the pane refresh below.
-                Boolean bForceRefresh = false;
+                Boolean bSameMessage = false;
                 // Remove any VM event handler
                 ItemTracking.RemoveAllMailItems(this);
 
@@ -334,7 +334,7 @@ namespace VMOAddIn
                         {
                         }
 
-                        // An empty ID neither updates the stored ID nor sets bForceRefresh, so the
+                        // An empty ID neither updates the stored ID nor sets bSameMessage, so the
                         // panes are still refreshed.
                         if (!string.IsNullOrEmpty(strEntryId))
                         {
@@ -350,7 +350,7 @@ namespace VMOAddIn
                                 // Same entryID as last time - OnSelectionChange must have been called as a result 
                                 // of a explorer activate, flag this so we try to update the play command state for
                                 // the active message
-                                bForceRefresh = true;
+                                bSameMessage = true;
                             }
                         }
                         // Tracking only applies when a server claims the message and reports it as
@@ -373,7 +373,7 @@ namespace VMOAddIn
                     }
                     // Panes are refreshed only for a genuine selection change, never on window
                     // activation. Playback is stopped before the audio pane is reinitialized.
-                    if ((!bForceRefresh) && (null != AudioPane) && !explorerActivated)
+                    if ((!bSameMessage) && (null != AudioPane) && !explorerActivated)
                     {
                         // Check if the audio engine is busy playing something
                         AudioControl control = AudioPane.GetAudioControl();
@@ -388,7 +388,7 @@ namespace VMOAddIn
 
                     // A null server or message is still passed on, so the pane is reset for
                     // non-voicemail selections.
-                    if ((!bForceRefresh) && (null != TranscriptionPane) && !explorerActivated)
+                    if ((!bSameMessage) && (null != TranscriptionPane) && !explorerActivated)
                     {
                         // Refresh the email transcription pane
                         TranscriptionPane.InitializeTranscriptionPane(SelectedServer, SelectedMsg);

@@ -1564,19 +1564,19 @@ namespace VMOAddIn
 
         
 
-        private bool PrepareSecureMessageSend(Outlook.MailItem m_MailMessage)
+        private bool PrepareSecureMessageSend(Outlook.MailItem msg)
         {
             using (NLoggerEndPoint methodLogger = logger.LogMethod())
             {
 
 
                 // Set X-CalranexUnity-VMO-To-Be-Sent-By-Api : to true
-                VMOLibrary.MAPIHelper.MAPIHelper.SetMAPINamedProp(m_MailMessage, "X-CalranexUnity-VMO-To-Be-Sent-By-Api", "true");
+                VMOLibrary.MAPIHelper.MAPIHelper.SetMAPINamedProp(msg, "X-CalranexUnity-VMO-To-Be-Sent-By-Api", "true");
 
-                m_MailMessage.Save();
+                msg.Save();
 
                 //Secure messages can not carry e-mail attachments: ask the user whether to go on
-                if (m_Server.HasEmailAttachments(m_MailMessage))
+                if (m_Server.HasEmailAttachments(msg))
                 {
                     DialogResult dr = LanguageUtils.Show(LanguageUtils.GetSafeLocalizedString("SecureMessageNotAllowAttachment"), LanguageUtils.GetSafeLocalizedString("ViewMailForOutlook"),
                                                   MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
@@ -1591,19 +1591,19 @@ namespace VMOAddIn
                 // The accessor is disposed as soon as the data has been built.
                 using (CxnMessageAccessor messageAccessor = new CxnMessageAccessor(m_Server))
                 {
-                    m_SecureMsgFormDataDic = messageAccessor.BuildConnectionMsgInMultiForm(m_MailMessage, m_AudioControl.AudioManager);
+                    m_SecureMsgFormDataDic = messageAccessor.BuildConnectionMsgInMultiForm(msg, m_AudioControl.AudioManager);
                 }
 
 
 
                 //Forward secure or unsecure forward both need to set Original message ID
                 // to the forwarded message body
-                if (MessagePropertyUtils.OriginType.Forward.Equals(MessagePropertyUtils.GetOriginType(m_MailMessage)))
+                if (MessagePropertyUtils.OriginType.Forward.Equals(MessagePropertyUtils.GetOriginType(msg)))
                 {
                     // A forwarded secure message needs the original message ID. Without it the
                     // send is cancelled before any server call.
                     b_ForwardSecure = true;
-                    m_ForwardSecureOrigMsgId = VMOLibrary.MAPIHelper.MAPIHelper.GetMAPINamedProp(m_MailMessage, "X-CalranexUnity-Secure-Forward-OrigMsgId");
+                    m_ForwardSecureOrigMsgId = VMOLibrary.MAPIHelper.MAPIHelper.GetMAPINamedProp(msg, "X-CalranexUnity-Secure-Forward-OrigMsgId");
 
                     if ((m_ForwardSecureOrigMsgId == null) || (m_ForwardSecureOrigMsgId.Length == 0))
                     {
@@ -1750,8 +1750,8 @@ namespace VMOAddIn
                 }
                 else
                 {
-                    string doh = string.Format("An attempt to set audio device with name {0} was made. However, that device does not indicate if it is a Playback or Record device.", device.Name);
-                    logger.Error(doh);
+                    string message = string.Format("An attempt to set audio device with name {0} was made. However, that device does not indicate if it is a Playback or Record device.", device.Name);
+                    logger.Error(message);
                 }
             }
         }

@@ -9,10 +9,10 @@ using VMOLibrary.MAPIHelper;
 using VMOLibrary.Servers;
 using VMOLibrary.Utils;
 using VMOLibrary.Audio;
+using VMOLibrary.Constants;
 using VMOLibrary.Logger;
 using VMOLibrary.Asynch;
 using VMOLibrary.TaskPanes;
-using AccountManager = Microsoft.Office.Interop.Outlook.Account;
 
 namespace VMOAddIn
 {
@@ -84,7 +84,7 @@ namespace VMOAddIn
 
             // For this type the host and callback number come from the mailbox's named properties
             // and overwrite the boxes.
-            if (server.Type == "Connection8.5 SIB")
+            if (server.Type == Servers.SERVER_TYPE_CONNECTION_8_5_SIB)
             {
                 ServerNameTxtBox.Text = MAPIHelper.GetUCxNDataNamedProp(info.MailboxDN(), "SIBServer");
                 PhoneNumberTxtBox.Text = MAPIHelper.GetUCxNDataNamedProp(info.MailboxDN(), "TRaPCallbackNumber");
@@ -122,8 +122,7 @@ namespace VMOAddIn
 
                 // If the entry is missing it is rebuilt. A failed rebuild is only logged, so the
                 // settings last for this session alone.
-                bool bServerExists = false;
-                bServerExists = server.DoesServerRegistryEntryExist();
+                bool bServerExists = server.DoesServerRegistryEntryExist();
                 if (bServerExists == false)
                 {
                     bServerExists = server.RebuildServerRegistryEntry();
@@ -219,7 +218,6 @@ namespace VMOAddIn
             {
                 server.HostName = ServerNameTxtBox.Text;
                 server.UserName = String.Empty;
-                server.Password = String.Empty;
                 server.Password = String.Empty;
                 server.PhoneNumber = String.Empty;
             }
@@ -359,7 +357,7 @@ namespace VMOAddIn
                 string audioDevicePlayback = AudioDeviceManager.DeviceByDisplayName(m_selectedPlaybackDevice, AudioDeviceRole.Playback).Name;
                 // The pair is judged by the device Name "Telephone", not the display text. The
                 // other side comes from the last accepted playback choice.
-                if (!serverInfo.CheckRecordPlaybackCombination(newRecordingDevice.Name == "Telephone", audioDevicePlayback == "Telephone"))
+                if (!serverInfo.CheckRecordPlaybackCombination(newRecordingDevice.Name == VMOMessageProperties.TELEPHONE, audioDevicePlayback == VMOMessageProperties.TELEPHONE))
                 {
                     LanguageUtils.ShowLocalized("IfPlaybackDeviceIsPhoneRecordDeviceMustBePhone");
 
@@ -398,7 +396,7 @@ namespace VMOAddIn
                 string audioDeviceRecord = AudioDeviceManager.DeviceByDisplayName(m_selectedRecordingDevice, AudioDeviceRole.Compose).Name;
                 // Mirror of the recording check: the recording side comes from
                 // m_selectedRecordingDevice, not the combo.
-                if (!serverInfo.CheckRecordPlaybackCombination(audioDeviceRecord == "Telephone", newPlaybackDevice.Name == "Telephone"))
+                if (!serverInfo.CheckRecordPlaybackCombination(audioDeviceRecord == VMOMessageProperties.TELEPHONE, newPlaybackDevice.Name == VMOMessageProperties.TELEPHONE))
                 {
                     LanguageUtils.ShowLocalized("PlaybackDeviceCannotBeSetToPhoneUnlessRecordDeviceIsPhone");
 
@@ -435,7 +433,7 @@ namespace VMOAddIn
             BaseServer server = GetServerBy(serverInfo.Type);
             SetUsernameAndPasswordRequirements(server.RequiresUsernameAndPassword());
 
-            if (server.Type == "Connection8.5 SIB")
+            if (server.Type == Servers.SERVER_TYPE_CONNECTION_8_5_SIB)
             {
                 ServerNameTxtBox.Text = MAPIHelper.GetUCxNDataNamedProp(m_accountInfo.MailboxDN(), "SIBServer");
                 PhoneNumberTxtBox.Text = MAPIHelper.GetUCxNDataNamedProp(m_accountInfo.MailboxDN(), "TRaPCallbackNumber");
@@ -663,8 +661,7 @@ namespace VMOAddIn
         {
             ServerInfo serverInfo = (ServerInfo)VoiceMailTypeComboBox.SelectedItem;
 
-            ServerInfo curServerInfo = (ServerInfo)VoiceMailTypeComboBox.SelectedItem;
-            BaseServer server = GetServerBy(curServerInfo.Type);
+            BaseServer server = GetServerBy(serverInfo.Type);
             if (MAPIHelper.PhoneNumberPatternMatching(PhoneNumberTxtBox.Text))
             {
                 // Types without a server have nothing to test. It returns without a message.

@@ -169,7 +169,7 @@ namespace VMOAddIn
         {
             bool anyEmailAccountSelected = listView.SelectedIndices.Count != 0;
             bool isDefaultServer = false;
-            bool defaultServerRecorderCapable = false;
+            bool selectedServerRecorderCapable = false;
             
             if (anyEmailAccountSelected)
             {
@@ -177,20 +177,19 @@ namespace VMOAddIn
                 if (selServer != null)
                 {
                     isDefaultServer = (VMOLibrary.Servers.Servers.Instance.Default() == selServer);
-                    // This holds whether the selected server can record, not the default one.
-                    defaultServerRecorderCapable = selServer.SupportsRecording();
+                    selectedServerRecorderCapable = selServer.SupportsRecording();
                 }
             }
 
-            if (!defaultServerRecorderCapable)
+            if (!selectedServerRecorderCapable)
             {
                 IList<VMOLibrary.Servers.BaseServer> recServerList = VMOLibrary.Servers.Servers.Instance.ServerListThatSupportsRecording();
                 if (recServerList.Count == 0)
                 {
-                    defaultServerRecorderCapable = true;
+                    selectedServerRecorderCapable = true;
                 }
             }
-            btnSetAsDefault.Enabled = (anyEmailAccountSelected && !isDefaultServer && defaultServerRecorderCapable);
+            btnSetAsDefault.Enabled = (anyEmailAccountSelected && !isDefaultServer && selectedServerRecorderCapable);
             btnEditAccount.Enabled = (anyEmailAccountSelected);
             btnRemove.Enabled = anyEmailAccountSelected;
             btnAdd.Invalidate();
@@ -225,13 +224,13 @@ namespace VMOAddIn
         /// </returns>
         private bool IsAudioPlayingOrRecording()
         {
-            bool IsAudioPlayingOrRecording = false;
+            bool isPlayingOrRecording = false;
             // Without a module, nothing is treated as playing or recording.
             if (null != m_module)
             {
-                IsAudioPlayingOrRecording = m_module.FindMessagesPlayingOrRecording();
+                isPlayingOrRecording = m_module.FindMessagesPlayingOrRecording();
             }
-            return IsAudioPlayingOrRecording;
+            return isPlayingOrRecording;
         }
 
         #endregion IsAudioPlayingOrRecording
@@ -825,11 +824,11 @@ namespace VMOAddIn
                     // mark the default account
                     if (bUseCurrentDefaultServer && s == defServer)
                     {
-                        serverLVI.Text = serverLVI.Text = serverLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
+                        serverLVI.Text = serverLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
                     }
                     else if (!bUseCurrentDefaultServer && s.SupportsRecording() && possibleDefaultServer == null)
                     {
-                        serverLVI.Text = serverLVI.Text = serverLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
+                        serverLVI.Text = serverLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
                         possibleDefaultServer = s;
                         // The list refresh itself writes the default server, not only the caption.
                         VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.ForceDefault);
@@ -845,7 +844,7 @@ namespace VMOAddIn
                     if (defServer == null) defLVI = listView.Items[0];
                     else defLVI = listView.FindItemWithText(defServer.AccountName);
 
-                    defLVI.Text = defLVI.Text = defLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
+                    defLVI.Text = defLVI.Text + " (" + LanguageUtils.GetSafeLocalizedString("Default") + ")";
 
                     possibleDefaultServer = defLVI.Tag as VMOLibrary.Servers.BaseServer;
                     VMOLibrary.Servers.Servers.Instance.SetDefaultServer(possibleDefaultServer, VMOLibrary.Servers.Servers.SetDefaultServerType.ForceDefault);
@@ -1152,8 +1151,6 @@ namespace VMOAddIn
                 return;
             }
 
-            AddinExpress.MSO.ADXAddinModule core_addin = AddinExpress.MSO.ADXAddinModule.CurrentInstance;
-
             VMOLibrary.Servers.BaseServer selectedSvr = listView.SelectedItems[0].Tag as VMOLibrary.Servers.BaseServer;
   
 
@@ -1191,7 +1188,7 @@ namespace VMOAddIn
         private void txtHotKey_KeyUp(object sender, KeyEventArgs e)
         {
             // ok so you released a key
-            if ((int)_hotkey == (int)Keys.None && (int)Control.ModifierKeys == (int)Keys.None)
+            if (_hotkey == Keys.None && Control.ModifierKeys == Keys.None)
             {
                 // Reached once the last key is released with no main key held in _hotkey, for
                 // example after pressing only Ctrl. The box is then blanked.
@@ -1338,13 +1335,10 @@ namespace VMOAddIn
             }
 
             // Draw text
-            string modifiers = "";
-
-
             // Keys flags print in ascending value, so Control|Alt gives "Control, Alt", then
             // "Ctrl+Alt". With A the box reads "Ctrl+Alt+A", the shortcut format, and that
             // exact text is what gets stored.
-            modifiers = (_modifiers.ToString()).Replace(", ", "+");
+            string modifiers = _modifiers.ToString().Replace(", ", "+");
             modifiers = modifiers.Replace("Control", "Ctrl");
 
 
@@ -1376,17 +1370,16 @@ namespace VMOAddIn
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            // The flag sum 2+4+8+32 equals Keys.Delete (46), so the second test is Ctrl+Delete.
-            // Both clear the hotkey and are consumed here, so no other handler sees them.
-            if (keyData == (Keys.Delete) || (keyData == (Keys.RButton | Keys.MButton | Keys.Back | Keys.Space | Keys.Control)))
+            // Delete and Ctrl+Delete both clear the hotkey and are consumed here, so no other
+            // handler sees them.
+            if (keyData == (Keys.Delete) || (keyData == (Keys.Delete | Keys.Control)))
             {
                 ResetHotkey();
                 return true;
             }
-            else if (keyData == (Keys.LButton | Keys.MButton | Keys.Back | Keys.Space | Keys.Shift))
+            else if (keyData == (Keys.Insert | Keys.Shift))
             {
-                // 1+4+8+32 equals Keys.Insert (45), so Shift+Insert is consumed with no other
-                // effect.
+                // Shift+Insert is consumed with no other effect.
                 return true;
             }
 
@@ -1466,11 +1459,10 @@ namespace VMOAddIn
 
         private string GetHotKeyFromRegistry()
         {
-            string strPrevKey = string.Empty;
             // CreateSubKey creates the key if it is absent, so GetValue returns the "" default on
             // first use.
             RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calranex Systems\\ViewMail for Outlook\\VoiceMailHotKey");
-            strPrevKey = (string)rKey.GetValue("VoiceMailHotKey", "");
+            string strPrevKey = (string)rKey.GetValue("VoiceMailHotKey", "");
             rKey.Close();
             return strPrevKey;
         }
